@@ -1,0 +1,17 @@
+using EventManager;
+using EventManager.Args;
+
+namespace EditorEvent
+{
+    /// <summary>
+    /// Event with no payload; raising it carries only its type.
+    /// </summary>
+    public class ClearAllEvent : BaseEvent {
+
+		public ClearAllEvent(){
+
+		}
+	}
+
+
+}

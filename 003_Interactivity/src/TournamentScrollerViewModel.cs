@@ -1,0 +1,6 @@
+using UI.Scroller;
+
+// Token: 0x020007A3 RID: 1955
+public class TournamentScrollerViewModel : ScrollerViewModel<ITournament>
+{
+}
