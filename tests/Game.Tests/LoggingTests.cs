@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using PelveVio;
+using UnityEngine;
+using Xunit;
+
+public class LoggingTests
+{
+    class TagFilter : IFilter
+    {
+        public bool CanDisplayMessage(string tag, LogType type, string message) { return tag != "Hidden"; }
+    }
+
+    class ShortFormatter : IFormatter
+    {
+        public string FormatMessage(string tag, string message, LogType type) { return type + "|" + tag + "|" + message; }
+    }
+
+    static (List<string> console, List<string> listeners) Listen()
+    {
+        var console = new List<string>();
+        var listeners = new List<string>();
+        Application.RegisterLogCallback((condition, stack, type) => console.Add(type + ":" + condition));
+        global::Debug.OnLog = listeners.Add;
+        return (console, listeners);
+    }
+
+    [Fact]
+    public void LogsReachTheEditorConsoleAndListeners()
+    {
+        global::Debug.Initialize(global::Debug.Platform.Editor, new ShortFormatter(), new TagFilter(), "Game", false);
+        var (console, listeners) = Listen();
+
+        global::Debug.Log("kick off");
+        global::Debug.LogWarning("offside", "Ref");
+        global::Debug.LogError("foul", (Object)null, "Ref");
+
+        Assert.Equal(new[] { "Log:Log|Game|kick off", "Warning:Warning|Ref|offside", "Error:Error|Ref|foul" }, console);
+        Assert.Equal(new[] { "Log: kick off", "Warning-Ref: offside", "Error-Ref: foul" }, listeners);
+        global::Debug.Dispose();
+    }
+
+    [Fact]
+    public void FilteredMessageReachesNeither()
+    {
+        global::Debug.Initialize(global::Debug.Platform.Editor, new ShortFormatter(), new TagFilter(), "Game", false);
+        var (console, listeners) = Listen();
+
+        global::Debug.Log("secret", "Hidden");
+
+        Assert.Empty(console);
+        Assert.Empty(listeners);
+        global::Debug.Dispose();
+    }
+
+    [Fact]
+    public void NullFormatterFilterAndEmptyTagFallBack()
+    {
+        global::Debug.Initialize(global::Debug.Platform.Editor, null, null, "", false);
+        var (console, listeners) = Listen();
+
+        global::Debug.LogWarning("rain");
+        global::Debug.Log("goal", "Default");
+
+        Assert.Equal(new[] { "Warning:[Warning]-[Default]: rain", "Log:[Log]-[Default]: goal" }, console);
+        Assert.Equal(new[] { "Warning: rain", "Log: goal" }, listeners);
+        global::Debug.Dispose();
+    }
+}
