@@ -4,8 +4,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using P31RestKit.Logging;
-using P31RestKit.Common;
 
 
 /// <summary>

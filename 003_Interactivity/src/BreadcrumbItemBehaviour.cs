@@ -2,6 +2,7 @@ using dalnevex.soccer;
 using System;
 using UnityEngine;
 using UI = UnityEngine.UI;
+using dortelor.loaders.images;
 
 /// <summary>
 /// One page indicator dot. Its scale and colour come from tuning and depend on highlight and badge

@@ -234,7 +234,7 @@ public class CardScroller : Scroller
 				this.cardDataSource.Initialize(dataItemList, this.cardDataSource.CardSize);
 				
 				//update view items
-				this.ScrollToIndex(highlightedCardIndex, snapToItem: true);
+				this.ScrollToIndex(highlightedCardIndex, instant: true);
 				foreach(KeyValuePair<int,ScrollItemBehavior> kvp in this.displayedItems)
 				{
 					this.cardDataSource.UpdateItem(kvp.Key,kvp.Value);

@@ -1,6 +1,5 @@
 using ZendaTro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using System;
 using System.Collections.Generic;
 

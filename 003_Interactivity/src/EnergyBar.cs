@@ -2,8 +2,6 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Holoville.HOTween;
-using bigwin;
 using dalnevex.soccer;
 
 public class EnergyBar : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Fraktalia.Utility.Editor;
 using UnityEngine.UI;
 using UnityEngine.Events;
 

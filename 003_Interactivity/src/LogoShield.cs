@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UI = UnityEngine.UI;
 using dalnevex.soccer;
+using dortelor.loaders.images;
 
 /// <summary>
 /// Team crest tinted from the home or enemy team's palette. All live instances are kept in a static
@@ -107,7 +108,7 @@ public class LogoShield : MonoBehaviour
     /// </summary>
     public void UpdateCurrentColorSet()
     {
-        if (type == LogoShieldType.HOME)
+        if (type == LogoShieldType.PLAYER)
         {
             AssignLocalPlayerColorSet();
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using dalnevex.soccer;
 
 using DTLocalization = I2.Loc.LocalizationManager;
 

@@ -1,4 +1,4 @@
-using EventManager;
+using static EventManager;
 
 /// <summary>
 /// Event with no data; raising it alone signals the missing model.

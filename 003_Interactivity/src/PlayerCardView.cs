@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using dortelor.loaders.images;
+using ZendaTro;
 
 public class PlayerCardView : BaseCardView<ZendaTro.PlayerData>
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ZendaTro;
-using UnityEngine.Purchasing;
 using TMPro;
 
 /// <summary>

@@ -6,6 +6,7 @@ using dortelor.tech;
 using dortelor.tech.ui;
 using ZendaTro;
 using TMPro;
+using dortelor.loaders.images;
 using dortelor.tech.ui;
 
 /// <summary>

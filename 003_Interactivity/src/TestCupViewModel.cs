@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZendaTro;
-using ZendaTro.CupModeTuningData;
+using static ZendaTro.CupModeTuningData;
 using UnityEngine;
 
 /// <summary>

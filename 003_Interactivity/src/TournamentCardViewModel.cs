@@ -3,7 +3,6 @@ using I2.Loc;
 using ZendaTro;
 using System;
 using TMPro;
-using UI.Scroller;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using ZendaTro;
 using System;
 using System.Collections.Generic;
 using TMPro;
-using UI.Scroller;
 using UnityEngine;
 
 // Token: 0x0200079F RID: 1951

@@ -1,4 +1,3 @@
-using UI.Scroller;
 
 // Token: 0x020007A1 RID: 1953
 public class TournamentRewardsScrollerViewModel : ScrollerViewModel<ITournamentRewards>

@@ -1,4 +1,3 @@
-using UI.Scroller;
 
 // Token: 0x020007A3 RID: 1955
 public class TournamentScrollerViewModel : ScrollerViewModel<ITournament>

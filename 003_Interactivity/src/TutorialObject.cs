@@ -4,7 +4,6 @@
 ///-----------------------------------------------------------------------------
 using System;
 using System.Collections.Generic;
-using EventManager;
 using ZendaTro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -3,10 +3,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-public enum TutorialTrigger{
-	Start, CloseButton
-}
-
 /// <summary>
 /// OptIn: only members marked JsonProperty are saved, so Skip's computed value is never stored.
 /// </summary>

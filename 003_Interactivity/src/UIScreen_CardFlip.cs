@@ -5,6 +5,7 @@ using UnityEngine;
 using TMPro;
 using ZendaTro;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 using dalnevex.soccer;
 
 /// <summary>

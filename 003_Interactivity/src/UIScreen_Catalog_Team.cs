@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using dalnevex.soccer;
 using ZendaTro;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 
 using TMPro;
 using System.Linq;
@@ -416,7 +417,7 @@ public class UIScreen_Catalog_Team : UIScreen
         // Compares with string.Empty only, so a null ID still reaches CreatePlayerInstance.
         if(rewardCardID != string.Empty)
         {
-            CatalogItem item = gsm.tuning.playerdb.CreatePlayerInstance(rewardCardID);
+            PlayerData item = gsm.tuning.playerdb.CreatePlayerInstance(rewardCardID, null);
             // A rare reward card is shown in the reward slot, so it is removed from the grid to
             // avoid showing it twice.
             if(item.rank == ItemRank.RARE) // if it's a rare, remove it from the card grid

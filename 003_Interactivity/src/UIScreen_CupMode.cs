@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using soccer;
 using ZendaTro;
 using I2.Loc;
-using ProDebug;
 
 /// <summary>
 /// Screen that lists cup groups (regions) and, after a group is chosen, the cups in that group;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Input = UnityEngine.Input;
-using soccer;
 using ZendaTro;
 using dortelor.tech;
 using dalnevex.soccer;
@@ -169,7 +168,7 @@ public class UIScreen_Customize : UIScreen
             ZendaTro.TeamData userTeam = gameManager.GetGameStateProxy(ZendaTro.TeamType.Player).userTeam;
 			teamName.text = userTeam.name;
 
-		if(!TutorialManagerBehaviour.IsTutorialComplete(dalnevex.soccer.TutorialManagerBehaviour.Steps.PostMatch_B_2))
+		if(!TutorialManagerBehaviour.IsTutorialComplete("PostMatch_B_2"))
 			{
 				// Before the tutorial step is complete, a placeholder name such as "NewTeam-4821"
 				// is shown instead.

@@ -1,9 +1,8 @@
-using Assets.Scripts.Native.iOS;
 using dalnevex.soccer;
 using dortelor.tech;
 using I2.Loc;
 using ZendaTro;
-using ZendaTro.SimUtil;
+using static ZendaTro.SimUtil;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using dalnevex.soccer;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 
 public class UIScreen_Main : UIScreen
 {

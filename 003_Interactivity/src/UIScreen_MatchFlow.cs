@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using ZendaTro;
-using ZendaTro.Portable.Generator;
 
 
 using dalnevex.soccer;

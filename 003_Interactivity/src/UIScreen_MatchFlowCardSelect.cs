@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Interactivity.Util;
+using static Interactivity.Util;
 using Newtonsoft.Json;
 using dortelor.tech;
 using ZendaTro;
@@ -469,7 +469,7 @@ private readonly CardTypes.CardInitParams _cardInitParams = new CardTypes.CardIn
     string kickoff = sceneScreenKeynName + ".kickoff";
 
     // Counts the moments locked by hand before kickoff; the cascade locks the rest.
-    ZendaTro.Analytics.AddEventDataInt("NumPlayersLocked", _momentIndex);
+    dalnevex.soccer.Analytics.AddEventDataInt("NumPlayersLocked", _momentIndex);
     dalnevex.soccer.Analytics.SendEventWithDefaults(kickoff);
 
     ScreenManager.Instance.ToggleGlobalInput(false);
@@ -596,8 +596,8 @@ void OnPlayerCardClick(PlayerData player)
         string sceneScreenKeynName = "UI.screen." + this.SceneType.ToString();
         string eventName = sceneScreenKeynName + ".swap";
 
-        ZendaTro.Analytics.AddEventDataString("OutCard", offCard);
-        ZendaTro.Analytics.AddEventDataString("InCard", inCard);
+        dalnevex.soccer.Analytics.AddEventDataString("OutCard", offCard);
+        dalnevex.soccer.Analytics.AddEventDataString("InCard", inCard);
         dalnevex.soccer.Analytics.SendEventWithDefaults(eventName);
 
         this._inSwap = true;
@@ -625,12 +625,12 @@ void OnPlayerCardClick(PlayerData player)
         // Analytics - lock card
         Analytics_CardData analytics = new Analytics_CardData(this._presentationData[this._momentIndex].GetPlayerData());
         string data = JsonConvert.SerializeObject(analytics);
-        ZendaTro.Analytics.AddEventDataString("LockedCard", data);
+        dalnevex.soccer.Analytics.AddEventDataString("LockedCard", data);
 
         string sceneScreenKeynName = "UI.screen." + this.SceneType.ToString();
         string eventName = sceneScreenKeynName + ".CardLocked";
 
-        ZendaTro.Analytics.SendEventWithDefaults(eventName);
+        dalnevex.soccer.Analytics.SendEventWithDefaults(eventName);
       }
 
       // 1. Being battle cutscene

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 using dalnevex.soccer;
 
 /// <summary>

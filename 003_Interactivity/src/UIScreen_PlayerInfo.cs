@@ -8,10 +8,9 @@ using UnityEngine.UI;
 using TMPro;
 
 using ZendaTro;
-using ZendaTro.Helpers;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 
-using bigwin;
 using dalnevex.soccer;
 
 /// <summary>
@@ -195,7 +194,7 @@ public class UIScreen_PlayerInfo : UIScreen
         UpateSelectedCard(null);
     }
 
-    protected override void OnSetup(ZendaTro.IModel model, bool cachedModel)
+    protected override void OnSetup(IModel model, bool cachedModel)
     {
         // Cast, not "as": a model of another type throws rather than giving null.
         var playerModel = (SetupParams)model;
@@ -299,11 +298,11 @@ public class UIScreen_PlayerInfo : UIScreen
         if(cardScroller.GetSortType() == newSortType)
         {
             var currentOrder = cardScroller.GetSortOrder();
-            cardScroller.SetSortOrder(currentOrder == CardScroller.SortOrder.Ascending ? CardScroller.SortOrder.Descending : CardScroller.SortOrder.Ascending);
+            cardScroller.SetSortOrder(currentOrder == CardScroller.SortOrder.Ascending ? CardScroller.SortOrder.Decending : CardScroller.SortOrder.Ascending);
         }
         else
         {
-            var order = newSortType == CardScroller.SortType.Rank || newSortType == CardScroller.SortType.Level ? CardScroller.SortOrder.Descending : CardScroller.SortOrder.Ascending;
+            var order = newSortType == CardScroller.SortType.Rank || newSortType == CardScroller.SortType.Level ? CardScroller.SortOrder.Decending : CardScroller.SortOrder.Ascending;
 
             cardScroller.SetSortType(newSortType, order);
             UpdateSortByTitle();

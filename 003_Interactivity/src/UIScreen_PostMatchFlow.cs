@@ -4,8 +4,9 @@ using System.Collections;
 using System.Collections.Generic;
 using dalnevex.soccer;
 using ZendaTro;
-using ZendaTro.TransformApi;
+using static ZendaTro.TransformApi;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 using TMPro;
 
 /// <summary>

@@ -331,7 +331,7 @@ public class UIScreen_PreMatchFlow : UIScreen
 
 		// Any version other than Simulation or Regular opens no screen, but model downloads are
 		// still paused below.
-		if (_cardSelectVersion == MatchFlowUtil.Version.Simulation)
+		if (_cardSelectVersion == MatchFlowUtil.Version.Skip)
 		{
 			ScreenManager.Instance.ShowScreen<UIScreen_MatchFlow>(
 				DEFAULT_TRANSITION_IN,

@@ -9,9 +9,6 @@ using dalnevex.soccer;
 using ZendaTro;
 using dortelor.tech;
 using ClientInterfaces;
-using S3P;
-using S3P.Lib;
-using S3P.SupportTool;
 
 /// <summary>
 /// Test screen of buttons that grant items, open test screens and fake cup, trophy, energy and

@@ -6,10 +6,7 @@ using System.Collections.Generic;
 using dalnevex.soccer;
 using ZendaTro;
 using dortelor.tech;
-using DebugLogging = dortelor.tech.DebugLogging;
-using InterfaceInjector = dortelor.tech.InterfaceInjector;
 using ClientInterfaces;
-using Logs;
 
 public class UIScreen_SelectOpponentQuickMatch : UIScreen
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Soccer;
 using ZendaTro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,7 +9,6 @@ using dortelor.tech.ObjectPool;
 using TMPro;
 using UnityEngine.Events;
 using dalnevex.soccer;
-using bigwin.mirorex.analytics;
 using Object = UnityEngine.Object;
 
 public class UIScreen_Store : UIScreen
@@ -18,7 +16,7 @@ public class UIScreen_Store : UIScreen
     public class SetupParams : IModel
     {
         public Scenes PreviousScene;
-        public ZendaTro.StoreIAPTabType TabType;
+        public StoreIAPTabType TabType;
 
         //Send Adzone Store event on screen start? If this is true then there must be an AdzoneStoreEvent
         //configured for the UIScreen_Store and the TabType parameter
@@ -28,7 +26,7 @@ public class UIScreen_Store : UIScreen
         {
             Id = "StoreSetupParams";
             PreviousScene = previousScene;
-            TabType = ZendaTro.StoreIAPTabType.CardPacks;
+            TabType = StoreIAPTabType.CardPacks;
             SendAdzoneEvent = true;
         }
 
@@ -39,7 +37,7 @@ public class UIScreen_Store : UIScreen
     [System.Serializable]
     public class StoreTab
     {
-        public ZendaTro.StoreIAPTabType _tabType;
+        public StoreIAPTabType _tabType;
         public GameObject _scroller;
         public GameObject _scrollerGroup;
         public GameObject _button;
@@ -55,7 +53,7 @@ public class UIScreen_Store : UIScreen
     [SerializeField] private GameObject EnergyExtensionPurchaseBonusPrefab;
     [SerializeField] private GameObject scrollBar;
 
-    private StoreIAPTabType _activeTab = ZendaTro.StoreIAPTabType.Specials;
+    private StoreIAPTabType _activeTab = StoreIAPTabType.Specials;
 
     [SerializeField] private Transform SingleCardParent;
     private List<JoinedCardPack> packs = new List<JoinedCardPack>();

@@ -187,7 +187,7 @@ public class UIScreen_Upgrade : UIScreen
 		cardScroller.Interactable = val;
 		confirmButton.interactable = val;
 
-		ScreenManager.Instance.SetTopMenuButtonsState(UIOverlay_TopMenu.ButtonType.All, val ? UIOverlay_TopMenu.ButtonState.Enabled : UIOverlay_TopMenu.ButtonState.Disabled);
+		ScreenManager.Instance.SetTopMenuButtonsState(UIOverlay_TopMenu.ButtonType.All, val ? UIOverlay_TopMenu.ButtonState.Interactive : UIOverlay_TopMenu.ButtonState.NonInteractive);
 	}
 
 	protected void SetupCardTransition()
@@ -455,7 +455,7 @@ public class UIScreen_Upgrade : UIScreen
             targetPlayerStatComparer = new PlayerCardStatComparer(fodderPlayerData);
             targetCard = CardProxyComp.GetDockedPlayerCardView();
 
-            CardProxyComp.GetDockedPlayerCardView().UpdateView(fodderPlayerData);
+            CardProxyComp.GetDockedPlayerCardView().UpdateView(fodderPlayerData, null);
         }
         
 		// Unlike Train, the transform result is returned directly here, which relies on it
@@ -661,7 +661,7 @@ public class UIScreen_Upgrade : UIScreen
 		// is the one leaving. Example: compare card 80 points, target 70 in the lineup gives +10;
 		// target on the bench gives -10.
 		float sign = team.IsPlayerInLineup(playerData._id) ? 1.0f : -1.0f;
-		return Mathf.RoundToInt((compareData.GetTotalSkillPoints() - playerData.GetTotalSkillPoints()) * sign);
+		return Mathf.RoundToInt((float)(compareData.GetTotalSkillPoints() - playerData.GetTotalSkillPoints()) * sign);
 	}
 
 	string GetButtonLabelText()

@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using Newtonsoft.Json.Linq;
 
 namespace ZendaTro
@@ -46,7 +45,7 @@ namespace ZendaTro
                     {
                         obj = jp.Value[stat];
                     }
-                    catch (JObject.KeyError)
+                    catch (System.NullReferenceException)
                     {
                         obj = null;
                     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using dortelor.tech;
-using JsonFx.Json;
 using Newtonsoft.Json.Linq;
 namespace ZendaTro
 {

@@ -1,5 +1,4 @@
 using dortelor.tech;
-using JsonFx.Json;
 using Newtonsoft.Json;
 using ZendaTro.RandomExtensions;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using dortelor.tech;
-using dortelor.tech.P31Unity;
 
 namespace ZendaTro
 {

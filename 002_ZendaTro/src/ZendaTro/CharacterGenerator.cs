@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using dortelor.tech;
-using MatchGame;
 using Newtonsoft.Json;
-using Beam.Json;
 using UnityEngine;
 
 namespace ZendaTro

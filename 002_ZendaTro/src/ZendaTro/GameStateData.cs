@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Util = ZendaTro.Util;
 using Newtonsoft.Json;
 using System.IO;
-using JsonFx.IO;
-using JsonFx.Serialization;
 
 namespace ZendaTro
 {

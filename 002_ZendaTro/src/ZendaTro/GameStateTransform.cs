@@ -1,4 +1,3 @@
-using SportsLib;
 using System;
 using Util = ZendaTro.Util;
 

@@ -1,12 +1,10 @@
 using System;
-using ICSharpCode.SharpZipLib.Zip.Compression;
 using System.IO.Compression;
 using System.Collections.Generic;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using dortelor.tech.datasystems;
 using dortelor.tech;
 
 namespace ZendaTro

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using dortelor.games.soccertactics.logging;
 using Newtonsoft.Json;
 
 namespace ZendaTro

@@ -1,7 +1,6 @@
 using System;
 
 using Newtonsoft.Json;
-using GodLikeWrappings;
 using Newtonsoft.Json.Linq;
 
 namespace ZendaTro

@@ -1,7 +1,6 @@
 using ZendaTro.Util;
 using dortelor.tech;
 using UnityEngine;
-using JsonFx.Json;
 
 namespace ZendaTro
 {

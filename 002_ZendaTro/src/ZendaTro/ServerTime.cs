@@ -1,4 +1,3 @@
-using JsonFx;
 using Newtonsoft.Json;
 using ZendaTro.RandomExtensions;
 using ZendaTro.Util;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using RSG;
-using ProtoBuf;
 using dortelor.tech;
 
 namespace ZendaTro

@@ -1,5 +1,4 @@
-using EventManager;
-using EventManager.Args;
+using static EventManager;
 
 namespace EditorEvent
 {

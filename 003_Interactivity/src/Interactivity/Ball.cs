@@ -1,15 +1,10 @@
 using System;
-using ProDebug;
 using ZendaTro;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
 namespace Interactivity
 {
-	public delegate void BallHitGroundEventHandler();
-
-	public delegate void TrajectoryPredictedEventHandler(TrajectoryPredictor3D predictor);
-
 	/// <summary>
 	/// This is the master ball script. It deals with handling from the moment we create the ball
 	/// until it finishes it's flight. It can Launch the ball like a free kick or Kick the ball in the direction balled pointing which is more a penalty or a goal

@@ -1,4 +1,3 @@
-using ProDebug;
 
 namespace Interactivity
 {

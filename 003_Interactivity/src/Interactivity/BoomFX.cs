@@ -1,5 +1,4 @@
 using UnityEngine;
-using ProDebug;
 
 namespace Interactivity
 {

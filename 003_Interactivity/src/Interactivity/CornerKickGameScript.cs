@@ -530,7 +530,7 @@ namespace Interactivity
             NetTrigger netTrigger = TargetInstance.GetComponent<NetTrigger>();
             if (netTrigger)
             {
-                netTrigger.TargetSetup(GetDifficultyLevel(), GetPercentIntoDifficulty());
+                netTrigger.TargetSetup(GetDifficultyLevel(), GetPercentIntoDifficulty(), true);
             }
         }
 

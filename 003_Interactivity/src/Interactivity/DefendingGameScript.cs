@@ -193,7 +193,7 @@ namespace Interactivity
 						float fDist = 0f;
 						// Finds where the predicted ball path crosses the receiver's depth. If the
 						// path never reaches that depth, the receiver stays where it is.
-						bool bHasIntersection = trajPredictorScript.FindPointAtZ (receiverPos.z, ref receiverPos, ref fDist);
+						bool bHasIntersection = trajPredictorScript.FindPointAtZ (receiverPos.z, out receiverPos, out fDist);
 						if (bHasIntersection) {
 								Vector3 aimPoint = new Vector3 (receiverPos.x, 0, receiverPos.z);
 								Vector3 vDirToGoal = aimPoint - PassReceiver.transform.position;
@@ -270,7 +270,7 @@ namespace Interactivity
 		{
 			// The difficulty level is used directly as an index into the array, so the array needs
 			// one entry for each level.
-			return Tuning.DefendingGame.ShotDistanceValues[(int)GetDifficultyLevel()]; 
+			return Tuning.DefendingGame.ShotDistanceValues[GetDifficultyLevel()]; 
 		}
 		
 		protected override void EnableAllInteractiveCharacters(bool enable)

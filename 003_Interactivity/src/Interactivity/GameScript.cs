@@ -2,16 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using bigwin.avatar;
-using bigwin.animation;
-using bigwin.sound;
-using bigwin.gamestate;
 using dalnevex.soccer;
-using animation;
 using dortelor.tech;
 using TMPro;
-using Common;
-using CardBattleFlow;
 using Edelweiss.Coroutine;
 using ZendaTro;
 
@@ -23,6 +16,7 @@ namespace Interactivity
 	public abstract class GameScript : MonoBehaviour
 	{
 		protected const float NEARLY_ZERO = 0.000001f;
+		protected static InteractivityTunables Tuning { get { return Util.Tuning; } }
 
 		/// <summary>
 		/// Records a single success or failure for each attempt. Only the first SetResult after
@@ -1798,11 +1792,11 @@ namespace Interactivity
 			if (mTutorialConfig != null && mTutorialConfig.OverrideSaveShotDistanceDifficulty != ZendaTro.DifficultyLevel.ERASE_DATA)
 			{
 				Dictionary<DifficultyLevel, float> distances = null;
-				if (mInputData.Moment == MatchFlowData.Moment.Goalie)
+				if (mInputData.Moment == MatchFlowData.Moment.Save)
 				{
 					distances = Util.Tuning.GoalieGame.ShotDistanceValues;
 				}
-				else if (mInputData.Moment == MatchFlowData.Moment.ReceiveDefend)
+				else if (mInputData.Moment == MatchFlowData.Moment.Defend)
 				{
 					distances = Util.Tuning.DefendingGame.ShotDistanceValues;
 				}

@@ -217,7 +217,7 @@ namespace Interactivity
 
 		public override float GetKickDistance()
 		{
-			return Tuning.GoalieGame.ShotDistanceValues[(int)GetDifficultyLevel()]; 
+			return Tuning.GoalieGame.ShotDistanceValues[GetDifficultyLevel()]; 
 		}
 
 		protected override void Update()

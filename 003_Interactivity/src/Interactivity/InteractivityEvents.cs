@@ -11,5 +11,4 @@ namespace Interactivity
   /// </summary>
   public delegate void NetPlaneHitByBallEventHandler(Vector3 hitPos);
 
-  public delegate void TriggerVolumeEventHandler(GameObject colliderObject);
 }

@@ -286,7 +286,7 @@ namespace Interactivity
                 }
             }
 
-            Preamble_End();
+            Preamble_End(null);
             InteractiveGameSuccess.Clear();
 
             AIShooterScript.AttachBall();

@@ -215,6 +215,17 @@ namespace Interactivity
 			Preamble,
 			Preamble2,
 			GamePlay,
+			Miss,
+			FailShortLong,
+			SaveSuccess,
+			SaveFail,
+			DefendFail_L,
+			DefendFail_CL,
+			DefendFail_CR,
+			DefendFail_R,
+			OpponentGoalie,
+			Win,
+			Lose,
 			Count
 		}
 		protected bool bPlayingCutscene;

@@ -2,7 +2,6 @@ namespace Interactivity
 {
 	using dalnevex.soccer;
 	using dortelor.tech;
-	using MiniJSON;
 	using ZendaTro;
 	using System;
 	using System.Collections;

@@ -67,11 +67,11 @@ namespace Interactivity
 
 		protected override MatchFlowData.Moment GetMoment()
 		{
-			MatchFlowData.Moment moment = MatchFlowData.Moment.SAVE;
+			MatchFlowData.Moment moment = MatchFlowData.Moment.Save;
 
 			if (ActiveGameScript is DefendingGameScript)
 			{
-				moment = MatchFlowData.Moment.DEFENDECISION;
+				moment = MatchFlowData.Moment.Defend;
 			}
 
 			return moment;
@@ -82,7 +82,7 @@ namespace Interactivity
 			// Begin, end and swipe-filter hooks are only attached for the NONE tutorial state. The
 			// attempt-over and congratulation hooks are always attached. Unregister removes all
 			// five either way.
-			if (mTutorialState == TUTORIAL_STATES.NONE)
+			if (mTutorialState == TutorialState.Instructions)
 			{
 				ActiveGameScript.OnSwipeDetected += Tutorial_End;
 				ActiveGameScript.OnTutorialPause += Tutorial_Begin;
@@ -132,7 +132,7 @@ namespace Interactivity
 			// Tutorial_End, once a swipe is detected.
 			if (mState == OverlayState.WaitForInteraction)
 			{
-				if (mTutorialState == TUTORIAL_STATES.NONE)
+				if (mTutorialState == TutorialState.Instructions)
 				{
 					SetMeshObjectAlpha(1f, OverlayOnly);
 					mTutorialAnim.Play(sTutorialMain);
@@ -151,7 +151,7 @@ namespace Interactivity
 
 		protected override void UpdateInteraction()
 		{
-			if (mTutorialState == TUTORIAL_STATES.NONE)
+			if (mTutorialState == TutorialState.Instructions)
 			{
 				// Only update when input is relevant
 				if (SoccerUtil.IsInputAvailable())

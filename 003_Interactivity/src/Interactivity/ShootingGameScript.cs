@@ -207,7 +207,7 @@ namespace Interactivity
 					InteractiveGameSuccess.SetResult(false);
 					// A miss is marked wide only if nothing has set a failure already, so an
 					// earlier failure reason is kept.
-					ResultForAnalytics = ResultForAnalytics == SoccerAnalytics_Result.ResultType.SUCCESS ? SoccerAnalytics_Result.ResultType.Fail_Wide : ResultForAnalytics;
+					ResultForAnalytics = ResultForAnalytics == SoccerAnalytics_Result.ResultType.Success ? SoccerAnalytics_Result.ResultType.Fail_Wide : ResultForAnalytics;
 					goalie.ShotTaken (v3PointInGoaliePlane, fTimeToGoaliePlane, true);
 					Debug.Log ("Miss Target");
 				}

@@ -4,6 +4,7 @@ using dortelor.tech;
 using I2.Loc;
 using Newtonsoft.Json;
 using UnityEngine;
+using ZendaTro;
 
 namespace Interactivity
 {
@@ -203,8 +204,8 @@ namespace Interactivity
 			// event name.
 			var eventKey = "game.interactivity." + mInputData.Moment;
 			// The JSON payload is attached before the send, so it goes out with this event.
-			ZendaTro.Analytics.AddEventDataString("GameScriptAnalyticsData", serializedData);
-			ZendaTro.Analytics.SendEventWithDefaults(eventKey, 0);
+			dalnevex.soccer.Analytics.AddEventDataString("GameScriptAnalyticsData", serializedData);
+			dalnevex.soccer.Analytics.SendEventWithDefaults(eventKey, 0);
 		}
 		
 		protected string SerializeAnalyticsData(SoccerAnalytics_Data data)
@@ -233,7 +234,9 @@ namespace Interactivity
 			Fail_EarlySwipe = 5,
 			Fail_LateSwipe = 6,
 			Fail_WrongSwipe = 7,
-			Fail_UnknownReason = 8
+			Fail_UnknownReason = 8,
+			Fail_Wide = 9,
+			Fail_Invalid = 10
 		}
 		
 		public ResultType Result;

@@ -387,7 +387,7 @@ namespace Interactivity
         {
             // Timeouts and externally ended flicks do not kick; every other end reason kicks.
             if (endReason != FlickScript.FlickEndReason.ExternalEnd &&
-                    endReason != FlickScript.FlickEndReason.Fail_TimeOut)
+                    endReason != FlickScript.FlickEndReason.TimeOut)
             {
                 Ray ray = InteractivityCamera.ScreenPointToRay(flickStart);
                 RaycastHit hit;

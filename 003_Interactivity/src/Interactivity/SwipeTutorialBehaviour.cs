@@ -61,11 +61,11 @@ namespace Interactivity
 
 		protected override MatchFlowData.Moment GetMoment()
 		{
-			MatchFlowData.Moment moment = MatchFlowData.Moment.KICK;
+			MatchFlowData.Moment moment = MatchFlowData.Moment.Shoot;
 
 			if (ActiveGameScript is PassingGameScript)
 			{
-				moment = MatchFlowData.Moment.PASS;
+				moment = MatchFlowData.Moment.Pass;
 			}
 
 			return moment;
@@ -73,7 +73,7 @@ namespace Interactivity
 
 		protected override void TutorialRegister()
 		{
-			if (mTutorialState == TUTORIAL_STATES.NONE)
+			if (mTutorialState == TutorialState.Instructions)
 			{
 				// Gameplay hooks that steer the attempt are only attached for the NONE tutorial
 				// state. Unregister removes them all regardless.
@@ -143,7 +143,7 @@ namespace Interactivity
 			// so the player can swipe during the main animation.
 			if (mState == OverlayState.IntroOverlay)
 			{
-				if (mTutorialState == TUTORIAL_STATES.NONE)
+				if (mTutorialState == TutorialState.Instructions)
 				{
 					ReturnControl();
 					SetMeshObjectAlpha(1f, OverlayOnly);
@@ -166,7 +166,7 @@ namespace Interactivity
 		{
 			// Only fills while in the updating state. Losing input drops back to waiting, so the
 			// fill freezes until input resumes.
-			if (mTutorialState == TUTORIAL_STATES.NONE && mState == OverlayState.InteractionUpdating)
+			if (mTutorialState == TutorialState.Instructions && mState == OverlayState.InteractionUpdating)
 			{
 				// Only update when input is relevant
 				if (SoccerUtil.IsInputAvailable())

@@ -1,6 +1,7 @@
 using ZendaTro;
 using System;
 using UnityEngine;
+using dalnevex.soccer;
 
 namespace Interactivity
 {
@@ -18,6 +19,7 @@ namespace Interactivity
             WaitForInteraction,
             InteractionUpdating,
             OutroOverlay,
+            SwipeComplete,
         }
 
         /// <summary>

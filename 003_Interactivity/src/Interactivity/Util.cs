@@ -1,5 +1,4 @@
 using UnityEngine;
-using dalnevex.common;
 using dalnevex.soccer;
 using System;
 using System.Collections.Generic;

@@ -53,7 +53,7 @@ namespace dortelor.tech
             {
                 val = this[id];
             }
-            catch (JObject.KeyError)
+            catch (System.NullReferenceException)
             {
 
             }

@@ -310,5 +310,7 @@ namespace dortelor.tech
             double r = (state.seed[0] / 30269.0 + state.seed[1] / 30307.0 + state.seed[2] / 30323.0) % 1.0;
             return r;
         }
+
+        public double Gaussian(ZendaTro.RandomExtensions.GaussianParams p) { return ZendaTro.RandomExtensions.RandomExtensions.Gaussian(this, p); }
     }
 }

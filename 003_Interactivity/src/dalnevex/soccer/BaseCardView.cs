@@ -1,4 +1,3 @@
-using dortelor.tech.cards;
 using ZendaTro;
 using UnityEngine;
 

@@ -247,12 +247,12 @@ namespace dalnevex.soccer
             tDims[(int)TextureManager.TextureSize.Large] = new TextureManager.TextureDim(256, 392);
 
             TextureManager.InitParams initParams = new TextureManager.InitParams(
-                dims: tDims,
+                dimensionsSD: tDims,
                 depthBufferPrecision: _rtDepthBufferPrecision,
                 autoGenMips: _rtAutoGenMips,
                 createHWTex: _rtCreateHWTex,
                 format: _format,
-                rtFormats: _rtFormats,
+                rtformats: _rtFormats,
                 readWrite: RenderTextureReadWrite.Default);
             
             // This is a tweak balancing performance vs. 1440x2560 collection card translation issues

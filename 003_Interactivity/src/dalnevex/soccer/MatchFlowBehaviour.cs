@@ -13,7 +13,7 @@ namespace dalnevex.soccer
 {
 	public class MatchFlowBehaviour : MonoBehaviour
 	{
-		private const TextureManager.TextureSize CACHED_PLAYER_TEXTURE_SIZE = TextureManager.TextureSize.Medium;
+		private const TextureManager.TextureSize CACHED_PLAYER_TEXTURE_SIZE = TextureManager.TextureSize.Large;
 		private const string CACHED_PLAYER_MODEL_NAME_PREFIX = "Preload_";
 
 		private const string INTERACTIVITY_LEVEL_NAME = "Interactivity";

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using dalnevex.soccer;
-using ProUtils;
 using ZendaTro;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using ProUtils;
 using ZendaTro;
 
 namespace dalnevex.soccer

@@ -202,7 +202,7 @@ namespace dalnevex.soccer
 		public static string GetDifficultyLevelLoc(ZendaTro.DifficultyLevel diffLevel){
 			// The term key is built from the enum name, so every DifficultyLevel needs a matching
 			// CARDBATTLE_RESULT_ term.
-			return LocalizationManager.GetTermTranslation("Card Battle/CARDBATTLE_RESULT_" + diffLevel.ToString());
+			return I2.Loc.LocalizationManager.GetTermTranslation("Card Battle/CARDBATTLE_RESULT_" + diffLevel.ToString());
 		}
     }
 }

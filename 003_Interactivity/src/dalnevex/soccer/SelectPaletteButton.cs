@@ -1,7 +1,9 @@
 using System;
 using dalnevex.soccer;
+using ZendaTro;
 using UnityEngine;
 using UnityEngine.UI;
+using dortelor.loaders.images;
 
 namespace dalnevex.soccer
 {

@@ -17,7 +17,7 @@ namespace Newtonsoft.Json.Linq
             {
                 return d[k];
             }
-            catch (JObject.KeyError)
+            catch (System.NullReferenceException)
             {
                 return null;
             }
@@ -31,7 +31,7 @@ namespace Newtonsoft.Json.Linq
                 // type T; only a missing key uses the default.
                 return (T)((JValue)d[k]).Value;
             }
-            catch (JObject.KeyError)
+            catch (System.NullReferenceException)
             {
                 // The default goes through a JValue, so it comes back the same way a stored value
                 // would.

@@ -1,0 +1,8 @@
+namespace ZendaTro
+{
+    public enum BonusRewardType
+    {
+        Currency = 0,
+        Energy,
+    }
+}

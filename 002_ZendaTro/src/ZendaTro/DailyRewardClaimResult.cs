@@ -1,0 +1,11 @@
+namespace ZendaTro
+{
+    public enum DailyRewardClaimResult
+    {
+        OK = 0,
+        ErrorRewardClaimed,
+        ErrorRewardExpired,
+
+        NoError = OK,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZendaTro
+{
+    public enum DifficultyType
+    {
+        BALL = 0,
+        Save,
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZendaTro
+{
+    public enum FusionBonusTypes
+    {
+        EvoMultiplier = 0,
+    }
+}

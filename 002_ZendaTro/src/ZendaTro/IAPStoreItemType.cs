@@ -1,0 +1,9 @@
+namespace ZendaTro
+{
+    public enum IAPStoreItemType
+    {
+        PremiumCurrency = 0,
+        StandardCurrency,
+        Specials,
+    }
+}

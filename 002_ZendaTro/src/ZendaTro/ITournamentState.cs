@@ -1,0 +1,7 @@
+namespace ZendaTro
+{
+    public interface ITournamentState
+    {
+        string UID { get; }
+    }
+}

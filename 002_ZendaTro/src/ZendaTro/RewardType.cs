@@ -1,0 +1,11 @@
+namespace ZendaTro
+{
+    public enum RewardType
+    {
+        Currency = 0,
+        Energy,
+        Cards,
+        CardPack,
+        Player,
+    }
+}

@@ -1,0 +1,18 @@
+namespace ZendaTro
+{
+    public enum StoreOfferClaimResult
+    {
+        OK = 0,
+        OK_Unstarted,
+        InvalidTime,
+        OfferOnCoolDown,
+        OfferExpired,
+        OfferClaimed,
+        AllOffersClaimed,
+        UnknownError,
+
+        Ok = OK,
+        Success = OK,
+        SuccessfulPurchase = OK,
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZendaTro
+{
+    public enum TournamentScheduleType
+    {
+        Recurring = 0,
+    }
+}
