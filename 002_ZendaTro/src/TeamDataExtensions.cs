@@ -79,7 +79,7 @@ public static class TeamDataExtensions
             var player = players[id];
             // Prints slot, role, rank, skill total cut to int, full name and country in
             // fixed-width columns.
-            Debug.Log("{0,-2} {1,-4} {2,-10} {3,6} {4,-20} {5,-10}", player.teamSlot, player.role, player.rank, (int)player.skills.Sum(kv => kv.Value), player.firstName + " " + player.lastName, player.country);
+            ZendaTro.Util.Debug.Log("{0,-2} {1,-4} {2,-10} {3,6} {4,-20} {5,-10}", player.teamSlot, player.role, player.rank, (int)player.skills.Sum(kv => kv.Value), player.firstName + " " + player.lastName, player.country);
         }
         Debug.Log("______________________________________________");
     }

@@ -111,7 +111,7 @@ public class CupView : MonoBehaviour
             StringBuilder sb = new StringBuilder();
             if (cupData.Prereqs != null)
             {
-                for (int i = 0; i < cupData.Prereqs.Count; i++)
+                for (int i = 0; i < cupData.Prereqs.Length; i++)
                 {
                     sb.Append(cupData.Prereqs[i].Title);
                     sb.Append(", ");

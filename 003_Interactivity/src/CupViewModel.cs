@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using dalnevex.soccer;
 using ZendaTro;
-using Debug = UnityEngine.Debug;
 using ImageCombiner = dortelor.loaders.images.ImageCombiner;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Lookups in the object hierarchy and short forms used across the screens.
+/// Lookups in the object hierarchy used across the screens.
 /// </summary>
 public static class ExtensionMethods
 {
@@ -112,15 +112,5 @@ public static class ExtensionMethods
             }
         }
         return null;
-    }
-
-    public static RectTransform RectTransform(this Component component)
-    {
-        return component.transform as RectTransform;
-    }
-
-    public static RectTransform RectTransform(this GameObject gameObject)
-    {
-        return gameObject.transform as RectTransform;
     }
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 using dalnevex.soccer;
 using I2.Loc;
 using dortelor.tech; //for Loom Util
+using LocalizationManager = I2.Loc.LocalizationManager;
 
 /** C# used to generate messages to be sent to a remote viewer that was instantiated and
  * is in the process of listening on the specified port. The message will be about

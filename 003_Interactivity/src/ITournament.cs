@@ -7,7 +7,8 @@ public enum TournamentType
 {
   UnlimitedMatches,
   LimitedMatches,
-  Count
+  Count,
+  PersonalBest
 }
 
 public enum TournamentTrophyColorType
@@ -27,7 +28,8 @@ public enum TournamentCompletionState
   /// <summary>
   /// Count is 5, one past NotStarted_Upcoming, and is not a completion state.
   /// </summary>
-  Count
+  Count,
+  InProgress_DontCare
 }
 
 public interface ITournament : IModel
@@ -46,7 +48,7 @@ public interface ITournament : IModel
   /// callback.
   /// </summary>
   ILeaderboardModel Leaderboard { get; }
-  void UpdateLeaderboard(Action onComplete, bool forceRefresh);
+  void UpdateLeaderboard(Action onComplete, bool forceRefresh = false);
   string RewardTierKey { get; set; }
   int TotalPoints { get; set; }
   string BannerName { get; set; }

@@ -9,7 +9,8 @@ using I2.Loc;
 
 using ClientInterfaces;
 using dalnevex.soccer;
-using dortelor.games.logging;
+using LocalizationManager = I2.Loc.LocalizationManager;
+using Analytics = dalnevex.soccer.Analytics;
 
 /// <summary>
 /// Shows the modal dialogs one at a time from a single queue. Each Show method stores a callback
@@ -98,6 +99,15 @@ public class ModalDialogManager : MonoBehaviour {
     void OnEnable()
     {
         listeners.Add(EventManager.AddListener<RebootEvent>(OnRebootEvent));
+        listeners.Add(EventManager.AddListener<dortelor.tech.ui.ShowMessageBoxEvent>(OnShowMessageBoxEvent));
+    }
+
+    /// <summary>
+    /// A message box asked for anywhere is queued like any other dialog, named after its prefab.
+    /// </summary>
+    void OnShowMessageBoxEvent(dortelor.tech.ui.ShowMessageBoxEvent evt, object target)
+    {
+        QueueDialog(dialog => dialog.Setup(evt.config), string.IsNullOrEmpty(evt.config.prefabName) ? "MessageBox" : evt.config.prefabName);
     }
 
     void OnDisable()

@@ -2,6 +2,7 @@ using dalnevex.soccer;
 using System;
 using System.Linq;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 using ZendaTro;
 using TMPro;
 using UnityEngine;
@@ -55,12 +56,12 @@ public class RewardCardView : MonoBehaviour
       var replacements = new Dictionary<string, string>();
       replacements["[X]"] = ladderRewardRule.Value.ToString();
       titleTranslation = 
-        LocalizationHelper.GetLocalizedValueFromKey("Rewards/LADDER_REWARDS_GAMES_PLAYED_NUM_MULTI", replacements: replacements);
+        LocalizationHelper.GetLocalizedValueFromKey("Rewards/LADDER_REWARDS_GAMES_PLAYED_NUM_MULTI", null, replacements);
     }
     else
     {
       titleTranslation =
-        LocalizationHelper.GetLocalizedValueFromKey("Rewards/LADDER_REWARDS_GAMES_PLAYED_NUM_1");
+        LocalizationHelper.GetLocalizedValueFromKey("Rewards/LADDER_REWARDS_GAMES_PLAYED_NUM_1", null, null);
     }
 
     titleLabel.text = titleTranslation;

@@ -172,7 +172,7 @@ public static class SkyApiSports
                     timedout = true;
                     // Forces the tracker to complete so callers move on; they then read its
                     // success flag and response as left.
-                    tracker.RequestComplete();
+                    tracker.RequestComplete(null, null);
                 }
             }
             yield return new WaitForEndOfFrame();

@@ -7,5 +7,10 @@ public enum StoreIAPTabType
   /// <summary>
   /// Specials is 3; the blank line above does not skip a value.
   /// </summary>
-  Specials
+  Specials,
+
+  /// <summary>
+  /// The gold tab is the premium currency tab (the store's "gold" link opens it).
+  /// </summary>
+  Gold = PremiumCurrency
 }

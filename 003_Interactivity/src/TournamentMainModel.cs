@@ -5,6 +5,7 @@ using System.Collections;
 using dortelor.tech;
 
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 
 using Newtonsoft.Json.Linq;
 
@@ -344,7 +345,7 @@ public class TournamentMainModel : IModel, ITournament {
       if(tournamentTuningData.TournamentDict.ContainsKey(Id) == true) {
         string infoKey = tournamentTuningData.TournamentDict[Id].InfographicKey;
         // Throws if the tournament's InfographicKey is missing from InfographicDict.
-        string defaultInfo = tournamentTuningData.InfographicDict[infoKey];
+        TutorialDialogData defaultInfo = tournamentTuningData.InfographicDict[infoKey];
         infographic = new TournamentInfographic(defaultInfo);
       }
 
@@ -490,6 +491,14 @@ public class TournamentMainModel : IModel, ITournament {
     }
   }
 
+  // A tournament runs on its schedule and ends through Complete; there is nothing to stop or
+  // restart on the client, as in the other implementations.
+  public void Stop() {
+  }
+
+  public void Restart() {
+  }
+
   public void Refresh() {
     List<TournamentStartData> current;
     List<TournamentStartData> upcoming;
@@ -526,7 +535,7 @@ public class TournamentMainModel : IModel, ITournament {
       if(tState != null) {
         ActiveTournamentState activeTournamentState = tState.GetActiveState(ServerTime.UtcNow);
 
-        State = ActiveTournamentState_to_TournamentCompletionState[activeTournamentState.State];
+        State = ActiveTournamentState_to_TournamentCompletionState[activeTournamentState];
       }
 
       switch(State) {

@@ -96,12 +96,12 @@ public static class TournamentUtil
         return formattedTier;
     }
 
-    public static string GetModelTime(ITournament tournament)
+    public static string GetModelTime(this ITournament tournament)
     {
         return TimeSpanFormatHelper.Format(tournament.TimeLeft);
     }
 
-    public static bool GetIsFinished(ITournament tournament)
+    public static bool GetIsFinished(this ITournament tournament)
     {
         return tournament.State == TournamentCompletionState.Finished;
     }

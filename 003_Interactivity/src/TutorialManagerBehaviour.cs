@@ -13,9 +13,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using dortelor.tech;
 using dortelor.tech.ObjectTracker;
-using dortelor.tech.ProDebug;
 using dortelor.tech.ui;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
+using Analytics = dalnevex.soccer.Analytics;
 
 public class TutorialManagerBehaviour : MonoBehaviour
 {
@@ -1990,7 +1991,7 @@ public class TutorialManagerBehaviour : MonoBehaviour
 				}
 			}
 
-			if (sceneId != Scenes.Null)
+			if (sceneId != Scenes.None)
 			{
 				Log("adding scene as content root" + sceneId.ToString() );
 				contentRoot = scenes[sceneId].GetGameObject();

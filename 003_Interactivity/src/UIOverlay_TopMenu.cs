@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 using dortelor.tech;
 using dalnevex.soccer;
 using ZendaTro;
@@ -26,7 +27,10 @@ public class UIOverlay_TopMenu : UIOverlay
     {
         Interactive,
         NonInteractive,
-        Hidden
+        Hidden,
+
+        VISIBLE = Interactive,
+        HIDDEN = Hidden
     }
 
     /// <summary>

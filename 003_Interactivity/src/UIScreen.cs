@@ -1,11 +1,9 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using System.Collections;
 using System.Collections.Generic;
 using System;
 using Newtonsoft.Json.Linq;
-using UIToolbox;
 
 /// <summary>
 /// Base for every screen: it owns the canvas, fade state, transition clips and navigation helpers.

@@ -263,7 +263,7 @@ public class UIScreen_DailyReward : UIScreen
     IEnumerator DisplayReward(GeneralReward rewards, int day)
     {
         // Get card at index
-        rewardCards[day].Init(day + 1, rewards, claimed : false, buttonPressed: OpenRewardInfo, targetTime : DateTime.MaxValue);
+        rewardCards[day].Init(day + 1, rewards, completed : false, buttonPressed: OpenRewardInfo, targetTime : DateTime.MaxValue);
         yield return new WaitForSeconds(0.5f);
 
         // Animations - Uncollected > check mark
@@ -272,7 +272,7 @@ public class UIScreen_DailyReward : UIScreen
         // This waits frame by frame until the animation ends before the card is redrawn as
         // claimed.
         while(rewardCards[day].animation.isPlaying) { yield return new WaitForEndOfFrame(); }
-        rewardCards[day].Init(day + 1, rewards, claimed : true, buttonPressed: OpenRewardInfo, targetTime: DateTime.MaxValue);
+        rewardCards[day].Init(day + 1, rewards, completed : true, buttonPressed: OpenRewardInfo, targetTime: DateTime.MaxValue);
 
         yield return new WaitForSeconds(2f);
 

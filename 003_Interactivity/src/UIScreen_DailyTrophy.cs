@@ -1,6 +1,8 @@
 using dalnevex.soccer;
 using dortelor.tech;
 using I2.Loc;
+using Analytics = dalnevex.soccer.Analytics;
+using LocalizationManager = I2.Loc.LocalizationManager;
 using ZendaTro;
 using static ZendaTro.SimUtil;
 using System;
@@ -284,6 +286,36 @@ public partial class UIScreen_DailyTrophy : UIScreen
             yield return new WaitForSeconds(0.05f);
         }
         PopulatingList = false;
+    }
+
+    /// <summary>
+    /// Empties the table. Animated, the rows turn away one after another, as they turned in, before
+    /// they are removed.
+    /// </summary>
+    private IEnumerator ClearTable(bool animate)
+    {
+        if (_rowItems == null)
+        {
+            yield break;
+        }
+
+        List<GameObject> rows = _rowItems;
+        _rowItems = null;
+
+        if (animate)
+        {
+            foreach (GameObject row in rows)
+            {
+                row.animation.Play();
+                AudioController.Play("TeamPanelTurn");
+                yield return new WaitForSeconds(0.05f);
+            }
+        }
+
+        foreach (GameObject row in rows)
+        {
+            Destroy(row);
+        }
     }
     #endregion
 
@@ -569,7 +601,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                 var createParams = new TransformApi.CreateDailyTrophyParams();
                 createParams.dailyTrophyType = dailyTrophyType;
 
-                IHHRandom random = new hhRandom();
+                hhRandom random = new hhRandom();
                 createParams.opponents = new List<DailyTrophyTeam>();
                 // Names already taken are passed back in so the generated opponents get different
                 // names.

@@ -7,6 +7,7 @@ using TMPro;
 using ZendaTro;
 using System;
 using dalnevex.soccer;
+using Analytics = dalnevex.soccer.Analytics;
 
 /// <summary>
 /// Post-match screen that walks through every queued reward in order, waiting for the player's

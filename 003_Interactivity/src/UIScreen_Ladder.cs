@@ -335,7 +335,7 @@ public class UIScreen_Ladder : UIScreen
 		}
 
 		// Rewards are fetched before EndCup runs below.
-		List<GeneralReward> rewards = _ViewModel.GetCupRewards(_CupKey);
+		List<GeneralReward> rewards = new List<GeneralReward>(_ViewModel.GetCupRewards(_CupKey));
 
 		// If you won
 		if (_MyRank == 0)

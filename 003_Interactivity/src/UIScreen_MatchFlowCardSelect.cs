@@ -469,7 +469,7 @@ private readonly CardTypes.CardInitParams _cardInitParams = new CardTypes.CardIn
     string kickoff = sceneScreenKeynName + ".kickoff";
 
     // Counts the moments locked by hand before kickoff; the cascade locks the rest.
-    dalnevex.soccer.Analytics.AddEventDataInt("NumPlayersLocked", _momentIndex);
+    ZendaTro.Analytics.AddEventDataInt("NumPlayersLocked", _momentIndex);
     dalnevex.soccer.Analytics.SendEventWithDefaults(kickoff);
 
     ScreenManager.Instance.ToggleGlobalInput(false);
@@ -596,8 +596,8 @@ void OnPlayerCardClick(PlayerData player)
         string sceneScreenKeynName = "UI.screen." + this.SceneType.ToString();
         string eventName = sceneScreenKeynName + ".swap";
 
-        dalnevex.soccer.Analytics.AddEventDataString("OutCard", offCard);
-        dalnevex.soccer.Analytics.AddEventDataString("InCard", inCard);
+        ZendaTro.Analytics.AddEventDataString("OutCard", offCard);
+        ZendaTro.Analytics.AddEventDataString("InCard", inCard);
         dalnevex.soccer.Analytics.SendEventWithDefaults(eventName);
 
         this._inSwap = true;
@@ -625,12 +625,12 @@ void OnPlayerCardClick(PlayerData player)
         // Analytics - lock card
         Analytics_CardData analytics = new Analytics_CardData(this._presentationData[this._momentIndex].GetPlayerData());
         string data = JsonConvert.SerializeObject(analytics);
-        dalnevex.soccer.Analytics.AddEventDataString("LockedCard", data);
+        ZendaTro.Analytics.AddEventDataString("LockedCard", data);
 
         string sceneScreenKeynName = "UI.screen." + this.SceneType.ToString();
         string eventName = sceneScreenKeynName + ".CardLocked";
 
-        dalnevex.soccer.Analytics.SendEventWithDefaults(eventName);
+        ZendaTro.Analytics.SendEventWithDefaults(eventName);
       }
 
       // 1. Being battle cutscene

@@ -7,6 +7,7 @@ using ZendaTro;
 using static ZendaTro.TransformApi;
 using I2.Loc;
 using LocalizationManager = I2.Loc.LocalizationManager;
+using Analytics = dalnevex.soccer.Analytics;
 using TMPro;
 
 /// <summary>

@@ -9,6 +9,7 @@ using dortelor.tech.ObjectPool;
 using TMPro;
 using UnityEngine.Events;
 using dalnevex.soccer;
+using Analytics = dalnevex.soccer.Analytics;
 using Object = UnityEngine.Object;
 
 public class UIScreen_Store : UIScreen
@@ -135,7 +136,7 @@ public class UIScreen_Store : UIScreen
             tab._scroller.GetComponent<CanvasGroup>().blocksRaycasts = tab._tabType == _activeTab;
         }
 
-        Analytics.SendEventWithDefaults(ANALTYICS_EVENT_UI_STORE + _activeTab, Analytics.Priority.Immediate);
+        Analytics.SendEventWithDefaults(ANALTYICS_EVENT_UI_STORE + _activeTab);
 
         base.OnPreTransitionIn();
 
@@ -188,13 +189,13 @@ public class UIScreen_Store : UIScreen
             StartCoroutine(SwapTabAnim());
         }
 
-        Analytics.SendEventWithDefaults(ANALTYICS_EVENT_UI_STORE + _activeTab, Analytics.Priority.Immediate);
+        Analytics.SendEventWithDefaults(ANALTYICS_EVENT_UI_STORE + _activeTab);
 
         if (sendAdzoneEvent)
         {
             // When sendAdzoneEvent is true, an adzone event must be configured for every tab
             // value, because the tab name forms the event key.
-            Analytics.SendEventWithDefaults("client.adzone.store." + _activeTab, Analytics.Priority.Immediate);
+            Analytics.SendEventWithDefaults("client.adzone.store." + _activeTab);
         }
     }    
 
@@ -397,7 +398,7 @@ public class UIScreen_Store : UIScreen
 
     public override void BackButtonSelected()
     {
-        Analytics.SendEventWithDefaults("ui.screen.store.BackButton", Analytics.Priority.Immediate);
+        Analytics.SendEventWithDefaults("ui.screen.store.BackButton");
 
         // A remembered previous scene is used only once and then cleared. After that, Back uses
         // the base behaviour.
@@ -712,9 +713,9 @@ public class UIScreen_Store : UIScreen
         for (int i = 0; i < offers.Count; ++i)
         {
             // Ensure we have at least one SOVM free to use in the pool.
-            if (!StoreOfferPrefab.GetAllOfType<StoreOfferViewModel>().Any(x => !x.gameObject.activeSelf))
+            if (!ObjectPool.GetAllOfType<StoreOfferViewModel>().Any(x => !x.gameObject.activeSelf))
             {
-                ObjectPool.SpawnForPool(StoreOfferPrefab);
+                ObjectPool.SpawnForPool(StoreOfferPrefab, null);
             }
 
             StoreOfferViewModel viewModel = StoreOfferPrefab.Spawn<StoreOfferViewModel>();
@@ -733,7 +734,7 @@ public class UIScreen_Store : UIScreen
         // settled state.
         yield return new WaitForEndOfFrame();
 
-        StoreOfferScroller.Initialize(new ScrollerDataSource(prefabs));
+        StoreOfferScroller.Initialize(new ScrollerDataSource(prefabs), 0);
 
         // The Specials tab button can be pressed only while at least one offer is active.
         EnableTabButton(StoreIAPTabType.Specials, (offers.Count > 0));

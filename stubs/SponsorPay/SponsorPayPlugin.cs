@@ -1,5 +1,5 @@
-// Stand-in for the SponsorPay plugin's SponsorPayPlugin (namespace SponsorPay): starting the SDK and its
-// logging switch, no network.
+// Stand-in for the SponsorPay plugin's SponsorPayPlugin (namespace SponsorPay): starting the SDK, its
+// logging switch and the offer wall, no network: the wall has no offers, so nothing is earned there.
 namespace SponsorPay
 {
     public class SponsorPayPlugin
@@ -20,6 +20,14 @@ namespace SponsorPay
                 UnityEngine.Debug.Log("SponsorPay: started " + credentialsToken);
             }
             return credentialsToken;
+        }
+
+        public void LaunchOfferWall(string currencyName)
+        {
+            if (loggingEnabled)
+            {
+                UnityEngine.Debug.Log("SponsorPay: offer wall for " + currencyName + " has no offers");
+            }
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Swrve SDK's SwrveSDK: analytics and in-app messages, no network. After Init it counts as
-// initialised; user updates are not sent anywhere and no message is ever shown, so the listeners are only
-// kept.
+// initialised; events and user updates are not sent anywhere and no message is ever shown, so the listeners
+// are only kept.
 using System.Collections.Generic;
 using Swrve.Messaging;
 
@@ -15,6 +15,10 @@ public class SwrveSDK
     public void Init(SwrveComponent component, int appId, string apiKey, SwrveConfig config)
     {
         Initialised = true;
+    }
+
+    public void NamedEvent(string name, Dictionary<string, string> payload)
+    {
     }
 
     public void UserUpdate(Dictionary<string, string> attributes)

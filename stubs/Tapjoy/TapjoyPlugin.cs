@@ -1,6 +1,6 @@
-// Stand-in for the Tapjoy plugin's TapjoyPlugin: its static events and the two show calls, no network.
-// An ad that is shown plays at once: its view opens, the video starts and completes, and the view closes,
-// each through the events the game registers, during the next engine frames.
+// Stand-in for the Tapjoy plugin's TapjoyPlugin: its static events and the full screen ad calls, no
+// network. A full screen ad is always found; an ad that is shown plays at once: its view opens, a video
+// starts and completes, and the view closes, each through the events the game registers, one a frame.
 using System;
 
 public class TapjoyPlugin
@@ -28,6 +28,11 @@ public class TapjoyPlugin
     /// <summary>No currency is earned without the network, so there is nothing to show.</summary>
     public static void ShowDefaultEarnedCurrencyAlert()
     {
+    }
+
+    public static void GetFullScreenAd()
+    {
+        TapjoyFrameQueue.Enqueue(() => getFullScreenAdSucceeded?.Invoke());
     }
 
     public static void ShowFullScreenAd()

@@ -34,7 +34,7 @@ namespace ZendaTro
 		public int TransactionSyncMinTransforms = 1;
 
 		public Cards Cards = null;
-		public PlayerInfo PlayerInfo = null;
+		public ClientDisplay.PlayerInfo PlayerInfo = null;
 		public PlayModePrefabData PlayModePrefabs = null;
 		public List<byte> FusionDefaultGlow = null;
 		public List<byte> FusionPositionBonusGlow = null;
@@ -94,7 +94,7 @@ namespace ZendaTro
 							clientDisplayData.Cards = Cards.ReadJson(reader, objectType, existingValue, serializer);
 							break;
 						case "PlayerInfo":
-							clientDisplayData.PlayerInfo = PlayerInfo.ReadJson(reader, objectType, existingValue, serializer);
+							clientDisplayData.PlayerInfo = ClientDisplay.PlayerInfo.ReadJson(reader, objectType, existingValue, serializer);
 							break;
 						case "PlayModePrefabs":
 							clientDisplayData.PlayModePrefabs = PlayModePrefabData.ReadJson(reader, objectType, existingValue, serializer);

@@ -32,6 +32,7 @@ namespace ZendaTro
         {
             FixedDates,
             UserDates,
+            Repeating,
             /// <summary>
             /// Count is a sentinel, not a schedule type.
             /// </summary>

@@ -121,7 +121,7 @@ namespace ZendaTro
 		{
 			CurrencyDict cost = prices.PriceEvolutionCostPerRank[basePlayer.rank];
 			Debug.Log( "Price for rank " + basePlayer.rank + ":");
-			Debug.Log( "{0} Standard", cost[CurrencyType.Standard]);
+			Util.Debug.Log( "{0} Standard", cost[CurrencyType.Standard]);
 
 			return cost;
 		}

@@ -262,7 +262,7 @@ namespace ZendaTro
 		/// Returns null when the document is missing. Only a found document is marked dirty, and
 		/// only when apiParams asks for it.
 		/// </summary>
-		public T GetDocument<T>(ApiParams apiParams) 
+		public T GetDocument<T>(ApiParams apiParams = null) 
 			where T : Document, new()
 		{
             T doc = fields.getSingletonValue<T>();

@@ -22,7 +22,7 @@ public class GameStateProxy
 
     public PlayerDataDictProxy players;
 
-	public GameStateProxy (GameStateData state, ApiParams apiParams)
+	public GameStateProxy (GameStateData state, ApiParams apiParams = null)
 	{
         _state = state;
         _apiParams = apiParams;

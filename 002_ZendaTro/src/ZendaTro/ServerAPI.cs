@@ -16,10 +16,10 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json.Linq;
 
-using Debug = ZendaTro.Util.Debug;
 
 namespace ZendaTro
 {
+using Debug = ZendaTro.Util.Debug;
     public static class ExecTransaction
     {
 		public static ITuningData tuning = null;

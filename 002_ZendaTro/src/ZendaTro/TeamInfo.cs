@@ -78,7 +78,7 @@ namespace ZendaTro
 				player.teamid = team._id;
 				state.AddTransformPlayerData(apiParams, player);
 
-				Debug.Log( "Created Player {0} {1} {2}", player.firstName, player.lastName, player._id);
+				Util.Debug.Log( "Created Player {0} {1} {2}", player.firstName, player.lastName, player._id);
 
 				player.teamSlot = (TeamSlotType)i;
 				team.lineup.players.Add(player._id);

@@ -1234,7 +1234,7 @@ public static ClaimStoreOfferResult ClaimStoreOffer(ApiParams apiParams, GameSta
       }
     }
 
-    for(var i = 0, n = unusedPlayers.Count; i < n; i++)
+    for(int i = 0, n = unusedPlayers.Count; i < n; i++)
     {
       gameState.RemoveTransformPlayer(apiParams, unusedPlayers[i]._id, gameState.GetDocument<TeamData>(apiParams));
     }

@@ -4,10 +4,10 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZendaTro;
 using dortelor.tech;
-using Debug = ZendaTro.Util.Debug;
 
 namespace ZendaTro
 {
+    using Debug = ZendaTro.Util.Debug;
     /// <summary>
     /// Tuning for the goalie moment, filled by the hand-written ReadJson below. Fields absent from
     /// the JSON keep their defaults: 0 for the float, null for the arrays and the dictionary.

@@ -14,13 +14,13 @@ namespace ZendaTro
 		{
 			System.Collections.Generic.List<string> tuningUpdateKeys = new List<string>();
 
-			Debug.Log("Comparing Cached Tuning", new object[0]);
+			Util.Debug.Log("Comparing Cached Tuning", new object[0]);
 
 			foreach (var element in getAllTuningResults)
 			{
 				string key = element.Key;
 
-				Debug.Log(key + "  " + element.Value.ToString(), new object[0]);
+				Util.Debug.Log(key + "  " + element.Value.ToString(), new object[0]);
 
 				if (TuningData.sections.ContainsKey(key))
 				{

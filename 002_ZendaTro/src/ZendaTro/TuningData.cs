@@ -144,7 +144,7 @@ namespace ZendaTro
 				}
 				else
 				{
-					Debug.Log("Trying to load unknown tuning section: " + key, new object[0]);
+					Util.Debug.Log("Trying to load unknown tuning section: " + key, new object[0]);
 				}
 			}
 		}

@@ -30,7 +30,7 @@ namespace Interactivity
 				protected override GameObject GetSelectedCharacterGameObject (int teamType)
 				{
 						GameObject selectedObject = KickInterceptor;
-						if (teamType == (int)TeamType.Player) {
+						if (teamType == (int)ZendaTro.TeamType.Player) {
 								selectedObject = Kicker;
 						}
 						return selectedObject;

@@ -1,12 +1,12 @@
 namespace Interactivity
 {
 	/// <summary>
-	/// The two ends of the difficulty scale that interactive moments blend their tuning between:
-	/// Easier is the easiest difficulty level, Harder the hardest.
+	/// The two ends of the difficulty range that interactive moments blend their tuning between:
+	/// Easier is the lowest level, NEGATIVE_TWO, and Harder the highest, TWO.
 	/// </summary>
 	public enum GameDifficultyLevel
 	{
-		Easier = (int)ZendaTro.DifficultyLevel.VeryEasy,
-		Harder = (int)ZendaTro.DifficultyLevel.VeryHard
+		Easier = (int)ZendaTro.DifficultyLevel.NEGATIVE_TWO,
+		Harder = (int)ZendaTro.DifficultyLevel.TWO
 	}
 }

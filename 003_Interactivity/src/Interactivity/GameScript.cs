@@ -1050,10 +1050,10 @@ namespace Interactivity
 			TimeKeeperScript.Get().SetTimeScale(timeScale, realBlendTime, onBlendComplete);
 		}
 
-		public virtual void GetNISRuleVariable(string varName, out float outfl)
+		public virtual void GetNISRuleVariable(string varName, out Vector3 outfl)
 		{
 			Debug.LogError("NIS is trying to get a rule from the gamescript called (" + varName + ") but the gamescript does not supply it!");
-			outfl = 0;
+			outfl = Vector3.zero;
 		}
 
 		protected virtual void SetupNewAttempt()

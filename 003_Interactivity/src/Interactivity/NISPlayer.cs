@@ -3,11 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using dortelor.games;
 using dortelor.tech;
-using dortelor.games.match;
 using ZendaTro;
-using ArabicSupport;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

@@ -8,6 +8,7 @@ namespace Interactivity
 	using System.Collections.Generic;
 	using UnityEngine;
 	using Object = UnityEngine.Object;
+	using Debug = global::Debug;
 
 	/// <summary>
 	/// Debug viewer for NIS cutscenes. Scene and camera names are set from outside; Update plays a
@@ -375,9 +376,9 @@ namespace Interactivity
 			}
 		}
 
-		public void GetNISRuleVariable(string varName, out float outfl)
+		public void GetNISRuleVariable(string varName, out Vector3 outfl)
 		{
-			outfl = 0.0f;
+			outfl = Vector3.zero;
 		}
 
         int nisSceneIndex = -1;

@@ -204,8 +204,8 @@ namespace Interactivity
 			// event name.
 			var eventKey = "game.interactivity." + mInputData.Moment;
 			// The JSON payload is attached before the send, so it goes out with this event.
-			dalnevex.soccer.Analytics.AddEventDataString("GameScriptAnalyticsData", serializedData);
-			dalnevex.soccer.Analytics.SendEventWithDefaults(eventKey, 0);
+			ZendaTro.Analytics.AddEventDataString("GameScriptAnalyticsData", serializedData);
+			ZendaTro.Analytics.SendEventWithDefaults(eventKey, 0);
 		}
 		
 		protected string SerializeAnalyticsData(SoccerAnalytics_Data data)

@@ -1,7 +1,6 @@
 using ZendaTro;
 using System;
 using UnityEngine;
-using dalnevex.soccer;
 
 namespace Interactivity
 {

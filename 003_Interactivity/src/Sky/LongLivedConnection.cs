@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using Localizer = dortelor.tech.Localizer;
 
 namespace Sky
 {

@@ -144,7 +144,7 @@ namespace Sky
 
 
         public SkyRequestTracker SendRequest(string modulePath,
-            Dictionary<string, object> requestData, string[] UUIDs = null, bool sendTypeData = false, bool async = true)
+            Dictionary<string, object> requestData, string[] UUIDs = null, bool sendTypeData = false, bool async = true, bool useDepreciatedPost = false)
         {
             return _SendRequest(SkyConfig.skyHost, modulePath, requestData, UUIDs, sendTypeData, async);
         }

@@ -1,9 +1,7 @@
-using EventManager;
 using dortelor.tech;
 using ZendaTro;
 using System;
 using System.Collections.Generic;
-using EventManager.Args;
 
 namespace dalnevex.soccer
 {

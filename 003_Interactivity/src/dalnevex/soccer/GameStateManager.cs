@@ -5,18 +5,12 @@ using System.Linq;
 using System;
 using ZendaTro;
 using ZendaTro.Util;
-using Prod.Context;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 
-using Inbox;
 using dortelor.game;
-using RSG;
-using Util;
-using MessageBox;
-using SkyConsts;
 using Sky;
 
 namespace dalnevex.soccer

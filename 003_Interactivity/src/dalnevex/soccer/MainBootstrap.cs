@@ -9,12 +9,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Unibill.Impl;
 using Unibill;
-using Debug = dortelor.tech.Debug;
 using System;
 using dortelor.tech.ui;
 using dortelor.tech.ObjectPool;
-using dortelor.tech.ModularLocalization;
-using Sky.Error;
 using Debugger = System.Diagnostics.Debugger;
 using UnityEngine;
 using Newtonsoft.Json;
@@ -68,7 +65,7 @@ namespace dalnevex.soccer
 
         private static void Log(string line)
         {
-            dortelor.tech.Debug.Log(line, "profile");
+            Debug.Log(line, "profile");
         }
 
         static int LastEventTick = 0;
@@ -133,16 +130,16 @@ namespace dalnevex.soccer
             // The file log is written only when pointed at the dev server.
             if (SkyConfig.isDevServer)
             {
-                dortelor.tech.DebugLogger.Init("bbsoccer_log.txt");
+                DebugLogger.Init("bbsoccer_log.txt");
             }
 
-            dortelor.tech.Debug.Initialize(dortelor.tech.Debug.defaultPlatform, new HHReleaseFormatter(), new HHReleaseFilter(),
+            Debug.Initialize(Debug.Platform.Editor, new HHReleaseFormatter(), new HHReleaseFilter(),
                 "default", false);
         }
 
         public void OnDestroy()
         {
-            dortelor.tech.Debug.Dispose();
+            Debug.Dispose();
         }
 
         void OnEnable()

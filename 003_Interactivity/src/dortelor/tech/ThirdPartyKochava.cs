@@ -1,11 +1,8 @@
 using UnityEngine;
 using System;
 
-using dortelor.game.entertainment;
 using dortelor.tech;
 using dortelor.game;
-using com.dortelorgames.bigwinsoccer.context;
-using com.dortelorgames.bigwinsoccer.storage;
 
 namespace dortelor.tech
 {

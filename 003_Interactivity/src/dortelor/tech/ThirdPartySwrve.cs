@@ -4,8 +4,6 @@ using Swrve;
 using Swrve.Messaging;
 
 using dalnevex.soccer;
-using com.dortelorgames.bigwinsoccer.context;
-using com.dortelorgames.bigwinsoccer.storage;
 
 namespace dortelor.tech
 {

@@ -1,0 +1,13 @@
+namespace ZendaTro
+{
+    public enum ActiveTournamentState
+    {
+        NotStarted = 0,
+        Started,
+        Finalizing,
+        Completed,
+
+        Active = Started,
+        Finished = Completed,
+    }
+}

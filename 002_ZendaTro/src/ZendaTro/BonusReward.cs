@@ -1,0 +1,8 @@
+namespace ZendaTro
+{
+    public class BonusReward
+    {
+        public BonusRewardType BonusRewardType;
+        public int Amount;
+    }
+}

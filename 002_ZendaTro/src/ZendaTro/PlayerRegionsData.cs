@@ -1,0 +1,6 @@
+namespace ZendaTro
+{
+    public class PlayerRegionsData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace tech
+{
+	/// <summary>
+	/// A store of values kept for the install across sessions.
+	/// </summary>
+	public interface IKeyChain
+	{
+	}
+}
