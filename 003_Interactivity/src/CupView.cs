@@ -82,7 +82,7 @@ public class CupView : MonoBehaviour
         {
             switch (_CupData.Data.Structure)
             {
-                case ZendaTro.CupModeTuningData.StructureType.League:
+                case ZendaTro.CupModeTuningData.StructureType.Table:
                     // The localized format carries [x] and [y] tokens that are replaced with team
                     // count and match count; only League structure writes a description, any other
                     // structure leaves Desc untouched.

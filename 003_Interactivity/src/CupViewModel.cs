@@ -393,7 +393,7 @@ public class CupViewModel : ICupViewModel
               TransformApi.RestartCupMode,
               echo);
         // Only a Blocked result counts as failure; every other result type is reported as success.
-        return(result.Result != TransformApi.RestartCupModeResultType.Blocked);
+        return(result.Result != TransformApi.RestartCupModeResultType.InsufficientFunds);
     }
 
     public int GetCupMatchesLeftCount(string cupKey)

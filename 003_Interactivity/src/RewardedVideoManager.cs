@@ -45,14 +45,12 @@ public class RewardedVideoManager : Manager<RewardedVideoManager>
     {
         _showRequested = true;
 
-        if (_provider.VideoStatus == RewardedVideoProvider.VideoStates.Ready)
+        // The check also records the reward type; a video already found plays at once.
+        _provider.CheckVideoStatus(rewardType);
+        if (_showRequested && _provider.VideoStatus == RewardedVideoProvider.VideoStates.Ready)
         {
             _showRequested = false;
             _provider.StartVideo();
-        }
-        else
-        {
-            _provider.CheckVideoStatus(rewardType);
         }
     }
 

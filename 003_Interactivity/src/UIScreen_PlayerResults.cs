@@ -111,7 +111,7 @@ public class UIScreen_PlayerResults : UIScreen {
 			// Clean runs inside the setup callback, after the info screen has received the card,
 			// because the card reference is needed there first.
 			Clean();	
-		}, true, false, ScreenManager.PreviousScreenBehaviour.Add );
+		}, true, false, PreviousScreenBehaviour.Add );
 	}
 
 	protected override void OnPreTransitionIn() {

@@ -113,7 +113,7 @@ public class UIScreen_Store : UIScreen
 
         // The bonus is read once at first initialisation, so it is not refreshed on later visits.
         GameStateProxy gsp = GameStateManager.Instance.GetGameStateProxy(TeamType.Home);
-        _activePurchaseBonus = gsp.tuning.GetActivePurchaseBonus(gsp.purchaseHistoryData);
+        _activePurchaseBonus = TransformApi.GetActivePurchaseBonus(gsp.tuning, gsp.purchaseHistoryData);
     }
 
     protected override void OnSetup(IModel model, bool cachedModel)

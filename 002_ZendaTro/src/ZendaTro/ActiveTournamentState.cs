@@ -6,8 +6,5 @@ namespace ZendaTro
         Started,
         Finalizing,
         Completed,
-
-        Active = Started,
-        Finished = Completed,
     }
 }

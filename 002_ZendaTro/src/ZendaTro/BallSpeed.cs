@@ -1,24 +1,14 @@
 namespace ZendaTro
 {
     /// <summary>
-    /// Slow to Fast, then Count, which also marks no speed chosen (Invalid, Default).
+    /// Slow to Fast, then Count, which counts them. Invalid is no speed chosen.
     /// </summary>
     public enum BallSpeed
     {
+        Invalid = -1,
         Slow = 0,
         Medium,
         Fast,
         Count,
-
-        Invalid = Count,
-        INVALID = Count,
-        Default = Count,
-        BallDefault = Count,
-        BallSlow = Slow,
-        BallMed = Medium,
-        BallFast = Fast,
-        BLUE = Slow,
-        YELLOW = Medium,
-        RED = Fast,
     }
 }

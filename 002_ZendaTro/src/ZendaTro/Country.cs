@@ -7,11 +7,6 @@ namespace ZendaTro
     public enum Country
     {
         Brazil = 0,
-        England,
-        France,
-        Germany,
-        Italy,
-        Spain,
         NONE,
     }
 }

@@ -1,8 +1,8 @@
 namespace ZendaTro
 {
     /// <summary>
-    /// Premium and Standard are the in-game currencies; Real is a real-money price. Count marks no
-    /// currency. The other names are the same currencies as written in some screens.
+    /// Premium and Standard are the in-game currencies (only the first two are reported in
+    /// analytics); Real is a real-money price. Count marks no currency.
     /// </summary>
     public enum CurrencyType
     {
@@ -10,21 +10,5 @@ namespace ZendaTro
         Standard,
         Real,
         Count,
-
-        eCurrencyGold = Premium,
-        Cash = Premium,
-        DIAMOND = Premium,
-        Coin = Premium,
-        C1 = Premium,
-        Dollars = Premium,
-        Money = Premium,
-        Gold = Standard,
-        Coins = Standard,
-        coins = Standard,
-        Bucks = Standard,
-        eCurrencyBucks = Standard,
-        BrazilCoin = Standard,
-        DOLLAR = Standard,
-        Oil = Count,
     }
 }

@@ -5,7 +5,5 @@ namespace ZendaTro
         OK = 0,
         ErrorRewardClaimed,
         ErrorRewardExpired,
-
-        NoError = OK,
     }
 }

@@ -9,7 +9,5 @@ namespace ZendaTro
         Intro,
         Pro,
         Count,
-
-        Beginner = Intro,
     }
 }

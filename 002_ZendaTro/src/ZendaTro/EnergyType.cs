@@ -7,15 +7,5 @@ namespace ZendaTro
     {
         GameEnergy = 0,
         EventEnergy,
-
-        Game = GameEnergy,
-        game = GameEnergy,
-        Primary = GameEnergy,
-        Match = GameEnergy,
-        eMatch = GameEnergy,
-        Event = EventEnergy,
-        event_1 = EventEnergy,
-        eTournament = EventEnergy,
-        Pass = EventEnergy,
     }
 }

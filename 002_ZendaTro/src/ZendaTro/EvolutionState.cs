@@ -1,14 +1,10 @@
 namespace ZendaTro
 {
     /// <summary>
-    /// 0 is a card that has not evolved; Ace (also written Evolved and NFT) is an evolved card, and
-    /// code tests state >= Ace.
+    /// 0 is a card that has not evolved; Ace is an evolved card, and code tests state >= Ace.
     /// </summary>
     public enum EvolutionState
     {
         Ace = 1,
-
-        Evolved = Ace,
-        NFT = Ace,
     }
 }

@@ -9,13 +9,5 @@ namespace ZendaTro
         Draw,
         Loss,
         Count,
-
-        WIN = Win,
-        Winner = Win,
-        TIE = Draw,
-        Tie = Draw,
-        LOSS = Loss,
-        Loser = Loss,
-        Lose = Loss,
     }
 }

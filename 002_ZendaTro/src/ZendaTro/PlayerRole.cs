@@ -2,17 +2,15 @@ namespace ZendaTro
 {
     /// <summary>
     /// The four roles, in the order of PlayerDefs (KPR, DEF, MID, FWD); debug code draws one with
-    /// Next(4). Goalkeeper and Goalie are other names for KPR.
+    /// Next(4). None, the role a player is built with, is 0 so that a state written without default
+    /// values reads back the same (it shares the value of KPR).
     /// </summary>
     public enum PlayerRole
     {
-        None = -1,
         KPR = 0,
         DEF,
         MID,
         FWD,
-
-        Goalkeeper = KPR,
-        Goalie = KPR,
+        None = KPR,
     }
 }

@@ -8,18 +8,12 @@ namespace ZendaTro
     [JsonObject(MemberSerialization.OptIn)]
     public class RatingPromptState : Document
     {
-        /// <summary>
-        /// NONE is no answer yet (Unanswered); LATER is asked again later (No).
-        /// </summary>
         public enum Response
         {
             Unanswered = 0,
             Yes,
             No,
             Disabled,
-
-            NONE = Unanswered,
-            LATER = No,
         }
 
         [JsonProperty]

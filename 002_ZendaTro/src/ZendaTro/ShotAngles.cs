@@ -1,13 +1,10 @@
 namespace ZendaTro
 {
     /// <summary>
-    /// None (Invalid, INVALID) marks no angle override.
+    /// Invalid marks no angle override.
     /// </summary>
     public enum ShotAngles
     {
-        None = -1,
-
-        Invalid = None,
-        INVALID = None,
+        Invalid = -1,
     }
 }

@@ -2,8 +2,7 @@ namespace ZendaTro
 {
     /// <summary>
     /// The five skills of PlayerDefs, then SpecialSkill, which also counts them (loops run up to
-    /// it). Strength, Technique, Heading and Goalkeeping are other names for Power, Vision,
-    /// Awareness and Agility.
+    /// it). INVALID is no skill.
     /// </summary>
     public enum SkillTypes
     {
@@ -14,11 +13,5 @@ namespace ZendaTro
         Awareness,
         Agility,
         SpecialSkill,
-
-        Undefined = INVALID,
-        Strength = Power,
-        Technique = Vision,
-        Heading = Awareness,
-        Goalkeeping = Agility,
     }
 }

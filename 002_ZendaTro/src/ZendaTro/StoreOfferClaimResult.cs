@@ -10,9 +10,5 @@ namespace ZendaTro
         OfferClaimed,
         AllOffersClaimed,
         UnknownError,
-
-        Ok = OK,
-        Success = OK,
-        SuccessfulPurchase = OK,
     }
 }

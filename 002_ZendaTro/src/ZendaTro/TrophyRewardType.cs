@@ -26,15 +26,5 @@ namespace ZendaTro
         Cup,
         Tournament,
         Max,
-
-        Pro_Bronze = Bronze,
-        Pro_Silver = Silver,
-        Pro_Gold = Gold,
-        Intro_Bronze = RookieBronze,
-        Intro_Silver = RookieSilver,
-        Intro_Gold = RookieGold,
-        Cup_Mode = Cup,
-        CupTrophy = Cup,
-        RewardEvent = Tournament,
     }
 }
