@@ -65,11 +65,11 @@ public partial class CardBattleFlow : MonoBehaviour
 		public System.Action CardBattleEndCB = null;
 		public System.Action TransitionStartCB = null;
 		
-		public MatchFlowData.Moment Moment = MatchFlowData.Moment.INVALID;
+		public MatchFlowData.Moment Moment = MatchFlowData.Moment.Invalid;
 		public Camera MomentCamera = null;
 		public CardBattleResult Result = CardBattleResult.Win;
 		public GameScript ActiveGameScript = null;
-		public ZendaTro.BallSpeed SelectedBallSpeed = ZendaTro.BallSpeed.INVALID;
+		public ZendaTro.BallSpeed SelectedBallSpeed = ZendaTro.BallSpeed.Count;
 	};
 	
 	public static readonly string[] kStatNames = new string[]
@@ -100,9 +100,9 @@ public partial class CardBattleFlow : MonoBehaviour
 		CardBattleCamera = GameObject.Find("Root_Boot/Camera").GetComponent<Camera>();
 		// White is held separately, so it is never part of the loops over BallSpeed.
 		ballAnimators = new Dictionary<BallSpeed, Animator>();
-		ballAnimators[BallSpeed.BLUE] = blueBallAnimator;
-		ballAnimators[BallSpeed.YELLOW] = yellowBallAnimator;
-		ballAnimators[BallSpeed.RED] = redBallAnimator;
+		ballAnimators[BallSpeed.Slow] = blueBallAnimator;
+		ballAnimators[BallSpeed.Medium] = yellowBallAnimator;
+		ballAnimators[BallSpeed.Fast] = redBallAnimator;
 	}
 	
 	/// <summary>
@@ -293,7 +293,7 @@ public partial class CardBattleFlow : MonoBehaviour
         float blendTime = 1.0f / 3.0f;
         
         // The ring starts fully transparent with the neutral tint, then blends to half alpha.
-        Color c = NetTrigger.GetTargetColorTint(DifficultyLevel.INVALID, 0);
+        Color c = NetTrigger.GetTargetColorTint(DifficultyLevel.AVERAGE, 0);
         c.a = 0;
 		
 		GameObject ring = GetTargetUsedRing();
@@ -845,7 +845,7 @@ public partial class CardBattleFlow : MonoBehaviour
 		
 		// Iterates every BallSpeed below INVALID. Each of those values needs an animator
 		// registered in Start, or the dictionary lookup throws.
-		for(BallSpeed countBalls = 0; countBalls < BallSpeed.INVALID; ++countBalls)
+		for(BallSpeed countBalls = 0; countBalls < BallSpeed.Count; ++countBalls)
 		{
 			// Stale triggers from an earlier battle are cleared first, so Begin or KnownBall does
 			// not immediately take a leftover transition.
@@ -858,7 +858,7 @@ public partial class CardBattleFlow : MonoBehaviour
 		whiteBallAnimator.ResetTrigger(kBallJoinTriggerName);
 		whiteBallAnimator.ResetTrigger(kBallDropTriggerName);
 						
-		for(BallSpeed countBalls = 0; countBalls < BallSpeed.INVALID; ++countBalls)
+		for(BallSpeed countBalls = 0; countBalls < BallSpeed.Count; ++countBalls)
 		{
 			if(showMidBall)
 			{

@@ -68,7 +68,7 @@ public abstract class CardProxyBase : MonoBehaviour, ICardProxy, IPointerClickHa
 
 	public PlayerCardView DockCard (string id, CardTypes.CardInitParams initParams)
 	{
-		PlayerData p = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.TEAMTYPE_HOME).players[id];
+		PlayerData p = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.User).players[id];
 		return DockCard(p, initParams);
 	}
 

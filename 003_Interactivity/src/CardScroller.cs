@@ -151,7 +151,7 @@ public class CardScroller : Scroller
 	{
 		//assign secondary sort based on Lineup
 		var gameState = dalnevex.soccer.Manager<dalnevex.soccer.GameStateManager>.Instance;
-		TeamData team = gameState.GetGameStateProxy (TeamType.Basic).userTeam;
+		TeamData team = gameState.GetGameStateProxy (TeamType.User).userTeam;
 		var activePlayers = playerData.Where(x => team.IsPlayerInLineup(x._id));
 		activePlayers = activePlayers.OrderByDescending(x => x.role);
 		// Contains re-runs the lineup query for each player, so cost grows with lineup size times

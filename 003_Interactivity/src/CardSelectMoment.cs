@@ -194,7 +194,7 @@ public class CardSelectMoment : MonoBehaviour {
 			DeltaBGImage.gameObject.SetActive(true);
 
 			// NOT_FOUND means no override, so the difficulty comes from the delta alone.
-			DifficultyLevel targetDifficultyOverride = DifficultyLevel.NOT_FOUND;
+			DifficultyLevel targetDifficultyOverride = DifficultyLevel.Count;
 			if (tutData != null) {
 				targetDifficultyOverride = tutData.TargetDifficultyOverride;
 			}
@@ -229,8 +229,8 @@ public class CardSelectMoment : MonoBehaviour {
 			case DifficultyLevel.HARD:
 				AudioController.Play("MFCS_ResultYellow");
 				break;
-			case DifficultyLevel.GOOD_LUCK:
-			case DifficultyLevel.WORST_LUCK:
+			case DifficultyLevel.VERY_HARD:
+			case DifficultyLevel.VERY_EASY:
 				AudioController.Play("MFCS_ResultRed");
 				break;
 		}

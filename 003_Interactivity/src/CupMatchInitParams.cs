@@ -26,7 +26,7 @@ public class CupMatchInitParams
         OpponentDifficulty = "Random";
         OpponentTeamId = string.Empty;
         TeamRanks = new Dictionary<TeamType, int>();
-        TeamRanks.Add(TeamType.Player, -1);
+        TeamRanks.Add(TeamType.User, -1);
         TeamRanks.Add(TeamType.Opponent, -1);
         UserRecord = new SeasonRecord();
         RewardClass = RewardGeneratorTuningData.RewardClass.Middle;

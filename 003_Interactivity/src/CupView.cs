@@ -209,9 +209,9 @@ public class CupView : MonoBehaviour
                 RewardRibbon.gameObject.SetActive(true);
             }
             #region additional Currenc
-            else if (reward.Currency.ContainsKey(ZendaTro.CurrencyType.Coins) && SecondaryCurrency != null)
+            else if (reward.Currency.ContainsKey(ZendaTro.CurrencyType.Standard) && SecondaryCurrency != null)
             {
-                int value = reward.Currency[ZendaTro.CurrencyType.Coins];
+                int value = reward.Currency[ZendaTro.CurrencyType.Standard];
                 SecondaryCurrency.SetAmount(value);
                 SecondaryCurrency.gameObject.SetActive(true);
                 RewardRibbon.gameObject.SetActive(true);

@@ -167,13 +167,13 @@ public class DailyRewardCard : MonoBehaviour
 				// animated.
 				foreach (var rwd in reward.Currency)
 				{
-					if (rwd.Key == CurrencyType.Gold)
+					if (rwd.Key == CurrencyType.Premium)
 					{
 						PremiumReward.gameObject.SetActive(true);
 						PremiumReward.SetAmount(rwd.Value);
 						rewardTransform = PremiumReward.transform;
 					}
-					else if (rwd.Key == CurrencyType.Coin)
+					else if (rwd.Key == CurrencyType.Standard)
 					{
 						StandardReward.gameObject.SetActive(true);
 						StandardReward.SetAmount(rwd.Value);

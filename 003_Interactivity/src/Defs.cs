@@ -8,6 +8,7 @@ using dalnevex.soccer;
 using dortelor.tech;
 
 using I2.Loc;
+using LocalizationManager = I2.Loc.LocalizationManager;
 
 using ZendaTro;
 
@@ -176,13 +177,13 @@ public class TournamentPostMatchSimple : MonoBehaviour
 
             switch (result)
             {
-                case MatchResult.Tie:
+                case MatchResult.Draw:
                     VictoryPointsEarnedTitle.text = LocalizationManager.GetTermTranslation("Tournaments/FE_EVENTS_POSTGAME_RESULT_TIE");
                     break;
-                case MatchResult.Loser:
+                case MatchResult.Loss:
                     VictoryPointsEarnedTitle.text = LocalizationManager.GetTermTranslation("Tournaments/FE_EVENTS_POSTGAME_RESULT_LOSS");
                     break;
-                case MatchResult.Winner:
+                case MatchResult.Win:
                     VictoryPointsEarnedTitle.text = LocalizationManager.GetTermTranslation("Tournaments/FE_EVENTS_POSTGAME_RESULT_VICTORY");
                     break;
             }

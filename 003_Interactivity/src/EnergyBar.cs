@@ -94,7 +94,7 @@ public class EnergyBar : MonoBehaviour
     public static ZendaTro.CurrentEnergyData GetCurrentEnergyData(ZendaTro.EnergyType type)
     {
         var gsManager = Manager<GameStateManager>.Instance;
-        var energyData = gsManager.GetGameStateProxy(ZendaTro.TeamType.TEAM_Home).user.GetEnergyByType(type);
+        var energyData = gsManager.GetGameStateProxy(ZendaTro.TeamType.User).user.GetEnergyByType(type);
         var curEnergyData = energyData.GetCurrentEnergyData(gsManager.tuning);
         return curEnergyData;
     }
@@ -297,7 +297,7 @@ public class EnergyBar : MonoBehaviour
     {
         GameStateManager gsMgr = GameStateManager.Instance;
 
-        return ((gsMgr != null && GameStateManager.Initialized) && gsMgr.GetGameStateProxy(ZendaTro.TeamType.TEAM_Home).user != null);
+        return ((gsMgr != null && GameStateManager.Initialized) && gsMgr.GetGameStateProxy(ZendaTro.TeamType.User).user != null);
     }
 
     /// <summary>

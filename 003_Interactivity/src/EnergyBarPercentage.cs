@@ -83,7 +83,7 @@ public class EnergyBarPercentage : MonoBehaviour
 
         return gameStateManager != null && 
                dalnevex.soccer.Manager<dalnevex.soccer.GameStateManager>.Initialized &&
-               gameStateManager.GetGameStateProxy(ZendaTro.TeamType.HOME).user != null;
+               gameStateManager.GetGameStateProxy(ZendaTro.TeamType.User).user != null;
     }
 
     IEnumerator UpdateEnergy()
@@ -266,7 +266,7 @@ public class EnergyBarPercentage : MonoBehaviour
     public ZendaTro.CurrentEnergyData GetCurrentEnergyData(ZendaTro.EnergyType type)
     {
         var gsManager = dalnevex.soccer.Manager<dalnevex.soccer.GameStateManager>.Instance;
-        ZendaTro.EnergyData energyData = gsManager.GetGameStateProxy(ZendaTro.TeamType.HOME).user.GetEnergyByType(type);
+        ZendaTro.EnergyData energyData = gsManager.GetGameStateProxy(ZendaTro.TeamType.User).user.GetEnergyByType(type);
         ZendaTro.CurrentEnergyData data = energyData.GetCurrentEnergyData(gsManager.tuning);
 
         // Inspector override: x is the level, y is the max, z is seconds until the next recharge

@@ -196,16 +196,16 @@ public class GeneralRewardViewManager : MonoBehaviour
 			return;
 
     // Energy amounts are not filtered on > 0 here, so zero or -1 entries still produce a view.
-    if(energies.ContainsKey(EnergyType.Primary))
+    if(energies.ContainsKey(EnergyType.GameEnergy))
     {
-      int amount = energies[EnergyType.Primary];
+      int amount = energies[EnergyType.GameEnergy];
       this.EnergyRewardView.SetAmount(amount);
       _Views.Add(this.EnergyRewardView);
     }
 
-    if(energies.ContainsKey(EnergyType.Event))
+    if(energies.ContainsKey(EnergyType.EventEnergy))
     {
-      int amount = energies[EnergyType.Event];
+      int amount = energies[EnergyType.EventEnergy];
       EnergyEventRewardView.SetAmount(amount);
       _Views.Add(EnergyEventRewardView);
     }
@@ -248,9 +248,9 @@ public class GeneralRewardViewManager : MonoBehaviour
 		if (extensions == null || EnergyExtensionView == null)
 			return; 
 
-    if(extensions.ContainsKey(EnergyType.Primary))
+    if(extensions.ContainsKey(EnergyType.GameEnergy))
     {
-      int amount = extensions[EnergyType.Primary];
+      int amount = extensions[EnergyType.GameEnergy];
 
       if(amount > 0)
       {
@@ -258,9 +258,9 @@ public class GeneralRewardViewManager : MonoBehaviour
         _Views.Add(EnergyExtensionView);
       }
     }
-    if(extensions.ContainsKey(EnergyType.Event))
+    if(extensions.ContainsKey(EnergyType.EventEnergy))
     {
-      int amount = extensions[EnergyType.Event];
+      int amount = extensions[EnergyType.EventEnergy];
 
       if(amount > 0)
       {

@@ -199,7 +199,7 @@ public class InGameConsole : MonoBehaviour
 			{
 				cachedUserGameStateData = USER_INFO_REGION_DELIIMETER;
 				cachedUserGameStateData += string.Format(USER_INFO_REGION_TITLE_FORMAT, "GAME STATE");
-				cachedUserGameStateData += GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.Player).ToJson();
+				cachedUserGameStateData += GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.User).ToJson();
 			}
 			// The button is evaluated first, so it is always laid out. The capture runs only once
 			// ScreenManager is initialized.
@@ -361,7 +361,7 @@ public class InGameConsole : MonoBehaviour
 			return;
 		}
 		
-		ZendaTro.GameStateProxy gs = gm.GetGameStateProxy(ZendaTro.TeamType.Player);
+		ZendaTro.GameStateProxy gs = gm.GetGameStateProxy(ZendaTro.TeamType.User);
 		if(gs == null){
 			return;
 		}

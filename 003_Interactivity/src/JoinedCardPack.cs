@@ -58,7 +58,7 @@ public class JoinedCardPack : MonoBehaviour
         mainDesc.text = LocalizationManager.GetTermTranslation(storeTerm+packData.DescLocKey);
 
         var gsp = dalnevex.soccer.Manager<dalnevex.soccer.GameStateManager>.Instance
-            .GetGameStateProxy(TeamType.Player);
+            .GetGameStateProxy(TeamType.User);
 
         // Without the single pack nothing below runs, including the store assignment.
         if (!cardDict.ContainsKey(packData.Single))
@@ -70,7 +70,7 @@ public class JoinedCardPack : MonoBehaviour
         singleTitle.text = LocalizationManager.GetTermTranslation(storeTerm + cardDict[packData.Single].TitleLocKey);
         singleDesc.text = LocalizationManager.GetTermTranslation(storeTerm + cardDict[packData.Single].DescLocKey);
         // The tile shows the Gold price of the pack.
-        singleCost.text = cardDict[packData.Single].Price[CurrencyType.Gold].ToString();
+        singleCost.text = cardDict[packData.Single].Price[CurrencyType.Premium].ToString();
 
         single = singleItem.AddComponent<IAPUICardPackItem>();
         single.Initialize(store, StoreIAPTabType.CardPacks);
@@ -83,7 +83,7 @@ public class JoinedCardPack : MonoBehaviour
         {
             multiTitle.text = LocalizationManager.GetTermTranslation(storeTerm+cardDict[packData.Multi].TitleLocKey);
             multiDesc.text = LocalizationManager.GetTermTranslation(storeTerm+cardDict[packData.Multi].DescLocKey);
-            multiCost.text = cardDict[packData.Multi].Price[CurrencyType.Gold].ToString();
+            multiCost.text = cardDict[packData.Multi].Price[CurrencyType.Premium].ToString();
 
             multi = multiItem.AddComponent<IAPUICardPackItem>();
             multi.Initialize(store, StoreIAPTabType.CardPacks);

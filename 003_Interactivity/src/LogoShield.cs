@@ -123,7 +123,7 @@ public class LogoShield : MonoBehaviour
     /// </summary>
     public void AssignLocalPlayerColorSet()
     {
-        ZendaTro.GameStateProxy colorSource_home = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.HOME);
+        ZendaTro.GameStateProxy colorSource_home = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.User);
         if (colorSource_home != null)
         {
             AssignColorSet(colorSource_home.userTeam);
@@ -135,7 +135,7 @@ public class LogoShield : MonoBehaviour
     /// </summary>
     public void AssignEnemyPlayerColorSet()
     {
-        ZendaTro.GameStateProxy colorSource_enemy = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.ENEMY);
+        ZendaTro.GameStateProxy colorSource_enemy = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.Opponent);
         if (colorSource_enemy != null)
         {
             AssignColorSet(colorSource_enemy.userTeam);

@@ -27,7 +27,7 @@ public class MatchResultFlow
 		flow.PushEntry(SyncCurrencyBalance());
 		// Daily reward is queued only when enabled in tuning and claimable now. It is checked
 		// again when its turn comes.
-		if (checkDailyReward && !Manager<GameStateManager>.Instance.tuning.dailyreward.Disabled && dailyReward.CanClaimDailyReward() == DailyRewardClaimResult.NoError)
+		if (checkDailyReward && !Manager<GameStateManager>.Instance.tuning.dailyreward.Disabled && dailyReward.CanClaimDailyReward() == DailyRewardClaimResult.OK)
 		{
 			flow.PushEntry(ShowDailyReward(matchResult, gameType, matchResultsOutParams));
 		}
@@ -58,7 +58,7 @@ public class MatchResultFlow
 			ClientInterfaces.IDailyReward dailyRewardView = InterfaceInjector.GetInterface<ClientInterfaces.IDailyReward>();
 			// State may have changed since queueing. If it is no longer claimable, the flow skips
 			// straight to the next entry.
-			if (dailyRewardView.CanClaimDailyReward() == DailyRewardClaimResult.NoError)
+			if (dailyRewardView.CanClaimDailyReward() == DailyRewardClaimResult.OK)
 			{
 				ScreenManager.Instance.ShowScreen("Default_In", "Default_Out",
 					delegate(UIScreen_DailyReward screen) {

@@ -38,7 +38,7 @@ public static class MatchResultsFileCache
     public static void Clear()
     {
         WriteMatchResultsParams p = new WriteMatchResultsParams();
-        p.matchResult = MatchResult.Loser;
+        p.matchResult = MatchResult.Loss;
         p.goals = 0;
         p.opponentGoals = 1;
         p.opponentRecord = new SeasonRecord();

@@ -488,7 +488,7 @@ public class ModalDialogManager : MonoBehaviour {
     /// Out-of-energy dialog with three buttons: refill for premium currency, watch a video, or
     /// wait.
     /// </summary>
-    public ModalDialogObject ShowEnergyDialog( EnergyType energyType=EnergyType.game )
+    public ModalDialogObject ShowEnergyDialog( EnergyType energyType=EnergyType.GameEnergy )
     {
         SpawnDialogCallback dlgCB = delegate(UI_Modal_Dialog energyDialog)
         {
@@ -498,8 +498,8 @@ public class ModalDialogManager : MonoBehaviour {
             GameObject btnGo = Instantiate(Energy_Refill_Button) as GameObject;
             // update the stored results before we drop it in.
             TMPro.TextMeshProUGUI buttonDisplay = btnGo.FindChildByName("CostText").gameObject.GetComponent<TMPro.TextMeshProUGUI>();
-            // The store key is the enum name plus "_Refill", for example EnergyType.game gives
-            // "game_Refill". The StoreItems indexer below throws if that key or its Premium price
+            // The store key is the enum name plus "_Refill", for example EnergyType.GameEnergy gives
+            // "GameEnergy_Refill". The StoreItems indexer below throws if that key or its Premium price
             // is missing.
             string energyTypeKey = energyType.ToString() + "_Refill";
             // For debugging
@@ -512,7 +512,7 @@ public class ModalDialogManager : MonoBehaviour {
             // GameState Manager is the only allowed direct accessor of tuning data.
             buttonDisplay.text = (Manager<GameStateManager>.Instance.tuning.prices.EnergyStore.StoreItems[energyTypeKey].Price[CurrencyType.Premium]).ToString();
 
-            if (energyType == EnergyType.game)
+            if (energyType == EnergyType.GameEnergy)
             {
                 energyDialog.applyDecorator(UI_Modal_Dialog.ModalDialogDecorator.Deco_Battery_Game);
             }
@@ -543,7 +543,7 @@ public class ModalDialogManager : MonoBehaviour {
                         reward.Energy = new Dictionary<EnergyType, int>();                        
                         // The reward shown is the type's full max energy value as computed from
                         // tuning, not the amount added.
-                        reward.Energy.Add(energyType, gsm.GetGameStateProxy(TeamType.Home).user.GetEnergyByType(energyType).GetEnergyMaxValue(gsm.tuning));
+                        reward.Energy.Add(energyType, gsm.GetGameStateProxy(TeamType.User).user.GetEnergyByType(energyType).GetEnergyMaxValue(gsm.tuning));
 
                         Scenes curScreen = ScreenManager.Instance.CurrentScreen;
 
@@ -564,7 +564,7 @@ public class ModalDialogManager : MonoBehaviour {
                 UI_Modal_Dialog.ButtonAlign.AlignVertical,
                 delegate()
                 {
-                    if (energyType == EnergyType.game)
+                    if (energyType == EnergyType.GameEnergy)
                     {
                         // The video placement differs by energy type: "Energy" for game energy,
                         // "EventEnergy" for any other type.
@@ -602,7 +602,7 @@ public class ModalDialogManager : MonoBehaviour {
                 delegate()
                 {
                     GameStateManager gsm = Manager<GameStateManager>.Instance;
-                    EnergyData energyData = gsm.GetGameStateProxy(TeamType.Home).user.GetEnergyByType(energyType);
+                    EnergyData energyData = gsm.GetGameStateProxy(TeamType.User).user.GetEnergyByType(energyType);
                     CurrentEnergyData currentEnergyData = energyData.GetCurrentEnergyData(gsm.tuning);
                     TimeSpan timeRemaining = currentEnergyData.timeUntilNextRecharge;
                     // The second delegate closes the dialog once the next recharge is due (zero or
@@ -620,13 +620,13 @@ public class ModalDialogManager : MonoBehaviour {
 
             // Only game and event_1 energy get a live countdown on the wait button. Other types
             // leave the timer text as it is.
-            if (energyType == EnergyType.game)
+            if (energyType == EnergyType.GameEnergy)
             {
                 TMPro.TextMeshProUGUI timeText = waitGo.FindChildByName("WaitTimeText").gameObject.GetComponent<TMPro.TextMeshProUGUI>();
                 energyDialog.gameEnergy.timeRemainingText = timeText;
                 energyDialog.gameEnergy.BeginUpdate();
             }
-            else if (energyType == EnergyType.event_1)
+            else if (energyType == EnergyType.EventEnergy)
             {
                 TMPro.TextMeshProUGUI timeText = waitGo.FindChildByName("WaitTimeText").gameObject.GetComponent<TMPro.TextMeshProUGUI>();
                 energyDialog.eventEnergy.timeRemainingText = timeText;
@@ -648,7 +648,7 @@ public class ModalDialogManager : MonoBehaviour {
 
         // check the trophy state, to see if its truly complete
         DailyTrophyState trophyState =
-            Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.Home).GetDocument<DailyTrophyState>();
+            Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>();
         // The dialog is queued only when a trophy state exists and is complete.
         if (trophyState == null || !trophyState.IsComplete()) return null;
 
@@ -1018,7 +1018,7 @@ public class ModalDialogManager : MonoBehaviour {
     /// </summary>
     public ModalDialogObject ShowMatchResultsWaiting()
     {
-        GameStateProxy proxy = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.Home);
+        GameStateProxy proxy = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.User);
         var matchInputData = proxy.GetDocument<MatchInputData>();
         if (matchInputData == null)
         {
@@ -1033,7 +1033,7 @@ public class ModalDialogManager : MonoBehaviour {
                     var outParams = MatchResultsFileCache.Write();
                     var matchResultData = proxy.GetDocument<MatchResultData>();
 
-                    if (matchResultData.matchInput.gameType == GameType.tournament)
+                    if (matchResultData.matchInput.gameType == GameType.TOURNAMENT)
                     {
                         TournamentManager.Instance().SetSelectedTournament(matchResultData.matchInput.TournamentID, false);
                     }

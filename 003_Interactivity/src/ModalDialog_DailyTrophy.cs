@@ -15,7 +15,7 @@ public class ModalDialog_DailyTrophy : UI_Custom_Modal_Dialog
 	public void SetType(DailyTrophyType dailyTrophyType)
 	{
 		GameStateManager gsm = Manager<GameStateManager>.Instance;
-		DailyTrophyState trophyState = gsm.GetGameStateProxy(TeamType.Home).GetDocument<DailyTrophyState>();
+		DailyTrophyState trophyState = gsm.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>();
 		DailyTrophyTuningData.SnapshotData snapshot = trophyState != null ? trophyState.tuningSnapshot : gsm.tuning.dailytrophy.Snapshot;
 		Dictionary<string, LadderReward> rewards = gsm.tuning.dailytrophy.Rewards[dailyTrophyType];
 

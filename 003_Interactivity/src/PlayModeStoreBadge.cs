@@ -55,7 +55,7 @@ public class PlayModeStoreBadge : PlayModeBadge
 		}
 		base.gameObject.SetActive(true);
 		StoreOfferClaimResult storeOfferClaimResult = this._Model.CanClaimOffer();
-		if (storeOfferClaimResult != StoreOfferClaimResult.Ok)
+		if (storeOfferClaimResult != StoreOfferClaimResult.OK)
 		{
 			base.gameObject.SetActive(false);
 		}

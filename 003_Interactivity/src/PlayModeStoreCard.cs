@@ -21,7 +21,7 @@ public class PlayModeStoreCard : PlayModeCard
 	{
 		IStoreOffer highestPriorityOffer = InterfaceInjector.GetInterface<IStoreOfferModel>().GetHighestPriorityOffer();
 		// The null checks come first, so the offer's methods are never called on null.
-		if (highestPriorityOffer != null && this.AvailableOfferBadge != null && highestPriorityOffer.IsOfferRepeating() && highestPriorityOffer.CanClaimOffer() == StoreOfferClaimResult.Ok)
+		if (highestPriorityOffer != null && this.AvailableOfferBadge != null && highestPriorityOffer.IsOfferRepeating() && highestPriorityOffer.CanClaimOffer() == StoreOfferClaimResult.OK)
 		{
 			this.AvailableOfferBadge.gameObject.SetActive(true);
 		}

@@ -27,7 +27,7 @@ public class PlayerCardStatComparer {
 		OriginalSkillValues = new Dictionary<SkillTypes, int>();
 		// This order fixes the display order of the stats; each skill must exist in ro_skills or
 		// the lookup throws.
-		OrderedSkillTypes = new List<SkillTypes> { SkillTypes.Goalkeeping , SkillTypes.Speed, SkillTypes.Strength, SkillTypes.Technique, SkillTypes.Heading };
+		OrderedSkillTypes = new List<SkillTypes> { SkillTypes.Agility , SkillTypes.Speed, SkillTypes.Power, SkillTypes.Vision, SkillTypes.Awareness };
 		foreach (SkillTypes skillType in OrderedSkillTypes) {
 			// Skill values are truncated to int for the comparison.
 			OriginalSkillValues.Add(skillType, (int)PData.ro_skills[skillType]);

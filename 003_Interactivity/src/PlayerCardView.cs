@@ -552,7 +552,7 @@ public class PlayerCardView : BaseCardView<ZendaTro.PlayerData>
 					ZendaTro.TeamData userData = null;
 					if (Manager<GameStateManager>.Initialized)
 					{
-						var localGameStateProxy = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.Local);
+						var localGameStateProxy = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.User);
 						userData = localGameStateProxy?.userTeam;
 					}
 
@@ -913,11 +913,11 @@ public class PlayerCardView : BaseCardView<ZendaTro.PlayerData>
         Color OVERMATCH_NONE_STROKE = new Color(0f, 0.4705882f, 0f);
         // Difficulty levels 1–2 are drawn green, 3 amber and 4–5 red. Any other level leaves the
         // previous gradient.
-        var diff = MatchFlowUtil.GetDifficultyLevel(skillDifference, ZendaTro.DifficultyLevel.DEFAULT);
+        var diff = MatchFlowUtil.GetDifficultyLevel(skillDifference, ZendaTro.DifficultyLevel.Count);
         switch (diff)
         {
-            case ZendaTro.DifficultyLevel.LEVEL1:
-            case ZendaTro.DifficultyLevel.LEVEL2:
+            case ZendaTro.DifficultyLevel.VERY_EASY:
+            case ZendaTro.DifficultyLevel.EASY:
             {
                 VertexGradient val = new VertexGradient(
                     OVERMATCH_NONE,
@@ -928,7 +928,7 @@ public class PlayerCardView : BaseCardView<ZendaTro.PlayerData>
                 StatDiffValue.ColorGradient = val;
                 break;
             }
-            case ZendaTro.DifficultyLevel.LEVEL3:
+            case ZendaTro.DifficultyLevel.AVERAGE:
             {
                 VertexGradient val = new VertexGradient(
                     OVERMATCH_MEDIUM,
@@ -939,8 +939,8 @@ public class PlayerCardView : BaseCardView<ZendaTro.PlayerData>
                 StatDiffValue.ColorGradient = val;
                 break;
             }
-            case ZendaTro.DifficultyLevel.LEVEL4:
-            case ZendaTro.DifficultyLevel.LEVEL5:
+            case ZendaTro.DifficultyLevel.HARD:
+            case ZendaTro.DifficultyLevel.VERY_HARD:
             {
                 VertexGradient val = new VertexGradient(
                     OVERMATCH_STRONG,
@@ -958,7 +958,7 @@ public class PlayerCardView : BaseCardView<ZendaTro.PlayerData>
     {
         try
         {
-            var GameStateProxy = dalnevex.soccer.Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.Local);
+            var GameStateProxy = dalnevex.soccer.Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.User);
             // When the local proxy or this id cannot be looked up, any exception falls back to the
             // card's own data.
             return GameStateProxy.players[GetId()];
@@ -1120,7 +1120,7 @@ public class PlayerCardView : BaseCardView<ZendaTro.PlayerData>
     {
         if (EvolvedBadge != null)
         {
-            EvolvedBadge.enabled = (Player != null) ? (Player.evolutionState == ZendaTro.EvolutionState.Evolved) : false;
+            EvolvedBadge.enabled = (Player != null) ? (Player.evolutionState == ZendaTro.EvolutionState.Ace) : false;
         }
     }
 

@@ -45,7 +45,7 @@ public class PurchaseStoreItem : MonoBehaviour
         IAPItem = this.gameObject.AddComponent<IAPUICurrencyItem>();
 
         // Gold goes to the Gold tab, and every other currency to the premium currency tab.
-        IAPItem.Initialize(store, type == CurrencyType.Gold ? StoreIAPTabType.Gold : StoreIAPTabType.PremiumCurrency);
+        IAPItem.Initialize(store, type == CurrencyType.Premium ? StoreIAPTabType.Gold : StoreIAPTabType.PremiumCurrency);
         IAPItem.item = item;
 
 		button.onClick.AddListener(() => 

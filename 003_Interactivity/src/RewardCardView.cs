@@ -40,7 +40,7 @@ public class RewardCardView : MonoBehaviour
   {
     // The claimed marks follow the user's ladder state for this reward id.
     var ladderRewardState =
-      Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.eUser).ladderRewardState;
+      Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.User).ladderRewardState;
 
     foreach (var claimedCheckmark in claimedImages)
     {
@@ -156,9 +156,9 @@ public class RewardCardView : MonoBehaviour
 
     /* Energy */
     if (ladderRewards.Energy != null &&
-        ladderRewards.Energy.ContainsKey(EnergyType.Primary))
+        ladderRewards.Energy.ContainsKey(EnergyType.GameEnergy))
     {
-      var energyReward = ladderRewards.Energy[EnergyType.Primary];
+      var energyReward = ladderRewards.Energy[EnergyType.GameEnergy];
       // An energy value of -1 means a full refill, shown as a refill icon and title instead of a
       // number.
       if (energyReward == -1)

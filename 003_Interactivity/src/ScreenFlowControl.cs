@@ -63,13 +63,13 @@ public class ScreenFlowControl
 
         switch (gameType)
         {
-            case GameType.PickUpGame:
+            case GameType.QUICK_MATCH:
                 ScreenManager.Instance.ShowScreen<UIScreen_PlayMode>("Default_In", "Default_Out", null, true, false, PreviousScreenBehaviour.NoAdd);
                 break;
-            case GameType.Tournament:
+            case GameType.DAILY_TROPHY:
                 ScreenManager.Instance.ShowScreen<UIScreen_DailyTrophy>("Default_In", "Default_Out", null, true, false, PreviousScreenBehaviour.NoAdd);
                 break;
-            case GameType.Ladder:
+            case GameType.CUP_MODE:
                 ScreenManager.Instance.ShowScreen<UIScreen_Ladder>("Default_In", "Default_Out",
                     delegate (UIScreen_Ladder screen)
                     {
@@ -78,7 +78,7 @@ public class ScreenFlowControl
                     }, true, false, PreviousScreenBehaviour.NoAdd); break;
             // Multiplayer tournaments go back to whichever tournament is currently selected on the
             // manager.
-            case GameType.MultiplayerTournament:
+            case GameType.TOURNAMENT:
                 ScreenManager.Instance.GoToSelectedTournament(TournamentManager.Instance(), PreviousScreenBehaviour.NoAdd);
                 break;
             default:

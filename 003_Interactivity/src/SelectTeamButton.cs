@@ -73,8 +73,8 @@ public class SelectTeamButton : MonoBehaviour {
 		// The cost comes from quick-match tuning, not from the opponent, and is refreshed on each
 		// screen load.
 		var matchInfo = Manager<GameStateManager>.Instance.tuning.quickmatch.MatchInfo;
-        EnergyGame.SetActive(matchInfo.energyType == EnergyType.Game);
-        EnergyEvent.SetActive(matchInfo.energyType == EnergyType.Event);
+        EnergyGame.SetActive(matchInfo.energyType == EnergyType.GameEnergy);
+        EnergyEvent.SetActive(matchInfo.energyType == EnergyType.EventEnergy);
 
         MatchCost.text = matchInfo.energyCost.ToString();
 	}

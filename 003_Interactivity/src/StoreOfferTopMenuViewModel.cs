@@ -82,8 +82,8 @@ public class StoreOfferSpotViewModel : ViewModelBase<GeneralReward>
             if (Model.Currency != null)
             {
                 // Only positive amounts take a spot, matching the count rule in GetNumOfRewards.
-                if (Model.Currency.ContainsKey(CurrencyType.BrazilCoin))
-                    if (Model.Currency[CurrencyType.BrazilCoin] > 0)
+                if (Model.Currency.ContainsKey(CurrencyType.Premium))
+                    if (Model.Currency[CurrencyType.Premium] > 0)
                     {
                         spot = Spots[spotIndex++].GetComponent<TournamentRewardSpot>();
                         CurrencyRewardView reward_view = spot.PremiumCurrencyReward.GetComponent<CurrencyRewardView>();
@@ -91,12 +91,12 @@ public class StoreOfferSpotViewModel : ViewModelBase<GeneralReward>
                         {
                             reward_view.gameObject.SetActive(true);
                             _RecycleActives.Add(reward_view.gameObject);
-                            reward_view.SetAmount(Model.Currency[CurrencyType.BrazilCoin]);
+                            reward_view.SetAmount(Model.Currency[CurrencyType.Premium]);
                         }
                     }
 
-                if (Model.Currency.ContainsKey(CurrencyType.Dollars))
-                    if (Model.Currency[CurrencyType.Dollars] > 0)
+                if (Model.Currency.ContainsKey(CurrencyType.Standard))
+                    if (Model.Currency[CurrencyType.Standard] > 0)
                     {
                         spot = Spots[spotIndex++].GetComponent<TournamentRewardSpot>();
                         CurrencyRewardView reward_view = spot.StandardCurrencyReward.GetComponent<CurrencyRewardView>();
@@ -104,7 +104,7 @@ public class StoreOfferSpotViewModel : ViewModelBase<GeneralReward>
                         {
                             reward_view.gameObject.SetActive(true);
                             _RecycleActives.Add(reward_view.gameObject);
-                            reward_view.SetAmount(Model.Currency[CurrencyType.Dollars]);
+                            reward_view.SetAmount(Model.Currency[CurrencyType.Standard]);
                         }
                     }
             }

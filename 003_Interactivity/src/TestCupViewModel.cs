@@ -204,7 +204,7 @@ public class TestCupViewModel : ICupViewModel
     {
         GeneralReward reward = new GeneralReward ();
         reward.Currency = new Dictionary<CurrencyType, int> ();
-        reward.Currency [CurrencyType.coins] = 10;
+        reward.Currency [CurrencyType.Standard] = 10;
 
         IList<GeneralReward> rewards = new List<GeneralReward>();
         rewards.Add (reward);
@@ -226,7 +226,7 @@ public class TestCupViewModel : ICupViewModel
     {
         MatchInfoData _restartCost = new MatchInfoData ();
         _restartCost.currencyCost = new CurrencyDict ();
-        _restartCost.currencyCost[CurrencyType.coins] = 20;
+        _restartCost.currencyCost[CurrencyType.Standard] = 20;
 
         return _restartCost;
     }

@@ -61,7 +61,7 @@ public class TestTournament : IModel, ITournament
         get { return new hhDictionary<MatchResult, int>() { 
             { MatchResult.Win, 1 }, 
             { MatchResult.Draw, 3 }, 
-            { MatchResult.Lose, 0 } }; }
+            { MatchResult.Loss, 0 } }; }
         set { }
     }
 
@@ -85,7 +85,7 @@ public class TestTournament : IModel, ITournament
             GeneralReward GeneralReward = new GeneralReward();
             GeneralReward.Title = "WUZZUP!?";
             GeneralReward.Currency = new System.Collections.Generic.Dictionary<CurrencyType, int>();
-            GeneralReward.Currency.Add(CurrencyType.BrazilCoin, 10);
+            GeneralReward.Currency.Add(CurrencyType.Premium, 10);
             onComplete(0, GeneralReward);
         }
     }

@@ -41,9 +41,9 @@ public class TournamentMainModel : IModel, ITournament {
   /// </summary>
   private Dictionary<ActiveTournamentState, TournamentCompletionState> ActiveTournamentState_to_TournamentCompletionState = new Dictionary<ActiveTournamentState, TournamentCompletionState>() {
     { ActiveTournamentState.NotStarted, TournamentCompletionState.NotStarted_Available },
-    { ActiveTournamentState.Active, TournamentCompletionState.InProgress },
+    { ActiveTournamentState.Started, TournamentCompletionState.InProgress },
     { ActiveTournamentState.Finalizing, TournamentCompletionState.Finalizing },
-    { ActiveTournamentState.Finished, TournamentCompletionState.Finished }
+    { ActiveTournamentState.Completed, TournamentCompletionState.Finished }
   };
   #endregion
 
@@ -299,16 +299,16 @@ public class TournamentMainModel : IModel, ITournament {
       //AWARD CURRENCY
       if(ladderReward.Currency != null) {
         // Standard Currency
-        if(ladderReward.Currency.ContainsKey(CurrencyType.DOLLAR) == true && ladderReward.Currency[CurrencyType.DOLLAR] > 0) {
+        if(ladderReward.Currency.ContainsKey(CurrencyType.Standard) == true && ladderReward.Currency[CurrencyType.Standard] > 0) {
           // Named arguments are not used, so this call passes the value in the premiumCurrency
           // slot (first parameter) and the DIAMOND call below passes its value as
           // standardCurrency.
-          tierRewardsModel.Add(ladderReward.Currency[CurrencyType.DOLLAR], 0);
+          tierRewardsModel.Add(ladderReward.Currency[CurrencyType.Standard], 0);
         }
 
         // Premium Currency
-        if(ladderReward.Currency.ContainsKey(CurrencyType.DIAMOND) == true && ladderReward.Currency[CurrencyType.DIAMOND] > 0) {
-          tierRewardsModel.Add(0, ladderReward.Currency[CurrencyType.DIAMOND]);
+        if(ladderReward.Currency.ContainsKey(CurrencyType.Premium) == true && ladderReward.Currency[CurrencyType.Premium] > 0) {
+          tierRewardsModel.Add(0, ladderReward.Currency[CurrencyType.Premium]);
         }
       }
 

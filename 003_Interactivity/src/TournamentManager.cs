@@ -79,7 +79,7 @@ public class TournamentManager : IModel, ITournamentManager {
     if(Manager<GameStateManager>.Initialized == true) {
       GameStateManager transformEngine = Manager<GameStateManager>.Instance;
 
-      GameStateProxy proxy = transformEngine.GetGameStateProxy(ZendaTro.TeamType.Player);
+      GameStateProxy proxy = transformEngine.GetGameStateProxy(ZendaTro.TeamType.User);
       TournamentStates tournamentStates = proxy.GetDocument<TournamentStates>();
       TournamentTuningData tuning = transformEngine.tuning.tournament;
       string ownerTeamId = proxy.id;

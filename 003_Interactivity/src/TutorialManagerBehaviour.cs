@@ -523,7 +523,7 @@ public class TutorialManagerBehaviour : MonoBehaviour
 					UIScreen_PreMatchFlow.SetupParams    matchFlowParams   = new UIScreen_PreMatchFlow.SetupParams();
 					matchFlowParams.OpponentDifficulty = difficulty;
 					matchFlowParams.OpponentData       = matchmaker.GetMatches()[0];
-					matchFlowParams.GameType           = GameType.FriendlyMatch;
+					matchFlowParams.GameType           = GameType.INITIAL_TUTORIAL_GAME;
 					matchFlowParams.Version            = matchFlowMode;
 					preMatchflowScreen.Setup( matchFlowParams );
 					p.scriptState.waiting = false;
@@ -1117,7 +1117,7 @@ public class TutorialManagerBehaviour : MonoBehaviour
 			{
 				CurrencyData userCurrencyDict = Manager<GameStateManager>.Instance.GetGameStateProxy( TeamType.User ).user.currency;
 				int premiumBalance        = userCurrencyDict.balance [CurrencyType.Premium];
-				int standardBalance       = userCurrencyDict.balance [CurrencyType.Premium];
+				int standardBalance       = userCurrencyDict.balance [CurrencyType.Standard];
 				Dictionary<string, string> attributes = new Dictionary<string, string>();
 				attributes.Add( "premiumbalance", premiumBalance.ToString() );
 				attributes.Add( "standardbalance", standardBalance.ToString() );

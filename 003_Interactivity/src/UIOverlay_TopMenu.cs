@@ -214,18 +214,18 @@ public class UIOverlay_TopMenu : UIOverlay
         if (Manager<GameStateManager>.Initialized)
         {
             var gSM = Manager<GameStateManager>.Instance;
-            GameStateProxy _userState = gSM.GetGameStateProxy(TeamType.user);
+            GameStateProxy _userState = gSM.GetGameStateProxy(TeamType.User);
             UserData user = _userState.user;
-            int goldValue = user.currency.balance[CurrencyType.eCurrencyGold];
-            int bucksValue = user.currency.balance[CurrencyType.eCurrencyBucks];
+            int goldValue = user.currency.balance[CurrencyType.Premium];
+            int bucksValue = user.currency.balance[CurrencyType.Standard];
 
             // A new count animation starts only when a balance really changed, so repeated sync
             // events with equal values do not restart the count.
-            if (goldValue != TargetValue[CurrencyType.eCurrencyGold] || bucksValue != TargetValue[CurrencyType.eCurrencyBucks])
+            if (goldValue != TargetValue[CurrencyType.Premium] || bucksValue != TargetValue[CurrencyType.Standard])
             {
                 currencyTick = CurrencyUpdateAnimLength;
-                TargetValue[CurrencyType.eCurrencyGold] = goldValue;
-                TargetValue[CurrencyType.eCurrencyBucks] = bucksValue;
+                TargetValue[CurrencyType.Premium] = goldValue;
+                TargetValue[CurrencyType.Standard] = bucksValue;
             }
         }
     }
@@ -242,13 +242,13 @@ public class UIOverlay_TopMenu : UIOverlay
             TargetValue[currency] = value;
             DisplayValue[currency] = value;
 
-            if(currency == CurrencyType.eCurrencyGold)
+            if(currency == CurrencyType.Premium)
             {
-                CurrencyGoldText.text = DisplayValue[CurrencyType.eCurrencyGold].ToString();
+                CurrencyGoldText.text = DisplayValue[CurrencyType.Premium].ToString();
             }
-            else if (currency == CurrencyType.eCurrencyBucks)
+            else if (currency == CurrencyType.Standard)
             {
-                CurrencyBucksText.text = DisplayValue[CurrencyType.eCurrencyBucks].ToString();
+                CurrencyBucksText.text = DisplayValue[CurrencyType.Standard].ToString();
             }
 
         }
@@ -292,7 +292,7 @@ public class UIOverlay_TopMenu : UIOverlay
         }
 
 
-        if (currency == CurrencyType.eCurrencyBucks)
+        if (currency == CurrencyType.Standard)
         {
             Purchase_Effect_Bucks.Stop();
             Purchase_Effect_Bucks.Play();
@@ -302,7 +302,7 @@ public class UIOverlay_TopMenu : UIOverlay
 
             //work out the correct target
             Transform target;
-            if (currency == CurrencyType.eCurrencyGold)
+            if (currency == CurrencyType.Premium)
             {
                 target = GoldParticleTarget;
             }
@@ -314,7 +314,7 @@ public class UIOverlay_TopMenu : UIOverlay
             Purchase_Effect_Bucks.gameObject.GetComponent<ParticleSeekToTarget>().Setup(target, worldspace);
             AudioController.Play("CurrRegLoop");
         }
-        else if(currency == CurrencyType.eCurrencyGold)
+        else if(currency == CurrencyType.Premium)
         {
             Purchase_Effect_Gold.Stop();
             Purchase_Effect_Gold.Play();
@@ -324,7 +324,7 @@ public class UIOverlay_TopMenu : UIOverlay
 
             //work out the correct target
             Transform target;
-            if (currency == CurrencyType.eCurrencyGold)
+            if (currency == CurrencyType.Premium)
             {
                 target = GoldParticleTarget;
             }
@@ -346,11 +346,11 @@ public class UIOverlay_TopMenu : UIOverlay
 
         AudioController.Stop("CurrPremLoop");
         AudioController.Stop("CurrRegLoop");
-        if (currency == CurrencyType.eCurrencyBucks)
+        if (currency == CurrencyType.Standard)
         {
             AudioController.Play("CurrRegLoopStop");
         }
-        else if (currency == CurrencyType.eCurrencyGold)
+        else if (currency == CurrencyType.Premium)
         {
             AudioController.Play("CurrPremLoopStop");
         }
@@ -370,7 +370,7 @@ public class UIOverlay_TopMenu : UIOverlay
     {
         if(_debugPlayEffect)
         {
-            StartCoroutine(DoPurchaseEffect(new Vector3(0f, 0f, -100f), CurrencyType.eCurrencyGold));
+            StartCoroutine(DoPurchaseEffect(new Vector3(0f, 0f, -100f), CurrencyType.Premium));
             _debugPlayEffect = false;
         }
 
@@ -380,11 +380,11 @@ public class UIOverlay_TopMenu : UIOverlay
         if (currencyTick > 0f)
         {
             //gold
-            int goldValue = Mathf.CeilToInt(Mathf.Lerp(DisplayValue[CurrencyType.eCurrencyGold], TargetValue[CurrencyType.eCurrencyGold], ((CurrencyUpdateAnimLength - currencyTick) / CurrencyUpdateAnimLength)));
+            int goldValue = Mathf.CeilToInt(Mathf.Lerp(DisplayValue[CurrencyType.Premium], TargetValue[CurrencyType.Premium], ((CurrencyUpdateAnimLength - currencyTick) / CurrencyUpdateAnimLength)));
             CurrencyGoldText.text = goldValue.ToString();
 
             //bucks
-            int bucksValue = Mathf.CeilToInt(Mathf.Lerp(DisplayValue[CurrencyType.eCurrencyBucks], TargetValue[CurrencyType.eCurrencyBucks], ((CurrencyUpdateAnimLength - currencyTick) / CurrencyUpdateAnimLength)));
+            int bucksValue = Mathf.CeilToInt(Mathf.Lerp(DisplayValue[CurrencyType.Standard], TargetValue[CurrencyType.Standard], ((CurrencyUpdateAnimLength - currencyTick) / CurrencyUpdateAnimLength)));
             CurrencyBucksText.text = bucksValue.ToString();
 
             currencyTick -= Time.deltaTime;
@@ -396,13 +396,13 @@ public class UIOverlay_TopMenu : UIOverlay
                 currencyTick = 0;
 
                 var gSM = Manager<GameStateManager>.Instance;
-                GameStateProxy _userState = gSM.GetGameStateProxy(TeamType.user);
+                GameStateProxy _userState = gSM.GetGameStateProxy(TeamType.User);
                 UserData user = _userState.user;
-                DisplayValue[CurrencyType.eCurrencyGold] = TargetValue[CurrencyType.eCurrencyGold];
-                DisplayValue[CurrencyType.eCurrencyBucks] = TargetValue[CurrencyType.eCurrencyBucks];
+                DisplayValue[CurrencyType.Premium] = TargetValue[CurrencyType.Premium];
+                DisplayValue[CurrencyType.Standard] = TargetValue[CurrencyType.Standard];
 
-                CurrencyGoldText.text = DisplayValue[CurrencyType.eCurrencyGold].ToString();
-                CurrencyBucksText.text = DisplayValue[CurrencyType.eCurrencyBucks].ToString();
+                CurrencyGoldText.text = DisplayValue[CurrencyType.Premium].ToString();
+                CurrencyBucksText.text = DisplayValue[CurrencyType.Standard].ToString();
             }
         }
     }
@@ -455,7 +455,7 @@ public class UIOverlay_TopMenu : UIOverlay
     /// </summary>
     public EnergyBarPercentage GetEnergyBar(EnergyType etype)
     {
-        if(etype == EnergyType.eTournament)
+        if(etype == EnergyType.EventEnergy)
         {
             return UI_EventEnergyBar;
         }

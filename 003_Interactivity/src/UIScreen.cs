@@ -480,7 +480,7 @@ public class UIScreen : MonoBehaviour
     public virtual void ShowScreen(string screenName)
     {
         //iterate through all the scenes named
-        for (int i = 0; i < (int)Scenes.MAX_NUM_SCENES; i++)
+        for (int i = 0; i < (int)Scenes.Count; i++)
         {
             Scenes scene = (Scenes)i;
             if (scene.ToString().ToLower() == screenName.ToLower())

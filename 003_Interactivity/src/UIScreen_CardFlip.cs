@@ -30,11 +30,11 @@ public class UIScreen_CardFlip : UIScreen
         {
             Id = "CardFlipSetupParams";
 
-            Result = MatchResult.WIN;
+            Result = MatchResult.Win;
             PostMatchRewards = null;
 
             NextScreen  =   null;
-            Type = GameType.Friendly;
+            Type = GameType.QUICK_MATCH;
         }
 
         public string Id
@@ -196,7 +196,7 @@ public class UIScreen_CardFlip : UIScreen
 
         switch (gameType)
         {
-            case GameType.Friendly:
+            case GameType.QUICK_MATCH:
                 retAction = () =>
                 {
                     ScreenManager.Instance.ShowScreen<UIScreen_PlayMode>(DEFAULT_TRANSITION_IN, DEFAULT_TRANSITION_OUT, null, true, false, PreviousScreenBehaviour.Add);
@@ -207,7 +207,7 @@ public class UIScreen_CardFlip : UIScreen
                     }
                 };
                 break;
-            case GameType.DailyTrophy:
+            case GameType.DAILY_TROPHY:
                 retAction = () =>
                 {
                     ScreenManager.Instance.ShowScreen<UIScreen_DailyTrophy>(DEFAULT_TRANSITION_IN, DEFAULT_TRANSITION_OUT, null, true, false, PreviousScreenBehaviour.Add);
@@ -218,7 +218,7 @@ public class UIScreen_CardFlip : UIScreen
                     }
                 };
                 break;
-            case GameType.Ladder:
+            case GameType.CUP_MODE:
                 retAction = () =>
                 {
                     ScreenManager.Instance.ShowScreen<UIScreen_Ladder>(
@@ -226,7 +226,7 @@ public class UIScreen_CardFlip : UIScreen
                             DEFAULT_TRANSITION_OUT, 
                             (screen => 
                             {
-                                UIScreen_Ladder.SetupParams screenSetupParams = new UIScreen_Ladder.SetupParams(InterfaceInjector.GetInterface<ClientInterfaces.ICupViewModel>());
+                                UIScreen_Ladder.SetupParams screenSetupParams = new UIScreen_Ladder.SetupParams(InterfaceInjector.GetInterface<ICupViewModel>());
                                 screen.Setup(screenSetupParams);
                             }),
                             true,
@@ -239,7 +239,7 @@ public class UIScreen_CardFlip : UIScreen
                     }
                 };
                 break;
-            case GameType.Ranked:
+            case GameType.TOURNAMENT:
                 retAction = () =>
                 {
                     // Ranked returns to the selected tournament screen, not to a single screen
@@ -283,7 +283,7 @@ public class UIScreen_CardFlip : UIScreen
                     screenManager.ShowScreen<UIScreen_GeneralRewards>(DEFAULT_TRANSITION_IN, DEFAULT_TRANSITION_OUT, ((screen) =>
                     {
                         var gameStateManagerInstance = Manager<GameStateManager>.Instance;
-                        GameStateProxy proxy = gameStateManagerInstance.GetGameStateProxy(ZendaTro.TeamType.user);
+                        GameStateProxy proxy = gameStateManagerInstance.GetGameStateProxy(ZendaTro.TeamType.User);
                         // The bundle type is looked up by enum name in tuning, so a missing key
                         // throws when the rewards screen is set up.
                         _PostMatchRewards.BundleType = proxy.tuning.prices.RewardBundleTypes[ZendaTro.GeneralRewardBundleType.eMatchPackReward.ToString()];

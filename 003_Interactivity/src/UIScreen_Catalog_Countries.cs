@@ -23,7 +23,7 @@ public class UIScreen_Catalog_Countries : UIScreen
 	{
 		Debug.Assert(Manager<GameStateManager>.Initialized);
 		GameStateManager gsm = Manager<GameStateManager>.Instance;
-		GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.HOME);
+		GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.User);
 
     	int dataIndex = 0;
     	// Buttons are filled in enum order, then card-set order within each country. The other

@@ -106,7 +106,7 @@ public class UIScreen_Catalog_Team : UIScreen
 		HideAllProxyCards();
 
 		GameStateManager gsm = Manager<GameStateManager>.Instance;
-		GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.HOME);
+		GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.User);
 
 		// Set Texts and Stuff
 		IMG_Country.sprite = SpriteAtlasResolver.GetSprite("MainGui", _country.ToString());
@@ -276,7 +276,7 @@ public class UIScreen_Catalog_Team : UIScreen
     public static bool GetCanUnlockRewardCard(Country country, int countrySet)
     {
         GameStateManager gsm = Manager<GameStateManager>.Instance;
-        GameStateProxy gameStateProxy = gsm.GetGameStateProxy(TeamType.HOME);
+        GameStateProxy gameStateProxy = gsm.GetGameStateProxy(TeamType.User);
         bool allCardsInSet = gsm.tuning.playerdb.DoesPlayerHaveAllCardsInSet(country, countrySet, gameStateProxy);
         bool hasReward = CardCatalogRewardState.HasReward(gameStateProxy, country, countrySet);
         // Unlockable only when the set is complete and the reward has not been claimed yet. Once
@@ -407,7 +407,7 @@ public class UIScreen_Catalog_Team : UIScreen
     private void DockPlayerCards()
     {
 		GameStateManager gsm = Manager<GameStateManager>.Instance;
-		GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.HOME);
+		GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.User);
 		List<CardCatalogPlayerData> playerList = gsm.tuning.playerdb.GetAllPlayersForCountry(_country, _countrySet);
 		IList<CardCatalogPlayerData> ownedPlayers = gsm.tuning.playerdb.GroupPlayerTemplateIdsByCountry(playerProxy.collection.GetItems())[_country][_countrySet];
 
@@ -564,7 +564,7 @@ public class UIScreen_Catalog_Team : UIScreen
     private void SetCollectedText()
     {
         GameStateManager gsm = Manager<GameStateManager>.Instance;
-        GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.HOME);
+        GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.User);
         int totalCards;
         int collectedCards;
         TMP_CollectedAmount.text = gsm.tuning.playerdb.GetCardCollectedDisplayText(playerProxy, _country, _countrySet, out totalCards, out collectedCards);
@@ -573,7 +573,7 @@ public class UIScreen_Catalog_Team : UIScreen
     private void UpdateLockEnabledState()
     {
         GameStateManager gsm = Manager<GameStateManager>.Instance;
-        GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.HOME);
+        GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.User);
         bool hasReward = CardCatalogRewardState.HasReward(playerProxy, _country, _countrySet);
         rewardLock.SetActive(!hasReward);
     }

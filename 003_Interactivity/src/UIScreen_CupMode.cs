@@ -156,20 +156,20 @@ public class UIScreen_CupMode : UIScreen
 			var restartCost = gameStateManager.tuning.cupmode.Setup.Snapshot.RestartCost;
 			// Oil with value -1 means "no cost found"; coins take priority over cash when both are
 			// above zero.
-			var currencyType = ZendaTro.CurrencyType.Oil;
+			var currencyType = ZendaTro.CurrencyType.Count;
 			var currencyValue = -1;
-			if(restartCost.currencyCost[CurrencyType.Coins] > 0)
+			if(restartCost.currencyCost[CurrencyType.Standard] > 0)
 			{
-				currencyType = ZendaTro.CurrencyType.Coins;
-				currencyValue = restartCost.currencyCost[CurrencyType.Coins];
+				currencyType = ZendaTro.CurrencyType.Standard;
+				currencyValue = restartCost.currencyCost[CurrencyType.Standard];
 			}
-			else if(restartCost.currencyCost[CurrencyType.Cash] > 0)
+			else if(restartCost.currencyCost[CurrencyType.Premium] > 0)
 			{
-				currencyType = ZendaTro.CurrencyType.Cash;
-				currencyValue = restartCost.currencyCost[CurrencyType.Cash];
+				currencyType = ZendaTro.CurrencyType.Premium;
+				currencyValue = restartCost.currencyCost[CurrencyType.Premium];
 			}
 
-			if(currencyValue > 0 && currencyType != ZendaTro.CurrencyType.Oil)
+			if(currencyValue > 0 && currencyType != ZendaTro.CurrencyType.Count)
 			{
 				// The dialog receives the coroutine method and runs it only once the player
 				// accepts the cost.

@@ -132,7 +132,7 @@ public class UIScreen_Customize : UIScreen
 	public void UpdateTexture()
 	{
         var gameManager = dalnevex.soccer.GameStateManager.Instance;
-		var team = gameManager.GetGameStateProxy(ZendaTro.TeamType.Player).userTeam;
+		var team = gameManager.GetGameStateProxy(ZendaTro.TeamType.User).userTeam;
 		Texture2D texture = TeamTextureWrangler.getLocalTeamTexture(team.textureId, team.paletteId, gameManager.tuning.texturedb);
 		if(texture != null)
 		{
@@ -165,7 +165,7 @@ public class UIScreen_Customize : UIScreen
 		{
 			initialized = true;
             var gameManager = dalnevex.soccer.GameStateManager.Instance;
-            ZendaTro.TeamData userTeam = gameManager.GetGameStateProxy(ZendaTro.TeamType.Player).userTeam;
+            ZendaTro.TeamData userTeam = gameManager.GetGameStateProxy(ZendaTro.TeamType.User).userTeam;
 			teamName.text = userTeam.name;
 
 		if(!TutorialManagerBehaviour.IsTutorialComplete("PostMatch_B_2"))
@@ -198,10 +198,10 @@ public class UIScreen_Customize : UIScreen
 			int index = Random.Range(0, players.Count);
 			string playerId = players[index];
             var gameManager = dalnevex.soccer.GameStateManager.Instance;
-			ZendaTro.GameStateProxy state = gameManager.GetGameStateProxy(ZendaTro.TeamType.Player);
+			ZendaTro.GameStateProxy state = gameManager.GetGameStateProxy(ZendaTro.TeamType.User);
 			data = state.players[playerId];
 		}
-		while(data.role == ZendaTro.PlayerRole.Goalie);
+		while(data.role == ZendaTro.PlayerRole.KPR);
 		characterModelTemplateId = data.templateId;
 		CharacterModelManagerBehaviour.Instance.Load(characterModelTemplateId, 0, (cData) => {
 			var loadData = (cData as CharacterModelManagerBehaviour.LoadData);

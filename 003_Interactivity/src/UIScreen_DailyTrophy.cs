@@ -454,7 +454,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                         result.rewards.Insert(0, new GeneralReward()
                         {
                             Title = TTRewardTitle,
-                            TrophyType = TrophyRewardType.Pro_Gold,
+                            TrophyType = TrophyRewardType.Gold,
                         });
                     }
                     else
@@ -462,7 +462,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                         result.rewards.Insert(0, new GeneralReward()
                         {
                             Title = ITRewardTitle,
-                            TrophyType = TrophyRewardType.Intro_Gold
+                            TrophyType = TrophyRewardType.RookieGold
                         });
                     }
                     break;
@@ -472,7 +472,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                         result.rewards.Insert(0, new GeneralReward()
                         {
                             Title = TTRewardTitle,
-                            TrophyType = TrophyRewardType.Pro_Silver,
+                            TrophyType = TrophyRewardType.Silver,
                         });
                     }
                     else
@@ -480,7 +480,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                         result.rewards.Insert(0, new GeneralReward()
                         {
                             Title = ITRewardTitle,
-                            TrophyType = TrophyRewardType.Intro_Silver
+                            TrophyType = TrophyRewardType.RookieSilver
                         });
                     }
                     break;
@@ -490,7 +490,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                         result.rewards.Insert(0, new GeneralReward()
                         {
                             Title = TTRewardTitle,
-                            TrophyType = TrophyRewardType.Pro_Bronze,
+                            TrophyType = TrophyRewardType.Bronze,
                         });
                     }
                     else
@@ -498,7 +498,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                         result.rewards.Insert(0, new GeneralReward()
                         {
                             Title = ITRewardTitle,
-                            TrophyType = TrophyRewardType.Intro_Bronze
+                            TrophyType = TrophyRewardType.RookieBronze
                         });
                     }
                     break;

@@ -32,7 +32,7 @@ public class UIScreen_GeneralRewards : UIScreen
     bool _IsCurrentRewardClaimed = false;
     bool _IsCurrentBundleClaimed = false;
 
-    ItemRank _HighestRankPlayerCard = ItemRank.Undefined;
+    ItemRank _HighestRankPlayerCard = ItemRank.None;
 
     bool _IsScreenShown = false;
     bool _IsBonusIncluded = false;
@@ -108,7 +108,7 @@ public class UIScreen_GeneralRewards : UIScreen
         if (_NextScreen != null)
         {
             var gsm = Manager<GameStateManager>.Instance;
-            var proxy = gsm.GetGameStateProxy(TeamType.UserTeam);
+            var proxy = gsm.GetGameStateProxy(TeamType.User);
             var team = proxy.userTeam;
 
             // Added "gamesPlayedWhenInterstialViewed" variable to avoid checking advertisement 
@@ -233,7 +233,7 @@ public class UIScreen_GeneralRewards : UIScreen
         switch (_HighestRankPlayerCard)
         {
             // no player cards - no specialized FX to play
-            case ItemRank.Undefined:
+            case ItemRank.None:
                 if (currentReward.Currency != null)
                 {
                     if (currentReward.Currency.ContainsKey(CurrencyType.Premium))
@@ -278,47 +278,47 @@ public class UIScreen_GeneralRewards : UIScreen
 
                 break;
             // Play Bronze player and class card FX for all bronze rank player cards in new packs
-            case ItemRank.Rank01_Bronze:
+            case ItemRank.Bronze:
                 PlayEffects(RewardViewManager.BronzePlayerEffects);
                 AudioController.Play("GetCardClassLow");
                 break;
             // Play Silver player and class card FX for all silver rank player cards in new packs
-            case ItemRank.Rank02_Silver:
+            case ItemRank.Silver:
                 PlayEffects(RewardViewManager.SilverPlayerEffects);
                 AudioController.Play("GetCardClassLow");
                 break;
             // Play Gold player and class card FX for all gold rank player cards in new packs
-            case ItemRank.Rank03_Gold:
+            case ItemRank.Gold:
                 PlayEffects(RewardViewManager.GoldPlayerEffects);
                 AudioController.Play("GetCardClassLow");
                 break;
             // Play Platinum player and class card FX for all platinum rank player cards in new packs
-            case ItemRank.Rank04_Platinum:
+            case ItemRank.Platinum:
                 PlayEffects(RewardViewManager.PlatinumPlayerEffects);
                 AudioController.Play("GetCardClassMed");
                 AudioController.Play("GetCardClassMedCheer");
                 break;
             // Play All-Star player and class card FX for all all-star rank player cards in new packs
-            case ItemRank.Rank05_AllStar:
+            case ItemRank.AllStar:
                 PlayEffects(RewardViewManager.AllStarPlayerEffects);
                 AudioController.Play("GetCardClassMed");
                 AudioController.Play("GetCardClassMedCheer");
                 break;
             // Play Super Star player and class card FX for all super star rank player cards in new packs
-            case ItemRank.Rank06_SuperStar:
+            case ItemRank.Superstar:
                 PlayEffects(RewardViewManager.SuperStarPlayerEffects);
                 AudioController.Play("GetCardClassMed");
                 AudioController.Play("GetCardClassMedCheer");
                 break;
             // Play Champion player and class card FX for all champion rank player cards in new packs
-            case ItemRank.Rank07_Champion:
+            case ItemRank.Champion:
                 PlayEffects(RewardViewManager.ChampionPlayerEffects);
                 AudioController.Play("GetCardClassHigh");
                 AudioController.Play("GetCardClassHighCheer");
                 break;
 
             // Play Legend player and class card FX for all legend rank player cards in new packs
-            case ItemRank.Rank08_Legend:
+            case ItemRank.Legend:
                 PlayEffects(RewardViewManager.LegendPlayerEffects);
                 AudioController.Play("GetCardClassHigh");
                 AudioController.Play("GetCardClassHighCheer");
@@ -390,7 +390,7 @@ public class UIScreen_GeneralRewards : UIScreen
     /// </summary>
     void FindHighestRankPlayerCard(List<PlayerData> players)
     {
-        _HighestRankPlayerCard = ItemRank.Undefined;
+        _HighestRankPlayerCard = ItemRank.None;
 
         if (players == null)
         {

@@ -48,7 +48,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
         reward.Title = "Samll Amount Gold";
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 10;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 10;
         ShowReward(reward);
     }
 
@@ -56,7 +56,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     {
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 100;
         reward.Title = "Medium Amount Gold";
         ShowReward(reward);
     }
@@ -65,7 +65,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     {
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 1000;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 1000;
         reward.Title = "Large Amount Gold";
         ShowReward(reward);
     }
@@ -74,7 +74,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     {
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Money] = 10;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 10;
         reward.Title = "Samll Amount Money";
         ShowReward(reward);
     }
@@ -83,7 +83,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     {
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Money] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 100;
         reward.Title = "Medium Amount Money";
         ShowReward(reward);
     }
@@ -92,7 +92,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     {
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Money] = 1000;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 1000;
         reward.Title = "Large Amount Money";
         ShowReward(reward);
     }
@@ -163,7 +163,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
 
     public void OnClickSuperStarPlayer()
     {
-        CreateAndShowPlayer(ZendaTro.ItemRank.SuperStar);
+        CreateAndShowPlayer(ZendaTro.ItemRank.Superstar);
     }
 
     public void OnClickBronzeCardPack()
@@ -205,8 +205,8 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Title = "Gold & Money";
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 100;
-        reward.Currency[ZendaTro.CurrencyType.Money] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 100;
         ShowReward(reward);
     }
 
@@ -216,8 +216,8 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         // The title counts items shown: Gold, Money and one Gold-rank card make 3.
         reward.Title = "3 Rewards";
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 100;
-        reward.Currency[ZendaTro.CurrencyType.Money] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 100;
 
         ZendaTro.ApiParams p = NewApiParams();
 
@@ -236,8 +236,8 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     {
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 100;
-        reward.Currency[ZendaTro.CurrencyType.Money] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 100;
 
         ZendaTro.ApiParams p = NewApiParams();
         ZendaTro.ItemRank rank = p.r.DiscretePDF<ZendaTro.ItemRank>(CreateRank(ZendaTro.ItemRank.Bronze), 1)[0];
@@ -262,8 +262,8 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     {
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 100;
-        reward.Currency[ZendaTro.CurrencyType.Money] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 100;
         ZendaTro.ApiParams p = NewApiParams();
         ZendaTro.ItemRank rank = p.r.DiscretePDF<ZendaTro.ItemRank>(CreateRank(ZendaTro.ItemRank.Bronze), 1)[0];
         
@@ -296,19 +296,19 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Title = "First Rewards";
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 10000;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 10000;
 
         ZendaTro.GeneralReward reward2 = new ZendaTro.GeneralReward();
         reward2.Title = "Second Rewards";
         reward2.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward2.Currency[ZendaTro.CurrencyType.Gold] = 1000;
-        reward2.Currency[ZendaTro.CurrencyType.Money] = 1000;
+        reward2.Currency[ZendaTro.CurrencyType.Premium] = 1000;
+        reward2.Currency[ZendaTro.CurrencyType.Standard] = 1000;
 
         ZendaTro.GeneralReward reward3 = new ZendaTro.GeneralReward();
         reward3.Title = "3rd Rewards";
         reward3.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward3.Currency[ZendaTro.CurrencyType.Gold] = 1000;
-        reward3.Currency[ZendaTro.CurrencyType.Money] = 1000;
+        reward3.Currency[ZendaTro.CurrencyType.Premium] = 1000;
+        reward3.Currency[ZendaTro.CurrencyType.Standard] = 1000;
 
         ZendaTro.ApiParams p = NewApiParams();
 
@@ -357,7 +357,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Title = "Energy";
         reward.Energy = new Dictionary<ZendaTro.EnergyType, int>();
-        reward.Energy[ZendaTro.EnergyType.Pass] = 1;
+        reward.Energy[ZendaTro.EnergyType.GameEnergy] = 1;
         ShowReward(reward);
     }
     /// <summary>
@@ -369,7 +369,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Title = "Energy";
         reward.Energy = new Dictionary<ZendaTro.EnergyType, int>();
-        reward.Energy[ZendaTro.EnergyType.Match] = 2;
+        reward.Energy[ZendaTro.EnergyType.EventEnergy] = 2;
         ShowReward(reward);
     }
 
@@ -382,7 +382,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         var eventData = new Sky.ThirdPartyRewardEventData();
         var g = new ZendaTro.CurrencyRewardData();
         g.Reward = new ZendaTro.CurrencyDict();
-        g.Reward.Add(ZendaTro.CurrencyType.Gold, 10);
+        g.Reward.Add(ZendaTro.CurrencyType.Premium, 10);
         g.RewardType = ZendaTro.RewardType.Currency;
         eventData.Reward = g;
         // The same eventData object is reused. Its Reward is overwritten after each handler call,
@@ -391,7 +391,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         
         var m = new ZendaTro.CurrencyRewardData();
         m.Reward = new ZendaTro.CurrencyDict();
-        m.Reward.Add(ZendaTro.CurrencyType.Money, 10);
+        m.Reward.Add(ZendaTro.CurrencyType.Standard, 10);
         m.RewardType = ZendaTro.RewardType.Currency;
         eventData.Reward = m;
         Sky.LongLivedConnection.HandleThirdPartyRewardEvent(eventData);
@@ -400,7 +400,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         e.RewardType = ZendaTro.RewardType.Energy;
         // e.Reward is not assigned here, so this line depends on EnergyRewardData having created
         // its Reward already.
-        e.Reward.EnergyType = ZendaTro.EnergyType.Pass;
+        e.Reward.EnergyType = ZendaTro.EnergyType.GameEnergy;
         e.Reward.EnergyIncrement = 2;
         eventData.Reward = e;
         
@@ -411,7 +411,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Title = "Energy Extension";
         reward.EnergyExtension = new Dictionary<ZendaTro.EnergyType, int>();
-        reward.EnergyExtension[ZendaTro.EnergyType.Pass] = 1;
+        reward.EnergyExtension[ZendaTro.EnergyType.GameEnergy] = 1;
         ShowReward(reward);
     }
     /// <summary>
@@ -423,7 +423,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
         reward.Title = "Energy Extension";
         reward.EnergyExtension = new Dictionary<ZendaTro.EnergyType, int>();
-        reward.EnergyExtension[ZendaTro.EnergyType.Match] = 1;
+        reward.EnergyExtension[ZendaTro.EnergyType.EventEnergy] = 1;
         ShowReward(reward);
     }
 
@@ -439,8 +439,8 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         reward.CardPackType = ZendaTro.GeneralRewardCardPackType.BonusCardPack;
 
         reward.Currency = new Dictionary<ZendaTro.CurrencyType, int>();
-        reward.Currency[ZendaTro.CurrencyType.Gold] = 100;
-        reward.Currency[ZendaTro.CurrencyType.Money] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Premium] = 100;
+        reward.Currency[ZendaTro.CurrencyType.Standard] = 100;
         
         ZendaTro.ApiParams p = NewApiParams();
         ZendaTro.ItemRank rank = p.r.DiscretePDF<ZendaTro.ItemRank>(CreateRank(ZendaTro.ItemRank.Bronze), 1)[0];
@@ -467,7 +467,7 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
     public void OnClickCupTrophy()
     {
       ZendaTro.GeneralReward reward = new ZendaTro.GeneralReward();
-      reward.TrophyType = ZendaTro.TrophyRewardType.CupTrophy;
+      reward.TrophyType = ZendaTro.TrophyRewardType.Cup;
       // The model name is passed as a literal string, so it must match an asset name the popup can
       // load.
       reward.TrophyModelName = "CupGroup_3Lions_Cup";

@@ -346,7 +346,7 @@ public class UIScreen_Ladder : UIScreen
 			ChampionName.text = _MyTeamName;
 
 			GeneralReward trophyReward = new GeneralReward();
-			trophyReward.TrophyType = TrophyRewardType.Cup_Mode;
+			trophyReward.TrophyType = TrophyRewardType.Cup;
 			trophyReward.TrophyModelName = _CupData.Data.TrophyInfo.ModelName;
 
 			string CupWinSentence = I2.Loc.LocalizationManager.GetTermTranslation("Tournaments/FE_EVENTS_PLAYER_WIN", false);
@@ -410,11 +410,11 @@ public class UIScreen_Ladder : UIScreen
 		if (RestartCostText != null)
 		{
 			MatchInfoData info = _ViewModel.GetRestartCost();
-			if (info.currencyCost.ContainsKey(CurrencyType.C1))
+			if (info.currencyCost.ContainsKey(CurrencyType.Premium))
 			{
 				// The cost is only shown when priced in C1; otherwise the whole cost container is
 				// hidden.
-				RestartCostText.text = _ViewModel.GetRestartCost().currencyCost[CurrencyType.C1].ToString();
+				RestartCostText.text = _ViewModel.GetRestartCost().currencyCost[CurrencyType.Premium].ToString();
 			}
 			else if (RestartCostContainer != null)
 			{
@@ -543,7 +543,7 @@ public class UIScreen_Ladder : UIScreen
 				UIScreen_PreMatchFlow.SetupParams setupParams = new UIScreen_PreMatchFlow.SetupParams ();
 				setupParams.OpponentDifficulty = nextMatch.OpponentDifficulty;
 				setupParams.OpponentData = nextMatch.OpponentData;
-				setupParams.GameType = GameType.CUP;
+				setupParams.GameType = GameType.CUP_MODE;
 				setupParams.CupData = new UIScreen_PreMatchFlow.SetupParams.CupModeData ();
 				setupParams.CupData.Set (nextMatch);
 				preMatchflowScreen.Setup (setupParams);

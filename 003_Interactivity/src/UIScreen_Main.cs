@@ -160,13 +160,13 @@ public class UIScreen_Main : UIScreen
         switch (ScreenState)
         {
             case MainScreenState.DailyTrophy:
-                DailyTrophyState dailyTrophyState = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.Player).GetDocument<DailyTrophyState>();
+                DailyTrophyState dailyTrophyState = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.User).GetDocument<DailyTrophyState>();
                 string displayName = "DailyTrophy";
                 if (dailyTrophyState != null)
                 {
                     switch (dailyTrophyState.dailyTrophyType)
                     {
-                        case DailyTrophyType.Beginner:
+                        case DailyTrophyType.Intro:
                             displayName = "BeginnerTrophy";
                             break;
                         case DailyTrophyType.Pro:
@@ -193,7 +193,7 @@ public class UIScreen_Main : UIScreen
 	public override IEnumerator Initialize ()
     {
         GameStateManager gsm = GameStateManager.Instance;
-        GameStateProxy proxy = gsm.GetGameStateProxy(ZendaTro.TeamType.Player);
+        GameStateProxy proxy = gsm.GetGameStateProxy(ZendaTro.TeamType.User);
 		TeamData team = proxy.userTeam;
 
         IEnumerable<PlayerData> activePlayerData = proxy.players.All.Select(x => x).
@@ -277,7 +277,7 @@ public class UIScreen_Main : UIScreen
         }
 
         TeamRating.gameObject.SetActive (true);
-        TeamRating.SetRatingLabelValue(gsm.GetGameStateProxy(ZendaTro.TeamType.Player), true);
+        TeamRating.SetRatingLabelValue(gsm.GetGameStateProxy(ZendaTro.TeamType.User), true);
         RecordText.text = team.record.ToString();
 
         CardCatalogBadge.Set(BadgeManagerBehaviour.Instance.GetHaveNewPlayers());
@@ -373,7 +373,7 @@ public class UIScreen_Main : UIScreen
         // button being hidden in Manage mode, where the data is null.
         int energyCost = matchData.energyCost;
         GameStateManager gsm = GameStateManager.Instance;
-        bool hasEnoughEnergy = EnergyData.CheckSufficientEnergy(gsm.GetGameStateProxy(ZendaTro.TeamType.Player), matchData.energyType, energyCost);
+        bool hasEnoughEnergy = EnergyData.CheckSufficientEnergy(gsm.GetGameStateProxy(ZendaTro.TeamType.User), matchData.energyType, energyCost);
     
 		if (!hasEnoughEnergy) 
 		{
@@ -424,7 +424,7 @@ public class UIScreen_Main : UIScreen
         // search for daily challenge
         ScreenManager.Instance.ShowScreen<UIOverlay_FindOpponents>(DEFAULT_TRANSITION_IN, DEFAULT_TRANSITION_OUT, findOpponentsScreen =>
         {
-            GameStateProxy proxy = gsm.GetGameStateProxy(ZendaTro.TeamType.Player);
+            GameStateProxy proxy = gsm.GetGameStateProxy(ZendaTro.TeamType.User);
             DailyTrophyState state = proxy.GetDocument<DailyTrophyState>();
             string diff = proxy.tuning.dailytrophy.Matchmaking[state.dailyTrophyType].Difficulty;
 
@@ -439,7 +439,7 @@ public class UIScreen_Main : UIScreen
                     // Takes the first match without a count check, so the matchmaker must return
                     // at least one opponent before calling CloseCallback.
                     preMatchSetup.OpponentData = matchmaker.GetMatches()[0];
-                    preMatchSetup.GameType = GameType.DailyTrophy;
+                    preMatchSetup.GameType = GameType.DAILY_TROPHY;
                     preMatchSetup.OpponentDifficulty = diff;
 
                     preMatchflowScreen.Setup(preMatchSetup);
@@ -467,7 +467,7 @@ public class UIScreen_Main : UIScreen
             {
                 UIScreen_PreMatchFlow.SetupParams preMatchSetup = new UIScreen_PreMatchFlow.SetupParams();
                 preMatchSetup.OpponentData = initParams.OpponentData;
-                preMatchSetup.GameType = GameType.Cup;
+                preMatchSetup.GameType = GameType.CUP_MODE;
                 preMatchSetup.OpponentDifficulty = initParams.OpponentDifficulty;
 
                 preMatchSetup.CupData = new UIScreen_PreMatchFlow.SetupParams.CupModeData();
@@ -489,10 +489,10 @@ public class UIScreen_Main : UIScreen
         ScreenManager.Instance.ShowScreen<UIOverlay_FindOpponents>(DEFAULT_TRANSITION_IN, DEFAULT_TRANSITION_OUT, findOpponentsScreen =>
         {
             string tournamentId = TournamentManager.Instance().SelectedTournament.Id;
-            GameStateProxy proxy = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.Player);
+            GameStateProxy proxy = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.User);
 
             // Show waiting for opponent screen
-            UIOverlay_FindOpponents.SetupParams findOpponentsParams = new UIOverlay_FindOpponents.SetupParams(ServerMatchmaker.Start(proxy.id, 1, GameType.Events, tournamentId));
+            UIOverlay_FindOpponents.SetupParams findOpponentsParams = new UIOverlay_FindOpponents.SetupParams(ServerMatchmaker.Start(proxy.id, 1, GameType.TOURNAMENT, tournamentId));
             findOpponentsParams.CloseCallback = matchmaker =>
             {
                 IList<GameStateData> opponents = matchmaker.GetMatches();
@@ -502,7 +502,7 @@ public class UIScreen_Main : UIScreen
                 {
                     UIScreen_PreMatchFlow.SetupParams preMatchSetup = new UIScreen_PreMatchFlow.SetupParams();
                     preMatchSetup.OpponentData = opponents[0];
-                    preMatchSetup.GameType = GameType.Events;
+                    preMatchSetup.GameType = GameType.TOURNAMENT;
                     preMatchSetup.OpponentDifficulty = "Random";
                     preMatchSetup.TournData = new UIScreen_PreMatchFlow.SetupParams.TournamentData();
                     preMatchSetup.TournData.id = tournamentId;
@@ -607,14 +607,14 @@ public class UIScreen_Main : UIScreen
 	public override void OnTransitionInComplete()
 	{
         logo.AssignLocalPlayerColorSet();
-        GameStateProxy proxy = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.Player);
+        GameStateProxy proxy = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.User);
         // The team name is only set when the proxy exists, but the next statement asks for the
         // same proxy again without a null check.
         if(proxy != null)
             TeamName.text = proxy.userTeam.name;
      
 
-        DailyTrophyState state = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.Player).GetDocument<DailyTrophyState>();
+        DailyTrophyState state = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.User).GetDocument<DailyTrophyState>();
         if (ScreenState == MainScreenState.DailyTrophy && state != null)
         {
             // The time ticker refreshes the countdown every second; the flip callback runs every 5
@@ -624,7 +624,7 @@ public class UIScreen_Main : UIScreen
 
             switch (state.dailyTrophyType)
             {
-                case DailyTrophyType.Beginner:
+                case DailyTrophyType.Intro:
                     GoldenTrophyElement.SetActive(false);
                     BronzeTrophyElement.SetActive(true);
                     break;
@@ -739,7 +739,7 @@ public class UIScreen_Main : UIScreen
 
         public bool Activate( TeamData team, ref TextMeshProUGUI recordText)
         {
-            DailyTrophyState state = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.Player).GetDocument<DailyTrophyState>();
+            DailyTrophyState state = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.User).GetDocument<DailyTrophyState>();
 
             bool shouldStillRun = state != null;
             if(shouldStillRun)
@@ -768,8 +768,8 @@ public class UIScreen_Main : UIScreen
                 int wins = 0;
                 switch (state.dailyTrophyType)
                 {
-                    case DailyTrophyType.Beginner:
-                        wins = team.dailyTrophyAlltime[DailyTrophyType.Beginner].Wins;
+                    case DailyTrophyType.Intro:
+                        wins = team.dailyTrophyAlltime[DailyTrophyType.Intro].Wins;
                         break;
                     case DailyTrophyType.Pro:
                         wins = team.dailyTrophyAlltime[DailyTrophyType.Pro].Wins;
@@ -788,7 +788,7 @@ public class UIScreen_Main : UIScreen
 
         public bool FlipTrophyTimeGames()
         {
-            DailyTrophyState state = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.Player).GetDocument<DailyTrophyState>();
+            DailyTrophyState state = GameStateManager.Instance.GetGameStateProxy(ZendaTro.TeamType.User).GetDocument<DailyTrophyState>();
 
             // Returns false once the trophy is complete or its state is gone; the caller then
             // cancels both repeating callbacks.

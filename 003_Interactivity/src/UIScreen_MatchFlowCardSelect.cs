@@ -185,7 +185,7 @@ private readonly CardTypes.CardInitParams _cardInitParams = new CardTypes.CardIn
     _momentIndex = 0;
 
     GameStateProxy opponentProxy = gsm.GetGameStateProxy(TeamType.Opponent);
-    GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.Home);
+    GameStateProxy playerProxy = gsm.GetGameStateProxy(TeamType.User);
 
     _selectState.Reset();
 
@@ -278,7 +278,7 @@ private readonly CardTypes.CardInitParams _cardInitParams = new CardTypes.CardIn
 
         // Goalkeeper cards after the first moment start disabled once the SelectPlayer_1 tutorial
         // is done. StartCardShake and StopCardShake toggle them later.
-        if (i != 0 && _presentationData[i].GetPlayerData().role == PlayerRole.Goalkeeper)
+        if (i != 0 && _presentationData[i].GetPlayerData().role == PlayerRole.KPR)
         {
           if (TutorialManagerBehaviour.IsTutorialComplete("SelectPlayer_1"))
           {
@@ -352,7 +352,7 @@ private readonly CardTypes.CardInitParams _cardInitParams = new CardTypes.CardIn
   {
     // If the current moment is a goalkeeper one, later cards that were disabled are enabled again.
     // Otherwise only the selectable wobble stops.
-    bool doActive = this._presentationData[_momentIndex].GetPlayerData().role == PlayerRole.Goalkeeper;
+    bool doActive = this._presentationData[_momentIndex].GetPlayerData().role == PlayerRole.KPR;
 
     for (int i = _momentIndex; i < _presentationData.Length; ++i)
     {
@@ -362,7 +362,7 @@ private readonly CardTypes.CardInitParams _cardInitParams = new CardTypes.CardIn
       {
         _presentationData[i].SetCardsEnabled(true, true);
       }
-      else if (_presentationData[i].GetPlayerData().role != PlayerRole.Goalkeeper)
+      else if (_presentationData[i].GetPlayerData().role != PlayerRole.KPR)
       {
         _presentationData[i].animation.Stop("CardSelect_CardSelectable");
       }
@@ -375,7 +375,7 @@ private readonly CardTypes.CardInitParams _cardInitParams = new CardTypes.CardIn
     // for it wobble.
     MatchFlowData.MomentRule rule = MatchFlowBehaviour.GetMatchFlowData().MomentRules[_states[_momentIndex].Moment];
 
-    bool doActive = this._presentationData[_momentIndex].GetPlayerData().role == PlayerRole.Goalkeeper;
+    bool doActive = this._presentationData[_momentIndex].GetPlayerData().role == PlayerRole.KPR;
 
     for (int i = _momentIndex + 1; i < _presentationData.Length; ++i)
     {
@@ -816,7 +816,7 @@ private void EnableAllLockedCards()
   {
     MatchFlowData matchFlowData = MatchFlowBehaviour.GetMatchFlowData();
 
-    MatchFlowData.Moment m = MatchFlowData.Moment.NumMoments;
+    MatchFlowData.Moment m = MatchFlowData.Moment.Count;
     bool again = true;
 
     do
@@ -835,12 +835,12 @@ private void EnableAllLockedCards()
         // BlockShot is also rejected while fewer Save moments remain than defensive slots. For
         // example, with 2 max saves and 1 used, 1 save remains; with 4 max defensive and 1 used, 3
         // remain, so BlockShot is redrawn and the rest of the defensive slots are kept for saves.
-        again |= m == MatchFlowData.Moment.BlockShot && (dbgRemainingSaves < dbgRemainingDef);
+        again |= m == MatchFlowData.Moment.Defend && (dbgRemainingSaves < dbgRemainingDef);
     } while (again);
 
     // The debug override and the tutorial order replace the drawn moment after the cap checks, so
     // a forced moment can push the counters past their maximums.
-    if (_selectState.OverrideMomentDbg != MatchFlowData.Moment.NumMoments)
+    if (_selectState.OverrideMomentDbg != MatchFlowData.Moment.Count)
     {
       m = _selectState.OverrideMomentDbg;
     }
@@ -877,7 +877,7 @@ private void EnableAllLockedCards()
   {
     MatchFlowData matchFlowData = MatchFlowBehaviour.GetMatchFlowData();
 
-    MatchFlowData.Moment m = MatchFlowData.Moment.NumMoments;
+    MatchFlowData.Moment m = MatchFlowData.Moment.Count;
     // Whether an opponent keeper is already used decides the overtime order. Shoot is allowed only
     // before that and KeeperShot only after it.
     bool once = this.FindIfOpponentKeeperUsed();
@@ -891,7 +891,7 @@ private void EnableAllLockedCards()
       again = MatchFlowData.GetIsDefensiveMoment(m);
         again |= m == MatchFlowData.Moment.Shoot && _selectState.ShootCount >= matchFlowData.MaxShotMomentCount; // no more than the allowed number of shots
         again |= m == MatchFlowData.Moment.Shoot && once; // So I can only have 1 Player v Keeper
-        again |= m == MatchFlowData.Moment.KeeperShot && !once; // which has to Happen before a Keeper v Keeper
+        again |= m == MatchFlowData.Moment.Save && !once; // which has to Happen before a Keeper v Keeper
     } while (again);
 
     return m;
@@ -902,7 +902,7 @@ private void EnableAllLockedCards()
     bool found = false;
     for (int i = 0; i < _selectState.UsedOpponents.Count; ++i)
     {
-      if (_selectState.UsedOpponents[i].role == PlayerRole.Goalkeeper)
+      if (_selectState.UsedOpponents[i].role == PlayerRole.KPR)
       {
         found = true;
         break;
@@ -927,7 +927,7 @@ private void EnableAllLockedCards()
       public List<PlayerData> AvailableOpponents = new List<PlayerData>();
       public List<PlayerData> UsedPlayers = new List<PlayerData>();
       public List<PlayerData> UsedOpponents = new List<PlayerData>();
-    public MatchFlowData.Moment OverrideMomentDbg = MatchFlowData.Moment.NumMoments;
+    public MatchFlowData.Moment OverrideMomentDbg = MatchFlowData.Moment.Count;
     public List<PlayerData> PlayerTeam = new List<PlayerData>();
     public List<PlayerData> OpponentTeam = new List<PlayerData>();
 
@@ -936,7 +936,7 @@ private void EnableAllLockedCards()
       MatchFlowBehaviour matchflowData = MatchFlowBehaviour.Instance;
 
       // Both teams must exist before rosters are built from them.
-      for (int teamIndex = 0; teamIndex < (int)TeamType.NumTypes; ++teamIndex)
+      for (int teamIndex = 0; teamIndex < (int)TeamType.SIZE; ++teamIndex)
       {
         TeamType team = (TeamType)teamIndex;
         Debug.Assert(matchflowData.GetTeam(team) != null, "Invalid " + team.ToString() + " team.  Call MatchFlowBehaviour.FindOpponent first.");
@@ -947,13 +947,13 @@ private void EnableAllLockedCards()
       RegulationOffensiveCount = 0;
       RegulationDefensiveCount = 0;
 
-      AvailablePlayers = MatchFlowUtil.CreateMatchFlowRoster(matchflowData.GetTeam(TeamType.Home));
+      AvailablePlayers = MatchFlowUtil.CreateMatchFlowRoster(matchflowData.GetTeam(TeamType.User));
       AvailableOpponents = MatchFlowUtil.CreateMatchFlowRoster(matchflowData.GetTeam(TeamType.Opponent));
 
       UsedPlayers.Clear();
       UsedOpponents.Clear();
 
-      OverrideMomentDbg = MatchFlowData.Moment.NumMoments;
+      OverrideMomentDbg = MatchFlowData.Moment.Count;
 
       PlayerTeam.Clear();
       // PlayerTeam and OpponentTeam keep the full rosters, unaffected by the removals during

@@ -117,7 +117,7 @@ public class UIScreen_Options : UIScreen
         SetMusicAndSFXButtonsState();
 
         GameStateManager gameStateManager = GameStateManager.Instance;
-        var gameStateProxy = gameStateManager.GetGameStateProxy(ZendaTro.TeamType.USER);
+        var gameStateProxy = gameStateManager.GetGameStateProxy(ZendaTro.TeamType.User);
 
         // The team code is shown only when a user and a private code exist; otherwise the widget
         // keeps its previous text.

@@ -268,7 +268,7 @@ public class UIScreen_PlayerInfo : UIScreen
 
     public override void OnPreviousScreenTransitionedOut()
     {
-        GameStateProxy gameState = GameStateManager.Instance.GetGameStateProxy(TeamType.USER);
+        GameStateProxy gameState = GameStateManager.Instance.GetGameStateProxy(TeamType.User);
         IEnumerable<PlayerData> players = from x in gameState.players.All select x;
         PlayerData highlightedData = null;
         if (_selectedCard != null)
@@ -328,7 +328,7 @@ public class UIScreen_PlayerInfo : UIScreen
         UpateSelectedCard(playerCard);
 
         GameStateManager gsInstance = GameStateManager.Instance;
-        GameStateProxy gameState = gsInstance.GetGameStateProxy(TeamType.USER);
+        GameStateProxy gameState = gsInstance.GetGameStateProxy(TeamType.User);
         TeamData team = gameState.userTeam;
         var selectedCardPData = playerCard.GetPlayerData();
 

@@ -137,11 +137,11 @@ public class UIScreen_PostMatchFlow : UIScreen {
 			_playerTeamData.Set( GameStateManager.Instance.GetMyTeamData() );
 			if (postMatchFlowModel.MatchResultsOutParams.OpponentRecord != null)
 			{
-				_opponentTeamData.Set( postMatchFlowModel.MatchInputData.teams[TeamType.CPU], postMatchFlowModel.MatchResultsOutParams.OpponentRecord );
+				_opponentTeamData.Set( postMatchFlowModel.MatchInputData.teams[TeamType.Opponent], postMatchFlowModel.MatchResultsOutParams.OpponentRecord );
 			}
 			else
 			{
-				_opponentTeamData.Set( postMatchFlowModel.MatchInputData.teams[TeamType.CPU] );
+				_opponentTeamData.Set( postMatchFlowModel.MatchInputData.teams[TeamType.Opponent] );
 			}
 			// Before the PostMatch_B tutorial is complete, fixed team names replace the real ones.
 			if( !TutorialManagerBehaviour.IsTutorialComplete( "PostMatch_B" ) ) {
@@ -150,7 +150,7 @@ public class UIScreen_PostMatchFlow : UIScreen {
 			}
 			// Cup matches overwrite the records set above with the cup's own user and opponent
 			// records.
-			if(postMatchFlowModel.GetGameType() == GameType.Cup) {
+			if(postMatchFlowModel.GetGameType() == GameType.CUP_MODE) {
 				MatchFlowBehaviour mfb = MatchFlowBehaviour.Instance;
 				CupViewModel cvm = CupViewModel.Instance();
 				string cupKey = cvm.GetCurrentCupKey();
@@ -188,7 +188,7 @@ public class UIScreen_PostMatchFlow : UIScreen {
         SetupParams setupModel = GetCachedModel<SetupParams>();
         // Only the first exhibition pass shows Next; afterwards Rewards is shown when post match
         // rewards exist.
-        if (setupModel.GetGameType() == GameType.Exhibition && firstPass) {
+        if (setupModel.GetGameType() == GameType.TOURNAMENT && firstPass) {
             localizedButtonText = LocalizationManager.GetTermTranslation("Buttons/FE_Next");
         }
         else {
@@ -241,8 +241,8 @@ public class UIScreen_PostMatchFlow : UIScreen {
 
     private void OnTournamentNextButtonClick() {
         SetupParams setupModel = GetCachedModel<SetupParams>();
-        Debug.Assert(setupModel.GetGameType() == GameType.Exhibition);
-        if (setupModel.GetGameType() == GameType.Exhibition) {
+        Debug.Assert(setupModel.GetGameType() == GameType.TOURNAMENT);
+        if (setupModel.GetGameType() == GameType.TOURNAMENT) {
             _tournamentSimple.AnimateIn(setupModel.GetMatchResult());
             // Next button will animate in from _tournamentSimple.
          }
@@ -261,7 +261,7 @@ public class UIScreen_PostMatchFlow : UIScreen {
         SetupParams postMatchFlowModel = GetCachedModel<SetupParams>();
         GameType GameMatchType = postMatchFlowModel.GetGameType();
         switch(GameMatchType) {
-            case GameType.Exhibition: {
+            case GameType.TOURNAMENT: {
                 if (_tournamentSimple.GetHasPlayedIntroAnim()) {
                     _tournamentSimple.AnimateOut();
                     OnFinalNextButtonClick(matchResult, gameType, matchResultsOutParams);

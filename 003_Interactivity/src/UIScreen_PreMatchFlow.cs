@@ -51,7 +51,7 @@ public class UIScreen_PreMatchFlow : UIScreen
 		public SetupParams()
 		{
 			OpponentData = null;
-			GameType = ZendaTro.GameType.OneShot;
+			GameType = ZendaTro.GameType.QUICK_MATCH;
 			Version = MatchFlowUtil.Version.Regular;
 			CupData = null;
 			TournData = null;

@@ -113,7 +113,7 @@ public class UIScreen_Sandbox : UIScreen
             UIScreen_PreMatchFlow.SetupParams param = new UIScreen_PreMatchFlow.SetupParams();
             // Throws if the matchmaker returns an empty list.
             param.OpponentData = opponents[0];
-            param.GameType = GameType.QuickPlay;
+            param.GameType = GameType.QUICK_MATCH;
             param.Version = version;
             param.OpponentDifficulty = diff;
 
@@ -260,7 +260,7 @@ public class UIScreen_Sandbox : UIScreen
 		GeneralReward reward = new GeneralReward();
 		reward.Title = "Post Match Rewards";
 		reward.Currency = new Dictionary<CurrencyType, int>();
-		reward.Currency[CurrencyType.Cash] = 20;
+		reward.Currency[CurrencyType.Premium] = 20;
 		
 		ScreenManager.Instance.ShowScreen<UIScreen_CardFlip>(DEFAULT_TRANSITION_IN, DEFAULT_TRANSITION_OUT, delegate(UIScreen_CardFlip screen)
 	    {
@@ -372,7 +372,7 @@ public class UIScreen_Sandbox : UIScreen
 	{
 		// The third argument fixes the claim result the dialog will show, so purchase, error and
 		// success outcomes can each be tested.
-		TestStoreOffer test = new TestStoreOffer(3, true, StoreOfferClaimResult.SuccessfulPurchase);
+		TestStoreOffer test = new TestStoreOffer(3, true, StoreOfferClaimResult.OK);
 		ModalDialogManager.Instance.ShowOfferPackDialog(test);
 	}
 
@@ -384,7 +384,7 @@ public class UIScreen_Sandbox : UIScreen
 
 	public void BTN_Offer_5Items()
 	{
-		TestStoreOffer test = new TestStoreOffer(5, true, StoreOfferClaimResult.Success);
+		TestStoreOffer test = new TestStoreOffer(5, true, StoreOfferClaimResult.OK);
 		ModalDialogManager.Instance.ShowOfferPackDialog(test);
 	}
 

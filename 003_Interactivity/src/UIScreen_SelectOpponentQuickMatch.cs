@@ -124,7 +124,7 @@ public class UIScreen_SelectOpponentQuickMatch : UIScreen
                 // Only tournaments need extra data, the selected tournament's id.
                 switch (_gameType)
                 {
-                    case GameType.Tournament:
+                    case GameType.TOURNAMENT:
                         param.TournData = new UIScreen_PreMatchFlow.SetupParams.TournamentData();
                         param.TournData.id = TournamentManager.Instance().SelectedTournament.Id;
                         break;
@@ -170,7 +170,7 @@ public class UIScreen_SelectOpponentQuickMatch : UIScreen
         {
             // Fixed Id, and QuickPlay is the default game type unless the caller changes it.
             this.Id = "SelectOpponentQuickMatchSetupParams";
-            this.GameType = GameType.QuickPlay;
+            this.GameType = GameType.QUICK_MATCH;
         }
     }
 

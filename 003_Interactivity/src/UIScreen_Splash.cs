@@ -143,7 +143,7 @@ public class UIScreen_Splash : UIScreen
         // Show pending match results or the daily trophy dialog
         if (!TutorialManagerBehaviour.IsTutorialSequenceFlowActive())
         {
-            ZendaTro.GameStateProxy gameStateProxy = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.Home);
+            ZendaTro.GameStateProxy gameStateProxy = Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.User);
             ZendaTro.MatchInputData matchInputData = gameStateProxy.GetDocument<ZendaTro.MatchInputData>();
             // Null input data shows the daily trophy dialog instead. Input data with an Undefined
             // reward class shows neither dialog.

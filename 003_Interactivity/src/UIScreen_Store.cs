@@ -112,7 +112,7 @@ public class UIScreen_Store : UIScreen
         SpawnCardPackItems();
 
         // The bonus is read once at first initialisation, so it is not refreshed on later visits.
-        GameStateProxy gsp = GameStateManager.Instance.GetGameStateProxy(TeamType.Home);
+        GameStateProxy gsp = GameStateManager.Instance.GetGameStateProxy(TeamType.User);
         _activePurchaseBonus = TransformApi.GetActivePurchaseBonus(gsp.tuning, gsp.purchaseHistoryData);
     }
 

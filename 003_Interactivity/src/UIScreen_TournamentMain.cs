@@ -447,7 +447,7 @@ public class UIScreen_TournamentMain : UIScreen
                     {
                         // Desired result: +1 Trophy of type RewardEvent. Specify each piece of info to it doesn't affect the other generic Trophy entries
                         GeneralReward generalReward = new GeneralReward();
-                        generalReward.TrophyType = ZendaTro.TrophyRewardType.RewardEvent;
+                        generalReward.TrophyType = ZendaTro.TrophyRewardType.Tournament;
                         generalReward.TrophyModelName = _TournamentManager.SelectedTournament.TrophyModelName;
                         hhDictionary<TournamentTrophyColorType, ColorData> colors = _TournamentManager.SelectedTournament.Colors;
                         // Both Primary and Secondary keys must exist in Colors, or the indexer
@@ -558,13 +558,13 @@ public class UIScreen_TournamentMain : UIScreen
         hhDictionary<MatchResult, int> pointMap = model.PointMap;
 
         // Update Text
-        locBottomMsg = locBottomMsg.Replace("[x]", pointMap[MatchResult.WIN].ToString());
-        locBottomMsg = locBottomMsg.Replace("[y]", pointMap[MatchResult.LOSS].ToString());
-        locBottomMsg = locBottomMsg.Replace("[z]", pointMap[MatchResult.TIE].ToString());
+        locBottomMsg = locBottomMsg.Replace("[x]", pointMap[MatchResult.Win].ToString());
+        locBottomMsg = locBottomMsg.Replace("[y]", pointMap[MatchResult.Loss].ToString());
+        locBottomMsg = locBottomMsg.Replace("[z]", pointMap[MatchResult.Draw].ToString());
 
-        locBottomMsg = locBottomMsg.Replace("[a]", pointMap[MatchResult.WIN] == 1 ? locPointSingular : locPointPlural);
-        locBottomMsg = locBottomMsg.Replace("[b]", pointMap[MatchResult.LOSS] == 1 ? locPointSingular : locPointPlural);
-        locBottomMsg = locBottomMsg.Replace("[c]", pointMap[MatchResult.TIE] == 1 ? locPointSingular : locPointPlural);
+        locBottomMsg = locBottomMsg.Replace("[a]", pointMap[MatchResult.Win] == 1 ? locPointSingular : locPointPlural);
+        locBottomMsg = locBottomMsg.Replace("[b]", pointMap[MatchResult.Loss] == 1 ? locPointSingular : locPointPlural);
+        locBottomMsg = locBottomMsg.Replace("[c]", pointMap[MatchResult.Draw] == 1 ? locPointSingular : locPointPlural);
 
         // Set after initParams was built, so this only takes effect if initParams keeps a
         // reference to dialogData rather than a copy.

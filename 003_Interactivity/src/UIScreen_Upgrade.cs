@@ -581,7 +581,7 @@ public class UIScreen_Upgrade : UIScreen
 					}
 
 					var foundationCost = Fusion.GetCostOfFusion(Manager<GameStateManager>.Instance.tuning, fodders);
-					costData = foundationCost[CurrencyType.Bucks];
+					costData = foundationCost[CurrencyType.Standard];
 				}
 			}
 			else if (_screenType == UpgradeScreenType.Combine)
@@ -595,7 +595,7 @@ public class UIScreen_Upgrade : UIScreen
 				if (!string.IsNullOrEmpty(prms.fodderPlayerID))
 				{ 
 					var evoCost = Evolution.GetCostOfEvolution(Manager<GameStateManager>.Instance.tuning.prices, _targetCard.GetPlayerData());
-					costData = evoCost[CurrencyType.Bucks];
+					costData = evoCost[CurrencyType.Standard];
 				}
 			}
 

@@ -12,6 +12,7 @@ using TMPro;
 public class UI_Modal_Dialog : UIOverlay
 {
 	private const int BACK_BUTTON_PRIORITY = 100;
+	public const float DEFAULT_BUTTON_DELAY = 0.1f;
 
 	/// <summary>
 	/// Starts true so the first Cleanup call clears the button lists. It is set again after every

@@ -1,13 +1,16 @@
 // Stands in for the host (the engine's player): does the engine's part of starting the game and no
-// more. It sets the data folders, creates the boot scene's object (dalnevex.soccer.MainBootstrap,
-// with the Sky.SkyClient that the boot scene carries and SkyApiSports finds) and runs frames until
-// the game raises BootCompleteEvent (exit code 0) or the frame limit is reached (exit code 1). The
-// game's log goes to the console.
+// more. It sets the data folders, loads the boot scene (LoadBootScene: the objects the boot scene
+// carries, which the game finds by name or type, with dalnevex.soccer.MainBootstrap and the
+// Sky.SkyClient that SkyApiSports finds) and runs frames until the game raises BootCompleteEvent
+// (exit code 0) or the frame limit is reached (exit code 1). The game's log goes to the console.
+// Scenes and prefabs are not written: a prefab field the code uses holds a blank placeholder object
+// carrying the component the field is typed as.
 //
 // Arguments: [data folder (persistentDataPath; default: a folder under the temp folder)] [frame limit]
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -22,43 +25,98 @@ public static class Player
     {
         string dataFolder = args.Length > 0 ? Path.GetFullPath(args[0]) : Path.Combine(Path.GetTempPath(), "soccer-player");
         int frameLimit = args.Length > 1 ? int.Parse(args[1]) : DefaultFrameLimit;
-        Directory.CreateDirectory(dataFolder);
 
-        Application.dataPath = Path.Combine(FindRepoFolder(), "003_Interactivity");
-        Application.streamingAssetsPath = Path.Combine(Application.dataPath, "StreamingAssets");
-        Application.persistentDataPath = dataFolder;
+        LoadBootScene(dataFolder);
         Console.WriteLine("Player: data " + Application.dataPath + ", persistent data " + Application.persistentDataPath);
 
-        EventManager.AddListener<BootCompleteEvent>(OnBootComplete);
-
-        GameObject boot = new GameObject("Boot");
-        boot.AddComponent<Sky.SkyClient>();
-        boot.AddComponent<dalnevex.soccer.MainBootstrap>();
-
-        // Each frame is given the real time since the last one, so waits and HTTP replies line up.
-        Stopwatch clock = Stopwatch.StartNew();
-        int frame = 0;
-        while (!bootComplete && frame < frameLimit)
+        if (RunUntilBoot(frameLimit))
         {
-            Thread.Sleep(FrameMilliseconds);
-            float deltaTime = (float)clock.Elapsed.TotalSeconds;
-            clock.Restart();
-            Application.RunFrame(deltaTime);
-            frame++;
-        }
-
-        if (bootComplete)
-        {
-            Console.WriteLine("Player: boot complete after " + frame + " frames");
+            Console.WriteLine("Player: boot complete after " + Time.frameCount + " frames");
             return 0;
         }
         Console.WriteLine("Player: no boot complete within " + frameLimit + " frames");
         return 1;
     }
 
+    /// <summary>
+    /// Sets the data folders (the game's data in the repository's 003_Interactivity, the saved data
+    /// in dataFolder) and creates the boot scene's objects; returns the one with MainBootstrap, which
+    /// boots from the next frame on.
+    /// </summary>
+    public static GameObject LoadBootScene(string dataFolder)
+    {
+        Directory.CreateDirectory(dataFolder);
+        Application.dataPath = Path.Combine(FindRepoFolder(), "003_Interactivity");
+        Application.persistentDataPath = dataFolder;
+
+        bootComplete = false;
+        EventManager.RemoveListener<BootCompleteEvent>(OnBootComplete);
+        EventManager.AddListener<BootCompleteEvent>(OnBootComplete);
+
+        new GameObject(DebugManager.GameObjectName).AddComponent<DebugManager>();
+        new GameObject("ScreenManager").AddComponent<ScreenManager>();
+
+        GameObject cards = new GameObject("CardManager");
+        cards.SetActive(false);
+        CardManager cardManager = cards.AddComponent<CardManager>();
+        foreach (string field in new[] { "PlayerCardLargePrefab", "PlayerCardMatchFlowPrefab", "PlayerCardMiniPrefab" })
+        {
+            SetField(cardManager, field, Placeholder<PlayerCardView>(field));
+        }
+        cards.SetActive(true);
+
+        GameObject interactivity = new GameObject("Root_Interactivity");
+        interactivity.AddComponent<Interactivity.InteractivityManager>();
+
+        GameObject dialogs = new GameObject("ModalDialogManager");
+        dialogs.AddComponent<BackButtonListener>();
+        dialogs.AddComponent<ModalDialogManager>();
+
+        GameObject boot = new GameObject("Boot");
+        boot.AddComponent<Sky.SkyClient>();
+        boot.AddComponent<dalnevex.soccer.MainBootstrap>();
+        return boot;
+    }
+
+    /// <summary>
+    /// Runs frames, each given the real time since the last one so that waits and HTTP replies line
+    /// up, until BootCompleteEvent or frameLimit frames; onFrame (may be null) runs after each frame.
+    /// </summary>
+    public static bool RunUntilBoot(int frameLimit, Action onFrame = null)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        for (int frame = 0; !bootComplete && frame < frameLimit; frame++)
+        {
+            Thread.Sleep(FrameMilliseconds);
+            float deltaTime = (float)clock.Elapsed.TotalSeconds;
+            clock.Restart();
+            Application.RunFrame(deltaTime);
+            if (onFrame != null)
+            {
+                onFrame();
+            }
+        }
+        return bootComplete;
+    }
+
     static void OnBootComplete(BootCompleteEvent e, object target)
     {
         bootComplete = true;
+    }
+
+    /// <summary>
+    /// A blank placeholder prefab (as the engine stand-in's Resources.Load gives) carrying T.
+    /// </summary>
+    static T Placeholder<T>(string name) where T : Component
+    {
+        GameObject prefab = Resources.Load<GameObject>(name);
+        prefab.SetActive(false);
+        return prefab.GetComponent<T>() ?? prefab.AddComponent<T>();
+    }
+
+    static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     static string FindRepoFolder()

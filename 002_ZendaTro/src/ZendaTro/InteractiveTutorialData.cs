@@ -24,7 +24,7 @@ namespace ZendaTro
         private const bool DisplayAttemptIndicators_DEFAULT = false;
         private const bool TimerDisabled_DEFAULT = false;
         private const string DefenderScenario_DEFAULT = "";
-        private const BallSpeed BallSpeed_DEFAULT = BallSpeed.Invalid;
+        private const BallSpeed BallSpeed_DEFAULT = BallSpeed.Count;
         /// <summary>
         /// Count here means no difficulty override is in effect.
         /// </summary>

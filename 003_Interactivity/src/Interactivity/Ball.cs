@@ -28,7 +28,7 @@ namespace Interactivity
 		public float CurveFallOffTime = 2;
 		private Vector3 v3WindForce = Vector3.zero;
 		public float SpeedForMotionTrail = 10.0f;
-		private BallSpeed mBallSpeed = BallSpeed.BallDefault;
+		private BallSpeed mBallSpeed = BallSpeed.Count;
 		private Vector3 v3PrevPosition = new Vector3();
 
 		private Vector3 v3Force = new Vector3();
@@ -261,19 +261,19 @@ namespace Interactivity
 
 				switch (mBallSpeed)
 				{
-					case BallSpeed.BallSlow:
+					case BallSpeed.Slow:
 						TrailSlow.gameObject.SetActive(true);
 						TrailMed.gameObject.SetActive(false);
 						TrailFast.gameObject.SetActive(false);
 						TrailDefault.gameObject.SetActive(false);
 						break;
-					case BallSpeed.BallMed:
+					case BallSpeed.Medium:
 						TrailSlow.gameObject.SetActive(false);
 						TrailMed.gameObject.SetActive(true);
 						TrailFast.gameObject.SetActive(false);
 						TrailDefault.gameObject.SetActive(false);
 						break;
-					case BallSpeed.BallFast:
+					case BallSpeed.Fast:
 						TrailSlow.gameObject.SetActive(false);
 						TrailMed.gameObject.SetActive(false);
 						TrailFast.gameObject.SetActive(true);

@@ -376,12 +376,12 @@ namespace Interactivity
             CharacterInitData goalieData = new CharacterInitData();
             // Both goalies take slot 00 and are added after the background fill, so that fill does
             // not use them.
-            goalieData.teamSlot = ZendaTro.TeamSlotType.SLOT_00;
+            goalieData.teamSlot = ZendaTro.TeamSlotType.K;
             goalieData.playerGO = GoaliePlayer;
             playerInitData.Add(goalieData);
 
             CharacterInitData goalieOpponentData = new CharacterInitData();
-            goalieOpponentData.teamSlot = ZendaTro.TeamSlotType.SLOT_00;
+            goalieOpponentData.teamSlot = ZendaTro.TeamSlotType.K;
             goalieOpponentData.playerGO = GoalieOpponent;
             opponentInitData.Add(goalieOpponentData);
 

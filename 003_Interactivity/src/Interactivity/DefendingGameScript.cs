@@ -30,7 +30,7 @@ namespace Interactivity
 				protected override GameObject GetSelectedCharacterGameObject (int teamType)
 				{
 						GameObject selectedObject = KickInterceptor;
-						if (teamType == (int)ZendaTro.TeamType.Player) {
+						if (teamType == (int)ZendaTro.TeamType.Opponent) {
 								selectedObject = Kicker;
 						}
 						return selectedObject;
@@ -69,12 +69,12 @@ namespace Interactivity
 						defenderInstances.Remove (PassReceiver);
 			
 						GameScript.CharacterInitData initGoalieData = new GameScript.CharacterInitData ();
-						initGoalieData.teamSlot = ZendaTro.TeamSlotType.Goalkeeper;
+						initGoalieData.teamSlot = ZendaTro.TeamSlotType.K;
 						initGoalieData.playerGO = AIGoalie;
 						playerInitData.Add (initGoalieData);
 
 						GameScript.CharacterInitData initOpponentGoalieData = new GameScript.CharacterInitData ();
-						initOpponentGoalieData.teamSlot = ZendaTro.TeamSlotType.Goalkeeper;
+						initOpponentGoalieData.teamSlot = ZendaTro.TeamSlotType.K;
 						initOpponentGoalieData.playerGO = OpponentGoalie;
 						opponentInitData.Add (initOpponentGoalieData);
 

@@ -6,7 +6,7 @@ namespace Interactivity
 	/// </summary>
 	public enum GameDifficultyLevel
 	{
-		Easier = (int)ZendaTro.DifficultyLevel.NEGATIVE_TWO,
-		Harder = (int)ZendaTro.DifficultyLevel.TWO
+		Easier = (int)ZendaTro.DifficultyLevel.VERY_EASY,
+		Harder = (int)ZendaTro.DifficultyLevel.VERY_HARD
 	}
 }

@@ -602,7 +602,7 @@ namespace Interactivity
 					// This terminates only because the trimming above leaves no more game objects
 					// than valid slots, and each valid slot is assumed to lie between PG and
 					// COUNT. If a valid slot fell outside that range, the loop would spin forever.
-					initDataItem.teamSlot = (TeamSlotType)UnityEngine.Random.Range((int)TeamSlotType.PG, (int)TeamSlotType.COUNT);
+					initDataItem.teamSlot = (TeamSlotType)UnityEngine.Random.Range((int)TeamSlotType.D, (int)TeamSlotType.COUNT);
 				} while (!cachedValidSlots.Contains(initDataItem.teamSlot) || cachedUsedSlots.Contains(initDataItem.teamSlot));
 
 				cachedUsedSlots.Add(initDataItem.teamSlot);
@@ -1766,7 +1766,7 @@ namespace Interactivity
 			{
 				return mTutorialConfig.OverrideShotDistance;
 			}
-			return ZendaTro.ShotDistances.VERY_CLOSE;
+			return ZendaTro.ShotDistances.Invalid;
 		}
 
 		protected ZendaTro.ShotAngles tut_GetOverrideShotAngle()
@@ -1775,7 +1775,7 @@ namespace Interactivity
 			{
 				return mTutorialConfig.OverrideShotAngle;
 			}
-			return ZendaTro.ShotAngles.INVALID;
+			return ZendaTro.ShotAngles.Invalid;
 		}
 
 		protected float tut_GetOverrideSaveAngle()
@@ -1789,7 +1789,7 @@ namespace Interactivity
 
 		protected float tut_GetOverrideSaveShotDistance()
 		{
-			if (mTutorialConfig != null && mTutorialConfig.OverrideSaveShotDistanceDifficulty != ZendaTro.DifficultyLevel.ERASE_DATA)
+			if (mTutorialConfig != null && mTutorialConfig.OverrideSaveShotDistanceDifficulty != ZendaTro.DifficultyLevel.VERY_EASY)
 			{
 				Dictionary<DifficultyLevel, float> distances = null;
 				if (mInputData.Moment == MatchFlowData.Moment.Save)
@@ -1841,7 +1841,7 @@ namespace Interactivity
 			{
 				return mTutorialConfig.BallSpeed;
 			}
-			return BallSpeed.Default;
+			return BallSpeed.Count;
 		}
 
 		protected DifficultyLevel tut_GetDifficultyLevelOverride()
@@ -1850,7 +1850,7 @@ namespace Interactivity
 			{
 				return mTutorialConfig.TargetDifficultyOverride;
 			}
-			return DifficultyLevel.INVALID;
+			return DifficultyLevel.Count;
 		}
 
 		public Camera GetInteractivityCamera()

@@ -26,7 +26,7 @@ namespace Interactivity
 		protected override GameObject GetSelectedCharacterGameObject(int teamType)
 		{
 			GameObject selectedObject = KickInterceptor;
-			if (teamType == (int)ZendaTro.TeamType.Player)
+			if (teamType == (int)ZendaTro.TeamType.Opponent)
 			{
 				selectedObject = Kicker;
 			}
@@ -46,7 +46,7 @@ namespace Interactivity
 			PopulateBackgroundCharacters(playerInitData, nonKeeperSlots, teamPlayerInstances, mInputData.SelectedPlayers);
 
 			GameScript.CharacterInitData initGoalieData = new GameScript.CharacterInitData();
-			initGoalieData.teamSlot = ZendaTro.TeamSlotType.Goalkeeper;
+			initGoalieData.teamSlot = ZendaTro.TeamSlotType.K;
 			initGoalieData.playerGO = AIGoalie;
 			
 			PopulateBackgroundCharacters(opponentInitData, nonKeeperSlots, defenderInstances, mInputData.SelectedOpponents);
@@ -118,7 +118,7 @@ namespace Interactivity
 					RegularSet(ref activeZones);
 				}
 			}
-			else if (diff == ZendaTro.DifficultyLevel.Medium) 
+			else if (diff == ZendaTro.DifficultyLevel.HARD) 
 			{
 				float chance = UnityEngine.Random.value;
 				if (chance <= alternateWeight1) 
@@ -130,11 +130,11 @@ namespace Interactivity
 					RegularSet(ref activeZones);
 				}
 			} 
-			else if (diff == ZendaTro.DifficultyLevel.Easy) 
+			else if (diff == ZendaTro.DifficultyLevel.AVERAGE) 
 			{
 				RegularSet(ref activeZones);
 			} 
-			else if (diff == ZendaTro.DifficultyLevel.NIS) 
+			else if (diff == ZendaTro.DifficultyLevel.EASY) 
 			{
 				float chance = UnityEngine.Random.value;
 				if (chance <= alternateWeight1) 
@@ -146,7 +146,7 @@ namespace Interactivity
 					RegularSet(ref activeZones);
 				}
 			} 
-			else if (diff <= ZendaTro.DifficultyLevel.NIS-1) 
+			else if (diff <= ZendaTro.DifficultyLevel.EASY-1) 
 			{
 				float chance = UnityEngine.Random.value;
 				if (chance <= alternateWeight2) 

@@ -12,7 +12,7 @@ namespace Interactivity {
 		public GameObject GenericPlayerDbg;
 
 		[SerializeField]
-		private MatchFlowData.Moment ActiveGame = MatchFlowData.Moment.NONE;
+		private MatchFlowData.Moment ActiveGame = MatchFlowData.Moment.Invalid;
 
 		[SerializeField]
 		public bool ForceTutorials;
@@ -34,7 +34,7 @@ namespace Interactivity {
 
 		public GameScript GetActiveGameScript() {
 			GameScript activeGameScript = null;
-			if (ActiveGame != MatchFlowData.Moment.NONE && mGameScriptObjects != null && mGameScriptObjects[ActiveGame] != null) {
+			if (ActiveGame != MatchFlowData.Moment.Invalid && mGameScriptObjects != null && mGameScriptObjects[ActiveGame] != null) {
 				activeGameScript = mGameScriptObjects[ActiveGame].GetComponent<GameScript>();
 			}
 			return activeGameScript;
@@ -71,7 +71,7 @@ namespace Interactivity {
 				foreach(MatchFlowData.Moment m in Util.WelcomeTuning.interactiveTutorialsMomentOrder) {
 					// NONE and PENALTY_SHOOTOUT never get a tutorial even if the tuning lists
 					// them.
-					if(m != MatchFlowData.Moment.NONE && m != MatchFlowData.Moment.PENALTY_SHOOTOUT) {
+					if(m != MatchFlowData.Moment.Invalid && m != MatchFlowData.Moment.Count) {
 						tutorialMoments.Add(m);
 					}
 				}
@@ -130,7 +130,7 @@ namespace Interactivity {
 			dalnevex.soccer.InteractivityInputData inputData = new dalnevex.soccer.InteractivityInputData();
 			// NONE and PENALTY_SHOOTOUT are not started directly in debug mode; they fall back to
 			// FIRST_HALF.
-			inputData.Moment =  ((ActiveGame == MatchFlowData.Moment.NONE) ||(ActiveGame == MatchFlowData.Moment.PENALTY_SHOOTOUT)) ? MatchFlowData.Moment.FIRST_HALF : ActiveGame;
+			inputData.Moment =  ((ActiveGame == MatchFlowData.Moment.Invalid) ||(ActiveGame == MatchFlowData.Moment.Count)) ? MatchFlowData.Moment.Shoot : ActiveGame;
 			inputData.IsFromMatchFlow = false;
 			this.StartNewGame(inputData);
 		}

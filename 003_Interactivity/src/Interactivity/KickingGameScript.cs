@@ -249,8 +249,8 @@ namespace Interactivity
 			Debug.Log("Start of GameFlow - " + this.ToString(), "Interactivity");
 
 			//reset current shot shot and angle
-			eCurrentShotDistance = ZendaTro.ShotDistances.None;
-			eCurrentShotAngle = ZendaTro.ShotAngles.None;
+			eCurrentShotDistance = ZendaTro.ShotDistances.Invalid;
+			eCurrentShotAngle = ZendaTro.ShotAngles.Invalid;
 
 			SetupNewAttempt();
 			InteractivityCamera.enabled = false;
@@ -981,7 +981,7 @@ namespace Interactivity
 
 					TimerSprite.gameObject.SetActive(true);
 
-					float kMaxTotalTime = Util.Tuning.KickingGames.TimerTotalTime[Util.TranslateDifficultyLevelToArrayIndex(ZendaTro.DifficultyLevel.Hard)]; // use actual hard difficulty
+					float kMaxTotalTime = Util.Tuning.KickingGames.TimerTotalTime[Util.TranslateDifficultyLevelToArrayIndex(ZendaTro.DifficultyLevel.HARD)]; // use actual hard difficulty
 					float difficultyTimeOffset = kMaxTotalTime - kTotalTimeTime; //any reduction in time will be offset here so that the bar always comes down in the same total time.
 
 					// The bar width is measured against the Hard timer length, and easier
@@ -1647,23 +1647,23 @@ namespace Interactivity
 
 		protected abstract float GetShotDistanceValue();
 
-		protected ZendaTro.ShotDistances eCurrentShotDistance = ZendaTro.ShotDistances.None;
-		protected ZendaTro.ShotDistances eOverrideShotDistance = ZendaTro.ShotDistances.None;
+		protected ZendaTro.ShotDistances eCurrentShotDistance = ZendaTro.ShotDistances.Invalid;
+		protected ZendaTro.ShotDistances eOverrideShotDistance = ZendaTro.ShotDistances.Invalid;
 		protected ZendaTro.ShotDistances GetShotDistance()
 		{
 			//--save the shot distance for the duration of the kick
 			//--since we are triing to track when the ball passes it.
-			if (eCurrentShotDistance == ZendaTro.ShotDistances.None)
+			if (eCurrentShotDistance == ZendaTro.ShotDistances.Invalid)
 			{
 				//get a random distance
 				eCurrentShotDistance = random.DiscretePDF(Util.Tuning.KickingGames.ShotDistance[GetDifficultyLevel()], 1)[0];
 
-				if ( tut_GetOverrideShotDistance() != ZendaTro.ShotDistances.None)
+				if ( tut_GetOverrideShotDistance() != ZendaTro.ShotDistances.Invalid)
 				{
 					eCurrentShotDistance = tut_GetOverrideShotDistance();
 				}
 
-				if (eOverrideShotDistance != ZendaTro.ShotDistances.None)
+				if (eOverrideShotDistance != ZendaTro.ShotDistances.Invalid)
 				{
 					eCurrentShotDistance = eOverrideShotDistance;
 				}
@@ -1675,21 +1675,21 @@ namespace Interactivity
 
 		protected abstract float GetShotAngleValue();
 
-		protected ZendaTro.ShotAngles eCurrentShotAngle = ZendaTro.ShotAngles.None;
-		protected ZendaTro.ShotAngles eOverrideShotAngle = ZendaTro.ShotAngles.None;
+		protected ZendaTro.ShotAngles eCurrentShotAngle = ZendaTro.ShotAngles.Invalid;
+		protected ZendaTro.ShotAngles eOverrideShotAngle = ZendaTro.ShotAngles.Invalid;
 		protected ZendaTro.ShotAngles GetShotAngle()
 		{
 			//--save the shot angle for the duration of the kick
-			if (eCurrentShotAngle == ZendaTro.ShotAngles.None)
+			if (eCurrentShotAngle == ZendaTro.ShotAngles.Invalid)
 			{
 				eCurrentShotAngle = random.DiscretePDF(Util.Tuning.KickingGames.ShotAngle[GetDifficultyLevel()], 1)[0];
 
-				if (tut_GetOverrideShotAngle() != ZendaTro.ShotAngles.None)
+				if (tut_GetOverrideShotAngle() != ZendaTro.ShotAngles.Invalid)
 				{
 					eCurrentShotAngle = tut_GetOverrideShotAngle();
 				}
 
-				if (eOverrideShotAngle != ZendaTro.ShotAngles.None)
+				if (eOverrideShotAngle != ZendaTro.ShotAngles.Invalid)
 				{
 					eCurrentShotAngle = eOverrideShotAngle;
 				}

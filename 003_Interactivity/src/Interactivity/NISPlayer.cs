@@ -182,7 +182,7 @@ namespace Interactivity
 
 			public NISSetDefinition()
 			{
-				Rank = ItemRank.ERROR;
+				Rank = ItemRank.None;
 				SpecialCardID = string.Empty;
 			}
 
@@ -328,7 +328,7 @@ namespace Interactivity
 				NISActorsScriptDefinition actorScriptInfo = actorAnimSet.Actors[i];
 				Transform originalTransform = null;
 				List<TeamSlotType> possibleSlotTypes = GetTeamSlotTypesFromRole (actorScriptInfo.Role);
-				ZendaTro.TeamSlotType usedSlotType = TeamSlotType.ERROR;
+				ZendaTro.TeamSlotType usedSlotType = TeamSlotType.INVALID;
 
 				// Lookup order: the bare role, then role plus team, then free slot-type models for
 				// the team. Only the last path records usedSlotType; the first two leave it as
@@ -856,7 +856,7 @@ namespace Interactivity
 			}
 
 			//get the rank and template of the selected player
-			ItemRank rank = ItemRank.ERROR;
+			ItemRank rank = ItemRank.None;
 			string templateName = string.Empty;
 			activeGameScript.GetSelectedPlayerRankAndTemplate(out rank, out templateName);
 
@@ -872,7 +872,7 @@ namespace Interactivity
 						break;//go for it. we got em
 					}
 				} 
-				else if (rank == setDefinition.Rank || (rankSetData == null && setDefinition.Rank == ItemRank.ERROR))
+				else if (rank == setDefinition.Rank || (rankSetData == null && setDefinition.Rank == ItemRank.None))
 				{
 					rankSetData = setDefinition;// etiher this is the first default card we have found so far or a valid ranked card we're .
 				} 

@@ -52,7 +52,7 @@ namespace Interactivity
 
 		List<string> NISSceneNames = new List<string>();
 
-		public MatchFlowData.Moment MomentPlayback = MatchFlowData.Moment.INVALID;
+		public MatchFlowData.Moment MomentPlayback = MatchFlowData.Moment.Invalid;
 
         /// <summary>
         /// The scene load is additive and only takes effect after this frame, so Start, not Awake,
@@ -78,7 +78,7 @@ namespace Interactivity
 
 			timeKeeper = interactivityRoot.GetComponent<TimeKeeperScript>();
 
-            mInputData.Moment = MatchFlowData.Moment.INVALID;
+            mInputData.Moment = MatchFlowData.Moment.Invalid;
             mInputData.IsFromMatchFlow = false;
 
 			nisTemp = GameObject.Find(NIS_TEMP_PATH);
@@ -270,7 +270,7 @@ namespace Interactivity
                         actorGOTable[pair.Key + teams[t]] = new List<GameObject>();
                     }
                 }
-                for (TeamSlotType slotType = TeamSlotType.FIRST; slotType <= TeamSlotType.LAST; ++slotType)
+                for (TeamSlotType slotType = TeamSlotType.K; slotType <= TeamSlotType.F; ++slotType)
                 {
                     actorGOTable[slotType + teams[t]] = new List<GameObject>();
                 }

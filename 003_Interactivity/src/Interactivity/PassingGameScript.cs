@@ -94,12 +94,12 @@ namespace Interactivity
 			PopulateBackgroundCharacters( opponentInitData, nonKeeperSlots, defenderInstances, mInputData.SelectedOpponents);
 
 			GameScript.CharacterInitData goalieInitData = new GameScript.CharacterInitData ();
-			goalieInitData.teamSlot = ZendaTro.TeamSlotType.Goalkeeper;
+			goalieInitData.teamSlot = ZendaTro.TeamSlotType.K;
 			goalieInitData.playerGO = PlayerGoalie;
 			playerInitData.Add (goalieInitData);
 
 			GameScript.CharacterInitData oppInitData = new GameScript.CharacterInitData ();
-			oppInitData.teamSlot = ZendaTro.TeamSlotType.Goalkeeper;
+			oppInitData.teamSlot = ZendaTro.TeamSlotType.K;
 			oppInitData.playerGO = OpponentGoalie;
 			opponentInitData.Add (oppInitData);
 

@@ -63,7 +63,7 @@ namespace Interactivity
 			PopulateBackgroundCharacters( opponentInitData, nonKeeperSlots, defenderInstances, mInputData.SelectedOpponents);
 
 			GameScript.CharacterInitData goalieInitData = new GameScript.CharacterInitData ();
-			goalieInitData.teamSlot = ZendaTro.TeamSlotType.Goalkeeper;
+			goalieInitData.teamSlot = ZendaTro.TeamSlotType.K;
 			goalieInitData.playerGO = PlayerGoalie;
 			playerInitData.Add (goalieInitData);
 

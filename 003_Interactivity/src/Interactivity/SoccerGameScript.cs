@@ -43,15 +43,15 @@ namespace Interactivity
 		/// populating background characters.
 		/// </summary>
 		protected readonly List<ZendaTro.TeamSlotType> allTeamSlots = 
-			new List<ZendaTro.TeamSlotType> {ZendaTro.TeamSlotType.GOALIE, ZendaTro.TeamSlotType.DEFENSE, ZendaTro.TeamSlotType.MIDFIELD, 
-			ZendaTro.TeamSlotType.OFFSENSE, ZendaTro.TeamSlotType.OFFSENSE_2 };
+			new List<ZendaTro.TeamSlotType> {ZendaTro.TeamSlotType.K, ZendaTro.TeamSlotType.D, ZendaTro.TeamSlotType.M1, 
+			ZendaTro.TeamSlotType.M2, ZendaTro.TeamSlotType.F };
 
 		/// <summary>
 		/// Same slots without GOALIE, for games that place no keeper.
 		/// </summary>
 		protected readonly List<ZendaTro.TeamSlotType> nonKeeperSlots = 
-			new List<ZendaTro.TeamSlotType> { ZendaTro.TeamSlotType.DEFENSE, ZendaTro.TeamSlotType.MIDFIELD, 
-			ZendaTro.TeamSlotType.OFFSENSE, ZendaTro.TeamSlotType.OFFSENSE_2 };
+			new List<ZendaTro.TeamSlotType> { ZendaTro.TeamSlotType.D, ZendaTro.TeamSlotType.M1, 
+			ZendaTro.TeamSlotType.M2, ZendaTro.TeamSlotType.F };
 
 		/// <summary>
 		/// Parks every pooled character off to the side and resets its defender state, so nothing

@@ -333,7 +333,7 @@ namespace Interactivity
 		public static int TranslateDifficultyLevelToArrayIndex(DifficultyLevel diffLevel)
 		{
 			// Shifts the enum so NEGATIVE_TWO maps to index 0.
-			return (int) diffLevel - (int) DifficultyLevel.NEGATIVE_TWO;
+			return (int) diffLevel - (int) DifficultyLevel.VERY_EASY;
 		}
 		
 		/// <summary>
@@ -350,7 +350,7 @@ namespace Interactivity
 			{
 				retDifficulty = (DifficultyLevel) ((int) currDiffLevel + 1);
 			}
-			retDifficulty = (DifficultyLevel) Mathf.Clamp((int) retDifficulty, (int) DifficultyLevel.NEGATIVE_TWO, (int) DifficultyLevel.TWO);
+			retDifficulty = (DifficultyLevel) Mathf.Clamp((int) retDifficulty, (int) DifficultyLevel.VERY_EASY, (int) DifficultyLevel.VERY_HARD);
 			return retDifficulty;
 		}
 		

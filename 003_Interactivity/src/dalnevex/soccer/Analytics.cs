@@ -47,7 +47,7 @@ namespace dalnevex.soccer
             // 125000 becomes 125.
             int sessionTimeInSeconds = MainBootstrap.SessionTimeTicks / 1000;
             string currentUTCTime = System.DateTime.UtcNow.ToString();
-            var proxy = gameState.GetGameStateProxy(TeamType.Home);
+            var proxy = gameState.GetGameStateProxy(TeamType.User);
 			// Player fields are added only once game state is ready; otherwise just the time
 			// fields are attached.
 			if (Manager<GameStateManager>.Initialized == true && proxy != null && proxy.user != null) {

@@ -679,7 +679,7 @@ namespace dalnevex.soccer
                 {
                     PlayerData otherPlayer = userProxy.players[_cachedPlayerIDs[currIndex]];
 
-                    if (!viewedCombine.Contains(playerData._id) && !playerMastered && playerData.evolutionState != EvolutionState.NFT)
+                    if (!viewedCombine.Contains(playerData._id) && !playerMastered && playerData.evolutionState != EvolutionState.Ace)
                     {
                         // Reference inequality excludes the card itself, though its id can appear
                         // in the cache.

@@ -92,8 +92,8 @@ namespace dalnevex.soccer
       // -1 means no user game state has been loaded yet.
       int result = -1;
 
-      if (this.gameStateManagerData[(int)TeamType.USER].gameStateData != null)
-        result = this.gameStateManagerData[(int)TeamType.USER].gameStateData.DataVersion;
+      if (this.gameStateManagerData[(int)TeamType.User].gameStateData != null)
+        result = this.gameStateManagerData[(int)TeamType.User].gameStateData.DataVersion;
 
       return result;
     }
@@ -117,14 +117,14 @@ namespace dalnevex.soccer
 
     public void OnVersionUpdated()
     {
-      GameStateProxy proxy = this.GetGameStateProxy(TeamType.USER);
+      GameStateProxy proxy = this.GetGameStateProxy(TeamType.User);
       // Any recorded rating response is reset to LATER with responseTime 0. This goes through a
       // transform so the change is queued for the server like any other action.
-      if (proxy.ratingPromptState.response != RatingPromptState.Response.NONE)
+      if (proxy.ratingPromptState.response != RatingPromptState.Response.Unanswered)
       {
         TransformApi.RatingResponseParams rrp = new TransformApi.RatingResponseParams();
         rrp.gamesPlayed = proxy.userTeam.record.GamesPlayed;
-        rrp.response = RatingPromptState.Response.LATER;
+        rrp.response = RatingPromptState.Response.No;
         rrp.responseTime = 0L;
         this.DoTransform<TransformApi.RatingResponseParams>(TransformApi.UpdateRatingResponse, rrp);
       }
@@ -190,7 +190,7 @@ namespace dalnevex.soccer
 
     public void SetOpponentState(GameStateData gs)
     {
-      this.gameStateManagerData[(int)TeamType.OPPONENT].gameStateData = gs;
+      this.gameStateManagerData[(int)TeamType.Opponent].gameStateData = gs;
     }
 
     public string GetPlayerMaterialId(PlayerData player)
@@ -223,12 +223,12 @@ namespace dalnevex.soccer
 
     public TeamData GetMyTeamData()
     {
-      return this.GetGameStateProxy(TeamType.USER).userTeam;
+      return this.GetGameStateProxy(TeamType.User).userTeam;
     }
 
     public string GetLocalTeamId()
     {
-      GameStateData state = this.gameStateManagerData[(int)TeamType.USER].gameStateData;
+      GameStateData state = this.gameStateManagerData[(int)TeamType.User].gameStateData;
       // Null until the user game state has been loaded.
       return state == null ? null : state.GetDocument<TeamData>()._id;
     }
@@ -237,14 +237,14 @@ namespace dalnevex.soccer
     {
       // The opponent slot starts from an empty state so its proxy exists; SetOpponentState
       // replaces it later.
-      gameStateManagerData[(int)TeamType.OPPONENT].Init(GameStateData.CreateEmpty(), this.tuning);
+      gameStateManagerData[(int)TeamType.Opponent].Init(GameStateData.CreateEmpty(), this.tuning);
     }
 
     public void LoadGameState(GameStateData state)
     {
       // The TransformManager gets the state before the user proxy is built over the same object.
       TransformManager.SetGameState(state);
-      gameStateManagerData[(int)TeamType.USER].Init(state, this.tuning);
+      gameStateManagerData[(int)TeamType.User].Init(state, this.tuning);
     }
     public override void OnApplicationQuit()
     {
@@ -333,14 +333,14 @@ namespace dalnevex.soccer
     public bool isVideoRewardsOptimistic()
     {
       int configOptimisticVideos = tuning.rewardgenerator.MaxOptimisticVideos;
-			int optimisticVideosCount = gameStateManagerData[(int)TeamType.USER].gameStateData.GetDocument<OptimisticRewardState>().optimisticVideoRequests.Count<VideoRequest>();
+			int optimisticVideosCount = gameStateManagerData[(int)TeamType.User].gameStateData.GetDocument<OptimisticRewardState>().optimisticVideoRequests.Count<VideoRequest>();
       // E.g. a max of 3 with 2 pending requests gives true, and 3 pending gives false.
       return (optimisticVideosCount < configOptimisticVideos);
     }
     // Post-Game rewards should be day-by-day flagged.
     public bool isPostGameVideoRewardEnabled()
     {
-			bool isEnabled = gameStateManagerData[(int)TeamType.USER].gameStateData.GetDocument<OptimisticRewardState>().postGameRewardEnabled;
+			bool isEnabled = gameStateManagerData[(int)TeamType.User].gameStateData.GetDocument<OptimisticRewardState>().postGameRewardEnabled;
       return isEnabled;
     }
 
@@ -350,25 +350,25 @@ namespace dalnevex.soccer
 
       // True selects the opponent slot; false selects the user slot.
       if (useClientStateData)
-        result = this.gameStateManagerData[(int)TeamType.OPPONENT];
+        result = this.gameStateManagerData[(int)TeamType.Opponent];
       else
-        result = this.gameStateManagerData[(int)TeamType.USER];
+        result = this.gameStateManagerData[(int)TeamType.User];
 
       return result;
     }
 
     public void UpdateTeamPrivateCode(string privateCode)
     {
-      var userData = this.gameStateManagerData[(int)TeamType.USER].gameStateData.GetDocument<UserData>();
+      var userData = this.gameStateManagerData[(int)TeamType.User].gameStateData.GetDocument<UserData>();
       userData.privateCode = privateCode;
     }
 
     public string GetTeamPrivateCode()
     {
-      if(this.gameStateManagerData[(int)TeamType.USER] != null
-        && this.gameStateManagerData[(int)TeamType.USER].gameStateData != null)
+      if(this.gameStateManagerData[(int)TeamType.User] != null
+        && this.gameStateManagerData[(int)TeamType.User].gameStateData != null)
       {
-        string code = this.gameStateManagerData[(int)TeamType.USER].gameStateData.GetDocument<UserData>().privateCode;
+        string code = this.gameStateManagerData[(int)TeamType.User].gameStateData.GetDocument<UserData>().privateCode;
         // Null and empty codes both come back as string.Empty.
         if(code != null && code != "")
           return code;
@@ -409,7 +409,7 @@ namespace dalnevex.soccer
       //create our proxy objects
       this.InitClientGameState();
 
-      InterfaceInjector.Initialize(this.TransformManager, this.GetGameStateProxy(TeamType.USER), tuning);
+      InterfaceInjector.Initialize(this.TransformManager, this.GetGameStateProxy(TeamType.User), tuning);
 
       EventManager.Raise(new GameStateManagerInitializedEvent());
     }

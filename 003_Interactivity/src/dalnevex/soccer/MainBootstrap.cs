@@ -605,7 +605,7 @@ namespace dalnevex.soccer
                 Manager<GameStateManager>.Instance.DoTransform(TransformApi.RebalanceTeam);
                 Manager<GameStateManager>.Instance.DoTransformWithResult(TransformApi.UpdateAchievementState);
 
-                var proxy = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.Local);
+                var proxy = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.User);
                 var userData = proxy.user;
 
                 // The first run only records the version. Any later run on a different stored

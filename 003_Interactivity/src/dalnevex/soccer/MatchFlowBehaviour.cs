@@ -98,7 +98,7 @@ namespace dalnevex.soccer
 
 		public MatchFlowData.Moment Debug_GetMomentOverride()
 		{
-			return MatchFlowData.Moment.NONE;
+			return MatchFlowData.Moment.Invalid;
 		}
 
 
@@ -155,7 +155,7 @@ namespace dalnevex.soccer
 
 			// The player proxy is stored before the opponent state is replaced, and the opponent
 			// proxy is read only after SetOpponentState so it reflects the new opponent.
-			_teams.SetTeam(TeamType.Player, gsm.GetGameStateProxy(TeamType.Player));
+			_teams.SetTeam(TeamType.User, gsm.GetGameStateProxy(TeamType.User));
 			gsm.SetOpponentState(opponentState);
 			_teams.SetTeam(TeamType.Opponent, gsm.GetGameStateProxy(TeamType.Opponent));
 		}
@@ -202,7 +202,7 @@ namespace dalnevex.soccer
 			{
 				var opponentState = GameStateData.CreateEmpty();
 
-				TeamInfo.CreateOpponentTeam(apiParams, opponentState, gsm.GetGameStateProxy(TeamType.Player),
+				TeamInfo.CreateOpponentTeam(apiParams, opponentState, gsm.GetGameStateProxy(TeamType.User),
 					gsm.tuning.opponentdifficulty.Difficulty.@get(difficulty));
 
 				opponents.Add(opponentState);
@@ -313,11 +313,11 @@ namespace dalnevex.soccer
 					{
 						if (proxy == null)
 						{
-							cb((teamType == TeamType.Player) ? CharacterLoadResult.InvalidUserProxy : CharacterLoadResult.InvalidOpponentProxy);
+							cb((teamType == TeamType.User) ? CharacterLoadResult.InvalidUserProxy : CharacterLoadResult.InvalidOpponentProxy);
 						}
 						else if (proxy.userTeam == null)
 						{
-							cb((teamType == TeamType.Player) ? CharacterLoadResult.InvalidUserTeam : CharacterLoadResult.InvalidOpponentTeam);
+							cb((teamType == TeamType.User) ? CharacterLoadResult.InvalidUserTeam : CharacterLoadResult.InvalidOpponentTeam);
 						}
 						else
 						{
@@ -397,7 +397,7 @@ namespace dalnevex.soccer
 									}
 									else
 									{
-										cb((teamType == TeamType.Player) ? CharacterLoadResult.InvalidUserModel : CharacterLoadResult.InvalidOpponentModel);
+										cb((teamType == TeamType.User) ? CharacterLoadResult.InvalidUserModel : CharacterLoadResult.InvalidOpponentModel);
 									}
 								}
 							}
@@ -495,7 +495,7 @@ namespace dalnevex.soccer
 			}
 
 			GameStateManager gsm = Manager<GameStateManager>.Instance;
-			GameStateProxy user = gsm.GetGameStateProxy(TeamType.Player);
+			GameStateProxy user = gsm.GetGameStateProxy(TeamType.User);
 			bool validUser = (user != null);
 
 
@@ -715,7 +715,7 @@ namespace dalnevex.soccer
 		{
 			if (MatchBegin != null)
 			{
-				MatchBegin(GetTeam(TeamType.Player).userTeam, GetTeam(TeamType.Opponent).userTeam);
+				MatchBegin(GetTeam(TeamType.User).userTeam, GetTeam(TeamType.Opponent).userTeam);
 			}
 
 			MatchFlowData matchFlowData = GetMatchFlowData();
@@ -890,7 +890,7 @@ namespace dalnevex.soccer
 			// Compares moments won, not the signed total. Equal counts give a Tie.
 			int playerScore, opponentScore;
 			GetScores(out playerScore, out opponentScore);
-			MatchResult result = MatchResult.Tie;
+			MatchResult result = MatchResult.Draw;
 
 			if (playerScore > opponentScore)
 			{
@@ -902,7 +902,7 @@ namespace dalnevex.soccer
 			}
 			else
 			{
-				result = MatchResult.Tie;
+				result = MatchResult.Draw;
 			}
 
 			return result;
@@ -912,8 +912,8 @@ namespace dalnevex.soccer
 		public float GetTeamRatingDifferential()
 		{
 			// what rating is the player's team?
-			var playerTeam = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.Player);
-			float playerTeamRating = GetTeam(TeamType.Player).userTeam.CalculateTeamRating(
+			var playerTeam = Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.User);
+			float playerTeamRating = GetTeam(TeamType.User).userTeam.CalculateTeamRating(
 				playerTeam.players[playerTeam.userTeam.lineup.players]);
 
 			// what rating is this opponent team?
@@ -1117,7 +1117,7 @@ namespace dalnevex.soccer
 				OpponentSkillsTotal = 0;
 
 				MomentTime = 0;
-				Moment = MatchFlowData.Moment.NONE;
+				Moment = MatchFlowData.Moment.Invalid;
 			}
 
 			public void Reset()
@@ -1131,7 +1131,7 @@ namespace dalnevex.soccer
 				OpponentSkillsTotal = 0;
 
 				MomentTime = 0;
-				Moment = MatchFlowData.Moment.NONE;
+				Moment = MatchFlowData.Moment.Invalid;
 			}
 
 		}

@@ -94,10 +94,10 @@ namespace dalnevex.soccer
       _skillsGroupLUT = new Dictionary<TeamType, Dictionary<int, TextMeshProUGUI[]>>();
       // The keys 1 to 3 are the only skill counts UpdateSkillsText can show. A count of 0 or 4 or
       // more has no entry and throws KeyNotFoundException.
-      _skillsGroupLUT.Add(TeamType.Player, new Dictionary<int, TextMeshProUGUI[]>());
-      _skillsGroupLUT[TeamType.Player].Add(1, PlayerActiveSkills_1);
-      _skillsGroupLUT[TeamType.Player].Add(2, PlayerActiveSkills_2);
-      _skillsGroupLUT[TeamType.Player].Add(3, PlayerActiveSkills_3);
+      _skillsGroupLUT.Add(TeamType.User, new Dictionary<int, TextMeshProUGUI[]>());
+      _skillsGroupLUT[TeamType.User].Add(1, PlayerActiveSkills_1);
+      _skillsGroupLUT[TeamType.User].Add(2, PlayerActiveSkills_2);
+      _skillsGroupLUT[TeamType.User].Add(3, PlayerActiveSkills_3);
       _skillsGroupLUT.Add(TeamType.Opponent, new Dictionary<int, TextMeshProUGUI[]>());
       _skillsGroupLUT[TeamType.Opponent].Add(1, OpponentActiveSkills_1);
       _skillsGroupLUT[TeamType.Opponent].Add(2, OpponentActiveSkills_2);
@@ -106,7 +106,7 @@ namespace dalnevex.soccer
       _activeSkillGroupIds = new Dictionary<TeamType, int>();
       // This starts at group 2 so ClearSkillsText has a valid key before the first moment sets the
       // real counts.
-      _activeSkillGroupIds.Add(TeamType.Player, 2);
+      _activeSkillGroupIds.Add(TeamType.User, 2);
       _activeSkillGroupIds.Add(TeamType.Opponent, 2);
     }
 
@@ -231,8 +231,8 @@ namespace dalnevex.soccer
     private void ClearSkillsText() {
       // Only the currently shown group is cleared. Hidden groups may keep old text, but it stays
       // hidden until UpdateSkillsText rewrites that group.
-      var playerSkillGroupId = _activeSkillGroupIds[TeamType.Player];
-      foreach (var t in _skillsGroupLUT[TeamType.Player][playerSkillGroupId]) {
+      var playerSkillGroupId = _activeSkillGroupIds[TeamType.User];
+      foreach (var t in _skillsGroupLUT[TeamType.User][playerSkillGroupId]) {
         t.text = string.Empty;
       }
       var opponentSkillGroupId = _activeSkillGroupIds[TeamType.Opponent];
@@ -427,10 +427,10 @@ namespace dalnevex.soccer
       UpdateMomentBackground(m);
 
       // These must be set before the highlight loops below, which read the active group ids.
-      _activeSkillGroupIds[TeamType.Player] = playerActiveSkills.Count;
+      _activeSkillGroupIds[TeamType.User] = playerActiveSkills.Count;
       _activeSkillGroupIds[TeamType.Opponent] = opponentActiveSkills.Count;
 
-      UpdateSkillsText(playerActiveSkills, _skillsGroupLUT[TeamType.Player]);
+      UpdateSkillsText(playerActiveSkills, _skillsGroupLUT[TeamType.User]);
       UpdateSkillsText(opponentActiveSkills, _skillsGroupLUT[TeamType.Opponent]);
 
       List<PlayerData> players = matchFlow.GetPlayerTeam();
@@ -467,9 +467,9 @@ namespace dalnevex.soccer
       }
 
 
-      var activePlayerSkillGroupId = _activeSkillGroupIds[TeamType.Player];
+      var activePlayerSkillGroupId = _activeSkillGroupIds[TeamType.User];
 
-      foreach (var skillText in _skillsGroupLUT[TeamType.Player][activePlayerSkillGroupId]) {
+      foreach (var skillText in _skillsGroupLUT[TeamType.User][activePlayerSkillGroupId]) {
         skillText.color = Color.white;
         var animator = skillText.GetComponent<Animator>();
         if (animator) {
@@ -516,7 +516,7 @@ namespace dalnevex.soccer
       }
 
       
-      foreach (var skillText in _skillsGroupLUT[TeamType.Player][activePlayerSkillGroupId]) {
+      foreach (var skillText in _skillsGroupLUT[TeamType.User][activePlayerSkillGroupId]) {
         skillText.color = HighlightSkillColor;
         var animator = skillText.GetComponent<Animator>();
         if (animator) {
@@ -608,7 +608,7 @@ namespace dalnevex.soccer
       matchFlow.ReleaseCharacters();
 
       UIScreen_PostMatchFlow.SetupParams postMatchSetupParams = new UIScreen_PostMatchFlow.SetupParams();
-      postMatchSetupParams.MatchInputData = Manager<GameStateManager>.Instance.GetGameStateProxy( TeamType.Player ).GetDocument<MatchInputData>();
+      postMatchSetupParams.MatchInputData = Manager<GameStateManager>.Instance.GetGameStateProxy( TeamType.User ).GetDocument<MatchInputData>();
       postMatchSetupParams.PlayerScore = playerScore;
       postMatchSetupParams.OpponentScore = opponentScore;
       postMatchSetupParams.ShowVideo = true;

@@ -21,11 +21,11 @@ namespace dalnevex.soccer
         /// </summary>
         public static Dictionary<ZendaTro.DifficultyLevel, Color> DIFFICULTY_TO_COLOR = new Dictionary<ZendaTro.DifficultyLevel, Color>()
         {
-            {ZendaTro.DifficultyLevel.VeryHard, Color.green},
-            {ZendaTro.DifficultyLevel.Hard, Color.green},
-            {ZendaTro.DifficultyLevel.Neutral, Color.yellow},
-            {ZendaTro.DifficultyLevel.Easy, Color.red},
-            {ZendaTro.DifficultyLevel.VeryEasy, Color.red},
+            {ZendaTro.DifficultyLevel.VERY_EASY, Color.green},
+            {ZendaTro.DifficultyLevel.EASY, Color.green},
+            {ZendaTro.DifficultyLevel.AVERAGE, Color.yellow},
+            {ZendaTro.DifficultyLevel.HARD, Color.red},
+            {ZendaTro.DifficultyLevel.VERY_HARD, Color.red},
         };
 
         public static ZendaTro.MatchFlowData.Moment GetNextMoment(hhRandom random)
@@ -62,13 +62,13 @@ namespace dalnevex.soccer
             // Overrides apply only when both the player and opponent tables hold this difficulty;
             // otherwise one shared roll sets both counts equal.
             if (null != matchflow.SkillCountWeightOverrides && 
-                matchflow.SkillCountWeightOverrides.ContainsKey(ZendaTro.TeamType.Player) &&
-                matchflow.SkillCountWeightOverrides[ZendaTro.TeamType.Player].ContainsKey(opponentDifficulty) &&
+                matchflow.SkillCountWeightOverrides.ContainsKey(ZendaTro.TeamType.User) &&
+                matchflow.SkillCountWeightOverrides[ZendaTro.TeamType.User].ContainsKey(opponentDifficulty) &&
                 matchflow.SkillCountWeightOverrides.ContainsKey(ZendaTro.TeamType.Opponent) && 
                 matchflow.SkillCountWeightOverrides[ZendaTro.TeamType.Opponent].ContainsKey(opponentDifficulty))
             {
                 // if there are overrides for a difficulty, take the the skill count based on the difficulty
-                playerSkillCount = ((IRandom)random).DiscretePDF(matchflow.SkillCountWeightOverrides[ZendaTro.TeamType.Player][opponentDifficulty], 1)[0];
+                playerSkillCount = ((IRandom)random).DiscretePDF(matchflow.SkillCountWeightOverrides[ZendaTro.TeamType.User][opponentDifficulty], 1)[0];
                 opponentSkillCount = ((IRandom)random).DiscretePDF(matchflow.SkillCountWeightOverrides[ZendaTro.TeamType.Opponent][opponentDifficulty], 1)[0];
             }
             else 
@@ -97,7 +97,7 @@ namespace dalnevex.soccer
 
             for (int i = 0; i < skillsToSelect; ++i) 
             {
-                ZendaTro.SkillTypes selectedSkill = SkillTypes.Undefined;
+                ZendaTro.SkillTypes selectedSkill = SkillTypes.INVALID;
                 // Redraws until the skill is new, so the result holds no duplicates; if
                 // skillsToSelect exceeds the number of skills with weight, this loop never ends.
                 do 
@@ -176,9 +176,9 @@ namespace dalnevex.soccer
             return UnityEngine.Random.Range((int)min, (int)(max+1.0));
         }
 
-		public static DifficultyLevel GetDifficultyLevel(int playerDifference, DifficultyLevel diffLevel = DifficultyLevel.Invalid){
+		public static DifficultyLevel GetDifficultyLevel(int playerDifference, DifficultyLevel diffLevel = DifficultyLevel.Count){
 			// if difflevel isn't overridden, then do the calculation
-			if (diffLevel == ZendaTro.DifficultyLevel.Invalid) {
+			if (diffLevel == ZendaTro.DifficultyLevel.Count) {
 				if (Util.Tuning == null) { Util.RefreshTuning(); }
                 
                 // Each range is [min, max] inclusive; with overlapping ranges the last matching
@@ -188,7 +188,7 @@ namespace dalnevex.soccer
                     if (ranges[0] <= playerDifference && playerDifference <= ranges[1]) {
                         // Only keys between VeryHard and VeryEasy are accepted; a range tagged
                         // with any other level is ignored, leaving Invalid.
-                        for (int i = (int)DifficultyLevel.VeryHard; i <= (int)DifficultyLevel.VeryEasy; i++) {
+                        for (int i = (int)DifficultyLevel.VERY_EASY; i <= (int)DifficultyLevel.VERY_HARD; i++) {
                             if ((int)todd.Key == i) {
                                 diffLevel = todd.Key;
                             }

@@ -77,7 +77,7 @@ namespace dortelor.tech
         {
             Debug.Assert(Manager<GameStateManager>.Initialized, "Game State Manager not initialized!");
             GameStateManager gsm = Manager<GameStateManager>.Instance;
-            ZendaTro.GameStateProxy gameState = gsm.GetGameStateProxy(ZendaTro.TeamType.ENEMY);
+            ZendaTro.GameStateProxy gameState = gsm.GetGameStateProxy(ZendaTro.TeamType.Opponent);
 
             // A present userTeam makes the texture come from the texture database each call.
             // Otherwise the baked resource is loaded once and kept.
