@@ -528,9 +528,9 @@ public class TournamentMainModel : IModel, ITournament {
       TournamentState tState = tournamentStates.ContainsKey(key) ? tournamentStates[key] : null;
 
       TotalPoints = tState == null ? 0 : tState.Points;
-      // With no entered state, a current tournament counts as Finished and an upcoming one as
-      // NotStarted_Upcoming; any entered state overrides this below.
-      State = startValid ? TournamentCompletionState.Finished : TournamentCompletionState.NotStarted_Upcoming;
+      // With no entered state, a current tournament can be joined and an upcoming one not yet;
+      // any entered state overrides this below.
+      State = startValid ? TournamentCompletionState.NotStarted_Available : TournamentCompletionState.NotStarted_Upcoming;
 
       if(tState != null) {
         ActiveTournamentState activeTournamentState = tState.GetActiveState(ServerTime.UtcNow);

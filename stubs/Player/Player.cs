@@ -4,10 +4,14 @@
 // Sky.SkyClient that SkyApiSports finds) and runs frames until the game raises BootCompleteEvent
 // (exit code 0) or the frame limit is reached (exit code 1). The game's log goes to the console.
 // Scenes and prefabs are not written: a prefab field the code uses holds a blank placeholder object
-// carrying the component the field is typed as.
+// carrying the component the field is typed as, and the one scene the boot needs the content of, the
+// interactivity scene, is given to the engine stand-in (Application.sceneContents). The screens'
+// scenes are not: ScreenManager records a screen asked for, and a message box (no dialog screen, no
+// ModalDialogManager) waits for the answer given to its ShowMessageBoxEvent's callback.
 //
 // Arguments: [data folder (persistentDataPath; default: a folder under the temp folder)] [frame limit]
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -61,21 +65,32 @@ public static class Player
         CardManager cardManager = cards.AddComponent<CardManager>();
         foreach (string field in new[] { "PlayerCardLargePrefab", "PlayerCardMatchFlowPrefab", "PlayerCardMiniPrefab" })
         {
-            SetField(cardManager, field, Placeholder<PlayerCardView>(field));
+            SetField(cardManager, field, CardPrefab(field));
         }
         cards.SetActive(true);
 
-        GameObject interactivity = new GameObject("Root_Interactivity");
-        interactivity.AddComponent<Interactivity.InteractivityManager>();
-
-        GameObject dialogs = new GameObject("ModalDialogManager");
-        dialogs.AddComponent<BackButtonListener>();
-        dialogs.AddComponent<ModalDialogManager>();
+        Application.sceneContents["Interactivity"] = LoadInteractivityScene;
 
         GameObject boot = new GameObject("Boot");
         boot.AddComponent<Sky.SkyClient>();
         boot.AddComponent<dalnevex.soccer.MainBootstrap>();
         return boot;
+    }
+
+    /// <summary>
+    /// The interactivity scene's root, which the game loads during the boot: the manager and one child
+    /// per mini-game, named as MatchFlowData.MomentNames.
+    /// </summary>
+    static void LoadInteractivityScene()
+    {
+        GameObject interactivity = new GameObject("Root_Interactivity");
+        interactivity.SetActive(false);
+        foreach (string moment in new HashSet<string>(ZendaTro.MatchFlowData.MomentNames.Values))
+        {
+            new GameObject(moment).transform.SetParent(interactivity.transform);
+        }
+        interactivity.AddComponent<Interactivity.InteractivityManager>();
+        interactivity.SetActive(true);
     }
 
     /// <summary>
@@ -105,18 +120,50 @@ public static class Player
     }
 
     /// <summary>
-    /// A blank placeholder prefab (as the engine stand-in's Resources.Load gives) carrying T.
+    /// A blank placeholder prefab (as the engine stand-in's Resources.Load gives) carrying a
+    /// PlayerCardView and the parts its Awake reads: five stat rows (an animated row holding the name
+    /// and value labels), the glow image and the loading sprite.
     /// </summary>
-    static T Placeholder<T>(string name) where T : Component
+    static PlayerCardView CardPrefab(string name)
     {
         GameObject prefab = Resources.Load<GameObject>(name);
+        if (prefab.GetComponent<PlayerCardView>() != null)
+        {
+            return prefab.GetComponent<PlayerCardView>();
+        }
         prefab.SetActive(false);
-        return prefab.GetComponent<T>() ?? prefab.AddComponent<T>();
+        PlayerCardView card = prefab.AddComponent<PlayerCardView>();
+        PlayerCardView.PlayerStat[] stats = new PlayerCardView.PlayerStat[5];
+        for (int i = 0; i < stats.Length; i++)
+        {
+            GameObject row = Part(prefab, name + "/Stat" + i);
+            row.AddComponent<Animator>();
+            stats[i] = new PlayerCardView.PlayerStat();
+            stats[i].Name = Part(row, name + "/Stat" + i + "/Name").AddComponent<TMPro.TextMeshProUGUI>();
+            stats[i].Value = Part(row, name + "/Stat" + i + "/Value").AddComponent<TMPro.TextMeshProUGUI>();
+        }
+        SetField(card, "Stats", stats);
+        SetField(card, "CardGlowImage", Part(prefab, name + "/Glow").AddComponent<UnityEngine.UI.Image>());
+        Texture2D texture = new Texture2D(4, 4);
+        SetField(card, "loadingSprite", Sprite.Create(texture, new Rect(0, 0, 4, 4), Vector2.zero));
+        return card;
+    }
+
+    static GameObject Part(GameObject parent, string path)
+    {
+        GameObject part = Resources.Load<GameObject>(path);
+        part.transform.SetParent(parent.transform);
+        return part;
     }
 
     static void SetField(object target, string name, object value)
     {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        Type type = target.GetType();
+        while (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+        {
+            type = type.BaseType;
+        }
+        type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     static string FindRepoFolder()

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.Application, the running program: its data folders (the host
-// sets them), platform, scene loading (no scene is written: a load brings in nothing) and the log callback.
+// sets them), platform, scene loading (no scene is written: a load brings in nothing but what the host
+// gives in sceneContents) and the log callback.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -28,6 +30,12 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         static LogCallback logCallback;
+
+        /// <summary>
+        /// The stand-in's own (host and tests only): scenes are not written, so a host may give the
+        /// objects a scene holds as a function that creates them when the scene of that name loads.
+        /// </summary>
+        public static readonly Dictionary<string, Action> sceneContents = new Dictionary<string, Action>();
         static string dataPathValue, persistentDataPathValue, temporaryCachePathValue, streamingAssetsPathValue;
 
         public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
@@ -114,6 +122,8 @@ namespace UnityEngine
         {
             isLoadingLevel = false;
             Engine.LoadScene(additive);
+            Action content;
+            if (sceneContents.TryGetValue(name, out content)) content();
             if (additive) return;
             loadedLevelName = name;
             Time.LevelLoaded();

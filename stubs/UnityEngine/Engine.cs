@@ -306,7 +306,7 @@ namespace UnityEngine
             {
                 var c = component is Transform t ? t.CopyTransform() : (Component)component.ShallowCopy();
                 c.gameObjectRef = copy;
-                if (c is MonoBehaviour b) { b.awakened = false; b.started = false; b.live = false; }
+                if (c is MonoBehaviour b) { b.awakened = false; b.started = false; b.live = false; ResetUnserializedFields(b); }
                 copy.components.Add(c);
                 map[component] = c;
             }
@@ -316,6 +316,17 @@ namespace UnityEngine
                 childCopy.transform.AttachTo(copy.transform);
             }
             return copy;
+        }
+
+        // Instantiate copies what the engine serializes: the other fields of a behaviour's own classes
+        // start as a new object's do.
+        static void ResetUnserializedFields(MonoBehaviour copy)
+        {
+            object fresh = null;
+            for (var type = copy.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.IsDefined(typeof(NonSerializedAttribute), false))
+                        field.SetValue(copy, field.GetValue(fresh = fresh ?? Activator.CreateInstance(copy.GetType(), true)));
         }
 
         static void Remap(Component copy, Dictionary<Object, Object> map)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: device and download classes (Android Java bridge, the asset-bundle cache,
-// WWW). There is no Android runtime and no asset bundle: Java calls return defaults and bundle
+// WWW). There is no Android runtime and no asset bundle: Java calls return defaults (a call typed as a
+// Java object returns an empty Java object, as the device's activity and services exist) and bundle
 // downloads finish with an error.
 using System;
 
@@ -9,14 +10,15 @@ namespace UnityEngine
     {
         public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public T Get<T>(string fieldName) { return default(T); }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
+        public T Get<T>(string fieldName) { return Answer<T>(); }
+        public T GetStatic<T>(string fieldName) { return Answer<T>(); }
         public void Set<T>(string fieldName, T val) { }
         public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
+        static T Answer<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T); }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

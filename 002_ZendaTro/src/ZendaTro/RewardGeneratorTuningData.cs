@@ -19,6 +19,7 @@ namespace ZendaTro
             NoReward = 0,
             BaseReward,
             Middle,
+            Random,
         }
 
         public Dictionary<RewardClass, RewardGeneratorData> Generators = new Dictionary<RewardClass, RewardGeneratorData>();

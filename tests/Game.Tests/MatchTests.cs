@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using dalnevex.soccer;
+using dortelor.tech;
+using UnityEngine;
+using Xunit;
+using ZendaTro;
+
+// The match (issue 7): quick match opponents from the local and the server matchmaker, the match
+// input with its energy cost, the match's moments as the card select screen's simulation plays
+// them, the result with its stats and rewards, and its transaction checked by the server stand-in;
+// each through the classes the screens call, on a game booted against the server stand-in.
+public class MatchTests : IDisposable
+{
+    const int FrameLimit = 600;
+    const string Difficulty = "Random";
+
+    public MatchTests()
+    {
+        // The server stand-in finds the tuning above the current folder.
+        Directory.SetCurrentDirectory(Path.GetDirectoryName(TestsFolder()));
+        Unload();
+    }
+
+    public void Dispose()
+    {
+        Unload();
+        Application.streamingAssetsPath = null;
+    }
+
+    static void Unload()
+    {
+        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
+        {
+            UnityEngine.Object.DestroyImmediate(root);
+        }
+        SkyApiSports.OnError = null;
+    }
+
+    static string TestsFolder([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+    {
+        return Path.GetDirectoryName(here);
+    }
+
+    static int FreePort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    static void RunFramesUntil(Func<bool> done)
+    {
+        for (int frame = 0; frame < FrameLimit && !done(); frame++)
+        {
+            Thread.Sleep(15);
+            Application.RunFrame();
+        }
+        Assert.True(done());
+    }
+
+    /// <summary>
+    /// Boots a new install as stubs/Player does against the server stand-in on port, and waits
+    /// until the server has accepted the new team (it answers with the team's private code).
+    /// </summary>
+    static GameStateManager Boot(int port)
+    {
+        Unload();
+        string dataFolder = Directory.CreateTempSubdirectory("matchtests").FullName;
+        Player.LoadBootScene(dataFolder);
+        string streamingAssets = Path.Combine(dataFolder, "StreamingAssets", "bbsoccer");
+        Directory.CreateDirectory(streamingAssets);
+        string buildConfig = File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer", "BuildConfig.json"));
+        File.WriteAllText(Path.Combine(streamingAssets, "BuildConfig.json"), buildConfig.Replace("127.0.0.1:5080", "127.0.0.1:" + port));
+        Application.streamingAssetsPath = Path.GetDirectoryName(streamingAssets);
+        Assert.True(Player.RunUntilBoot(FrameLimit));
+        GameStateManager game = Manager<GameStateManager>.Instance;
+        RunFramesUntil(() => game.GetTeamPrivateCode() != string.Empty);
+        return game;
+    }
+
+    static int Energy(GameStateManager game)
+    {
+        GameStateProxy user = game.GetGameStateProxy(TeamType.User);
+        return user.user.GetEnergyByType(EnergyType.GameEnergy).GetCurrentEnergyData(user.tuning).energyLevel;
+    }
+
+    /// <summary>
+    /// What UIScreen_PreMatchFlow.OnSetup does with the chosen opponent: the match teams, then the
+    /// CreateMatchInput transform (false when refused) and, when it is made, the games count.
+    /// </summary>
+    static bool CreateMatchInput(GameStateManager game, GameStateData opponent)
+    {
+        MatchFlowBehaviour behaviour = MatchFlowBehaviour.Instance ?? new GameObject("MatchFlow").AddComponent<MatchFlowBehaviour>();
+        behaviour.SetupMatchTeams(opponent);
+        GameStateProxy player = behaviour.GetTeam(TeamType.User);
+        GameStateProxy opponentProxy = behaviour.GetTeam(TeamType.Opponent);
+        var createInputParams = new TransformApi.CreateMatchInputParams();
+        createInputParams.gameType = GameType.QUICK_MATCH;
+        createInputParams.matchID = string.Empty;
+        createInputParams.teams = new TeamTypesDict<MatchInputData.Team>();
+        createInputParams.teams[TeamType.User] = new MatchInputData.Team { id = player.id, name = player.userTeam.name, record = player.userTeam.record };
+        createInputParams.teams[TeamType.Opponent] = new MatchInputData.Team { id = opponentProxy.id, name = opponentProxy.userTeam.name, record = opponentProxy.userTeam.record, cupModeId = string.Empty };
+        createInputParams.difficulty = Difficulty;
+        createInputParams.tournamentId = string.Empty;
+        createInputParams.StartTime = new SportsTimeTicks(ServerTime.UtcNow);
+        MatchResultsFileCache.Clear();
+        bool made;
+        try
+        {
+            made = game.DoTransformWithResult<bool, TransformApi.CreateMatchInputParams>(TransformApi.CreateMatchInput, createInputParams);
+        }
+        catch (InvalidTransformationException)
+        {
+            made = false;
+        }
+        if (made)
+        {
+            game.DoTransform(TransformApi.IncrementGamesCount);
+        }
+        return made;
+    }
+
+    /// <summary>
+    /// The match as UIScreen_MatchFlowCardSelect's simulation (SkipInteractivity) plays it: each
+    /// regulation moment and its players and skills drawn with MatchFlowUtil, won on the skill totals
+    /// (ties go to the user, only attacking moments score), then overtime moments while level. The
+    /// result goes to the match exit (MatchFlowUIBehaviour.MatchExitHelper), which writes it.
+    /// </summary>
+    static TransformApi.WriteMatchResultsOutParams PlayMatch(out int playerScore, out int opponentScore)
+    {
+        MatchFlowData matchFlow = MatchFlowBehaviour.GetMatchFlowData();
+        hhRandom random = new hhRandom(5);
+        List<PlayerData> players = MatchFlowUtil.CreateMatchFlowRoster(MatchFlowBehaviour.Instance.GetTeam(TeamType.User));
+        List<PlayerData> opponents = MatchFlowUtil.CreateMatchFlowRoster(MatchFlowBehaviour.Instance.GetTeam(TeamType.Opponent));
+        playerScore = 0;
+        opponentScore = 0;
+        for (int i = 0; i < matchFlow.TotalMomentCount; i++)
+        {
+            bool regulation = i < matchFlow.RegulationMomentCount;
+            if (!regulation && playerScore != opponentScore)
+            {
+                break;
+            }
+            MatchFlowData.Moment moment;
+            do
+            {
+                moment = MatchFlowUtil.GetNextMoment(random);
+            }
+            while (!regulation && MatchFlowData.GetIsDefensiveMoment(moment));
+            MatchFlowData.MomentRule rule = matchFlow.MomentRules[moment];
+            PlayerData player = MatchFlowUtil.SelectPlayers(players, rule.ValidPlayerRoles, rule.PlayerCount)[0];
+            PlayerData opponent = MatchFlowUtil.SelectPlayers(opponents, rule.ValidOpponentRoles, rule.PlayerCount)[0];
+            players.Remove(player);
+            opponents.Remove(opponent);
+            if (regulation)
+            {
+                Assert.InRange(MatchFlowUtil.GetMomentTime(i + 1, random), 0, 5400);
+            }
+            int playerSkills, opponentSkills;
+            MatchFlowUtil.GetSkillSelectCount(random, Difficulty, out playerSkills, out opponentSkills);
+            List<SkillTypes> skills = MatchFlowUtil.GetSkills(random, playerSkills);
+            Assert.Equal(playerSkills, skills.Distinct().Count());
+            double playerTotal = skills.Sum(skill => (int)player.ro_skills[skill]);
+            double opponentTotal = skills.Sum(skill => (int)opponent.ro_skills[skill]);
+            if (MatchFlowData.GetIsOffensiveMoment(moment))
+            {
+                if (playerTotal >= opponentTotal)
+                {
+                    playerScore++;
+                }
+                else
+                {
+                    opponentScore++;
+                }
+            }
+        }
+        MatchFlowUIBehaviour.MatchExitHelper(playerScore, opponentScore);
+        return MatchResultsFileCache.Write();
+    }
+
+    [Fact]
+    public void AQuickMatchAgainstALocalOpponentIsChargedPlayedAndRecordedAndTheServerAcceptsIt()
+    {
+        int port = FreePort();
+        using (SkyServer server = SkyServer.Start(port))
+        {
+            GameStateManager game = Boot(port);
+            int energy = Energy(game);
+
+            // UIScreen_Main / UIScreen_SelectOpponentQuickMatch: the local matchmaker's opponent.
+            IMatchmaker matchmaker = new LocalMatchmaker(Difficulty);
+            Assert.True(matchmaker.IsComplete());
+            GameStateData opponent = Assert.Single(matchmaker.GetMatches());
+            Assert.Equal(5, opponent.GetDocument<TeamData>().lineup.players.Count);
+            Assert.NotEqual(game.GetLocalTeamId(), opponent._id);
+
+            // The first match is free, the next costs the quick match's energy.
+            Assert.True(CreateMatchInput(game, opponent));
+            Assert.Equal(energy, Energy(game));
+            int playerScore, opponentScore;
+            PlayMatch(out playerScore, out opponentScore);
+
+            Assert.True(CreateMatchInput(game, new LocalMatchmaker(Difficulty).GetMatches()[0]));
+            Assert.Equal(energy - game.tuning.quickmatch.MatchInfo.energyCost, Energy(game));
+            MatchInputData input = game.GetGameStateProxy(TeamType.User).GetDocument<MatchInputData>();
+            Assert.Equal(GameType.QUICK_MATCH, input.gameType);
+            Assert.Equal(RewardGeneratorTuningData.RewardClass.Random, input.rewardClass);
+            TransformApi.WriteMatchResultsOutParams results = PlayMatch(out playerScore, out opponentScore);
+
+            TeamData team = game.GetMyTeamData();
+            Assert.Equal(2, team.record.GamesPlayed);
+            Assert.Null(game.GetGameStateProxy(TeamType.User).GetDocument<MatchInputData>());
+            MatchResult result = playerScore > opponentScore ? MatchResult.Win : playerScore < opponentScore ? MatchResult.Loss : MatchResult.Draw;
+            Assert.Equal(result, game.GetGameStateProxy(TeamType.User).GetDocument<MatchResultData>().matchResult);
+            Assert.NotNull(results.LadderRewards);
+
+            // UIScreen_PostMatchFlow's next button: the reward screens follow.
+            MatchResultFlow.DisplayMatchResults(result, GameType.QUICK_MATCH, results);
+
+            // The transaction (the new team's and both matches') is checked by the server.
+            bool? valid = null;
+            game.SendCurrentTransactionToServer("Test", (error, accepted, transactionID) => valid = accepted);
+            RunFramesUntil(() => valid != null);
+            Assert.True(valid);
+        }
+    }
+
+    [Fact]
+    public void TheServerMatchmakerFindsAnotherTeamTheServerHolds()
+    {
+        int port = FreePort();
+        using (SkyServer server = SkyServer.Start(port))
+        {
+            string otherTeam = Boot(port).GetLocalTeamId();
+            GameStateManager game = Boot(port);
+            Assert.NotEqual(otherTeam, game.GetLocalTeamId());
+
+            // UIScreen_Main's tournament match and the find opponents overlay ask the server.
+            IMatchmaker matchmaker = ServerMatchmaker.Start(game.GetLocalTeamId(), 1, GameType.QUICK_MATCH, null);
+            Assert.Equal(1, matchmaker.GetNumOpponents());
+            RunFramesUntil(matchmaker.IsComplete);
+            GameStateData opponent = Assert.Single(matchmaker.GetMatches());
+            Assert.Equal(otherTeam, opponent._id);
+            Assert.All(opponent.GetDocument<TeamData>().lineup.players, id => Assert.NotNull(opponent.GetTransformPlayerData(null, id)));
+
+            List<GameStateData> random = null, byRating = null;
+            CoroutineManager.StartCoroutine(SkyApiSports.FindRandomTeams(3, (error, teams) => random = teams));
+            int rating = (int)game.GetMyTeamData().CalculateTeamRating(game.GetGameStateProxy(TeamType.User).players[game.GetMyTeamData().lineup.players]);
+            CoroutineManager.StartCoroutine(SkyApiSports.FindRandomTeamByRating(rating, 1000, 3, (error, teams) => byRating = teams));
+            RunFramesUntil(() => random != null && byRating != null);
+            Assert.Equal(otherTeam, Assert.Single(random)._id);
+            Assert.Equal(otherTeam, Assert.Single(byRating)._id);
+        }
+    }
+}
