@@ -89,8 +89,54 @@ public static class Player
         {
             new GameObject(moment).transform.SetParent(interactivity.transform);
         }
+        interactivity.tag = "GameScriptObject";
         interactivity.AddComponent<Interactivity.InteractivityManager>();
+        Child(interactivity, "temp");
+        Child(interactivity, "temp_nis");
+        GameObject shared = Child(interactivity, "SharedObjects");
+        Child(Child(shared, "CutsceneCameraRig"), "Camera").AddComponent<BloomAndDOF>();
+        GameObject hud = Child(shared, "InteractiveCanvas");
+        Child(hud, "FeedbackLabel").AddComponent<TMPro.TextMeshProUGUI>();
+        Child(hud, "ScoreDisplay").AddComponent<TMPro.TextMeshProUGUI>();
+        Child(hud, "WhiteOutPanel");
+        Child(hud, "TimerSprite").AddComponent<UnityEngine.UI.Image>();
+        GameObject wind = Child(hud, "WindIndicator");
+        wind.AddComponent<WindIndicatorControl>();
+        wind.AddComponent<Animation>();
+        LoadShootingGame(interactivity.transform.Find(ZendaTro.MatchFlowData.MomentNames[ZendaTro.MatchFlowData.Moment.Shoot]).gameObject);
         interactivity.SetActive(true);
+    }
+
+    /// <summary>
+    /// The shooting game's objects: its script with the kicker, the goalies, the kick-to point,
+    /// the target positions and the placeholder prefabs of the ball and the target; its camera.
+    /// </summary>
+    static void LoadShootingGame(GameObject game)
+    {
+        GameObject camera = Child(Child(game, "root"), "Main Camera");
+        camera.AddComponent<Camera>();
+        camera.AddComponent<BloomAndDOF>();
+        camera.AddComponent<CameraBlend>();
+        Child(camera, "Windfx");
+        Interactivity.ShootingGameScript script = game.AddComponent<Interactivity.ShootingGameScript>();
+        script.Kicker = Child(game, "Kicker");
+        script.Kicker.AddComponent<Animator>();
+        Interactivity.BallKicker2 kicker = script.Kicker.AddComponent<Interactivity.BallKicker2>();
+        kicker.maxHeightObject = kicker.highHeightObject = kicker.centreHeightObject = kicker.bottomHeightObject = Child(game, "Net");
+        script.OpponentGoalie = Child(game, "OpponentGoalie");
+        script.PlayerGoalie = Child(game, "PlayerGoalie");
+        script.KickToPosObject = Child(game, "KickToPos");
+        script.TargetPositions = Child(game, "TargetPositions");
+        Child(script.TargetPositions, "TargetPosition0");
+        script.BallHitDecalObj = Child(game, "BallHitDecal");
+        script.Target = Resources.Load<GameObject>("Target");
+        script.BallPrefab = Resources.Load<GameObject>("Ball");
+        if (script.BallPrefab.GetComponent<Interactivity.Ball>() == null)
+        {
+            script.BallPrefab.tag = "Ball";
+            script.BallPrefab.AddComponent<Rigidbody>();
+            script.BallPrefab.AddComponent<Interactivity.Ball>();
+        }
     }
 
     /// <summary>
@@ -154,6 +200,13 @@ public static class Player
         GameObject part = Resources.Load<GameObject>(path);
         part.transform.SetParent(parent.transform);
         return part;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child;
     }
 
     static void SetField(object target, string name, object value)

@@ -451,13 +451,10 @@ public class SkyServer : IDisposable
             foreach (JToken playerID in (team.SelectToken("lineup.players") as JArray) ?? new JArray())
             {
                 JObject player = state["players"]?[(string)playerID] as JObject ?? new JObject();
-                lineup[(string)playerID] = new JObject
-                {
-                    ["templateId"] = player["templateId"],
-                    ["teamSlot"] = player["teamSlot"],
-                    ["xp"] = player["xp"],
-                    ["evolutionSnapshot"] = player["evolutionSnapshot"]
-                };
+                // A value the stored state leaves out (a default, such as slot K or xp 0) is left
+                // out here too.
+                lineup[(string)playerID] = new JObject(new[] { "templateId", "teamSlot", "xp", "evolutionSnapshot" }
+                    .Where(key => player[key] != null).Select(key => new JProperty(key, player[key])));
             }
             opponents.Add(new JObject
             {

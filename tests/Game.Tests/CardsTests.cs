@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using dalnevex.soccer;
 using TMPro;
 using UnityEngine;
@@ -187,6 +189,23 @@ public class CardsTests
         Assert.NotNull(Player(gsm, pair[1]._id));
     }
 
+    [Fact]
+    public void TheRebalanceOfEachStartKeepsFusedAndEvolvedCardsAsTheyAre()
+    {
+        GameStateManager gsm = NewTeam();
+        List<PlayerData> cards = Cards(gsm, "bronze_mid_01", "bronze_mid_01", "bronze_fwd_01", "bronze_fwd_01");
+        Fuse(gsm, cards[0]._id, Cards(gsm, "bronze_def_01", "bronze_def_01"));
+        Assert.True(Evolve(gsm, cards[0]._id, cards[1]._id));
+        Fuse(gsm, cards[0]._id, Cards(gsm, "bronze_def_01"));
+        Fuse(gsm, cards[2]._id, Cards(gsm, "bronze_def_01"));
+        List<PlayerData> before = gsm.GetGameStateProxy(TeamType.User).players.All.ToList();
+
+        // MainBootstrap rebuilds every card from the player db and its history on each start.
+        gsm.DoTransform(TransformApi.RebalanceTeam);
+
+        Assert.All(before, card => Assert.Same(card, Player(gsm, card._id)));
+    }
+
     // ------------------------------------------------------------------ roster
 
     [Fact]
@@ -253,5 +272,291 @@ public class CardsTests
 
         Assert.Equal(1000, Balance(gsm, CurrencyType.Standard));
         Assert.NotNull(Player(gsm, card._id));
+    }
+
+    // ------------------------------------------------------------------ customize
+
+    static T Field<T>(object screen, string name)
+    {
+        return (T)screen.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen);
+    }
+
+    static void SetField(object screen, string name, object value)
+    {
+        screen.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(screen, value);
+    }
+
+    /// <summary>
+    /// The customize screen with its name label, whose font draws the letters given.
+    /// </summary>
+    static UIScreen_Customize CustomizeScreen(GameStateManager gsm, string letters)
+    {
+        if (ScreenManager.Instance == null) new GameObject("ScreenManager").AddComponent<ScreenManager>();
+        var root = new GameObject("Customize");
+        root.AddComponent<Canvas>();
+        UIScreen_Customize screen = root.AddComponent<UIScreen_Customize>();
+        TextMeshProUGUI label = new GameObject("TeamName").AddComponent<TextMeshProUGUI>();
+        foreach (char c in letters) label.font.characterDictionary[c] = null;
+        label.text = gsm.GetMyTeamData().name;
+        SetField(screen, "teamName", label);
+        SetField(screen, "playerPosition", new GameObject("PlayerPosition"));
+        SetField(screen, "rotationAmount", new GameObject("RotationAmount"));
+        return screen;
+    }
+
+    /// <summary>
+    /// Types text on the screen's keyboard, closes it and leaves the screen.
+    /// </summary>
+    static void TypeName(UIScreen_Customize screen, string text)
+    {
+        screen.OpenKeyBoard();
+        TouchScreenKeyboard keyboard = Field<TouchScreenKeyboard>(screen, "keyboard");
+        keyboard.text = text;
+        Application.RunFrame();
+        keyboard.active = false;
+        Application.RunFrame();
+        screen.OnPreTransitionOut();
+    }
+
+    [Fact]
+    public void TheTeamTakesTheNameTexturePaletteChosenOnTheCustomizeScreen()
+    {
+        GameStateManager gsm = NewTeam();
+        TypeName(CustomizeScreen(gsm, "Rovers FC"), "Rovers FC");
+        // As SelectTextureButton.Select and SelectPaletteButton.Select do.
+        gsm.DoTransform(TransformApi.UpdateTeamTexture, new TransformApi.UpdateTeamTextureParams("hoops"));
+        gsm.DoTransform(TransformApi.UpdateTeamPalette, new TransformApi.UpdateTeamPaletteParams("red_white"));
+
+        TeamData team = gsm.GetMyTeamData();
+        Assert.Equal("Rovers FC", team.name);
+        Assert.Equal("hoops", team.textureId);
+        Assert.Equal("red_white", team.paletteId);
+        Assert.Equal("hoops_red_white", gsm.GetPlayerMaterialId(Player(gsm, team.lineup.players[0])));
+    }
+
+    [Fact]
+    public void AnEmptyNameOrOneTheFontCannotDrawKeepsTheTeamName()
+    {
+        GameStateManager gsm = NewTeam();
+        string name = gsm.GetMyTeamData().name;
+
+        TypeName(CustomizeScreen(gsm, "Rovers"), string.Empty);
+        Assert.Equal(name, gsm.GetMyTeamData().name);
+
+        // Letters the font has no glyph for are dropped as they are typed: none is left here.
+        TypeName(CustomizeScreen(gsm, "Rovers"), "\u00e9\u00e8");
+        Assert.Equal(name, gsm.GetMyTeamData().name);
+
+        TypeName(CustomizeScreen(gsm, "Rovers"), "Ro\u00e9vers");
+        Assert.Equal("Rovers", gsm.GetMyTeamData().name);
+    }
+
+    // ------------------------------------------------------------------ catalog
+
+    static readonly string[] SilverSet = { "silver_kpr_01", "silver_def_01", "silver_mid_01", "silver_fwd_01" };
+
+    static void ClaimCatalogReward(GameStateManager gsm, int set)
+    {
+        var p = new TransformApi.ClaimCardCatalogRewardParams { country = Country.Brazil, cardSet = set };
+        gsm.DoTransform(TransformApi.ClaimCardCatalogReward, p);
+    }
+
+    [Fact]
+    public void AFullCardSetClaimsItsCatalogRewardOnce()
+    {
+        GameStateManager gsm = NewTeam();
+        Assert.False(UIScreen_Catalog_Team.GetCanUnlockRewardCard(Country.Brazil, 2));
+        Cards(gsm, SilverSet);
+        Assert.True(UIScreen_Catalog_Team.GetCanUnlockRewardCard(Country.Brazil, 2));
+
+        ClaimCatalogReward(gsm, 2);
+
+        Assert.Equal(1000 + 500, Balance(gsm, CurrencyType.Standard));
+        Assert.True(CardCatalogRewardState.HasReward(gsm.GetGameStateProxy(TeamType.User), Country.Brazil, 2));
+        Assert.False(UIScreen_Catalog_Team.GetCanUnlockRewardCard(Country.Brazil, 2));
+        Assert.Throws<InvalidTransformationException>(() => ClaimCatalogReward(gsm, 2));
+        Assert.Equal(1000 + 500, Balance(gsm, CurrencyType.Standard));
+    }
+
+    [Fact]
+    public void TheCatalogCountsEveryCardEverCollectedAndNoCardOfAnotherSet()
+    {
+        GameStateManager gsm = NewTeam();
+        GameStateProxy proxy = gsm.GetGameStateProxy(TeamType.User);
+        Cards(gsm, SilverSet.Take(3).ToArray());
+        Cards(gsm, "bronze_kpr_01", "bronze_def_01", "bronze_mid_01", "bronze_mid_02", "bronze_fwd_01");
+        int collected, total;
+        Assert.Equal("3 / 4", gsm.tuning.playerdb.GetCardCollectedDisplayText(proxy, Country.Brazil, 2, out collected, out total));
+        Assert.Throws<InvalidTransformationException>(() => ClaimCatalogReward(gsm, 2));
+
+        // A card sold stays collected.
+        PlayerData last = Cards(gsm, SilverSet[3])[0];
+        var sell = new TransformApi.SellCardParams { cardsToSellDict = new SortedDictionary<string, InventoryItemType> { { last._id, InventoryItemType.Player } } };
+        Assert.True(gsm.DoTransformWithResult(TransformApi.SellCards, sell));
+        Assert.True(UIScreen_Catalog_Team.GetCanUnlockRewardCard(Country.Brazil, 2));
+        ClaimCatalogReward(gsm, 2);
+        // Each set claims on its own.
+        ClaimCatalogReward(gsm, 1);
+        Assert.Equal(1000 + 100 + 500 + 500, Balance(gsm, CurrencyType.Standard));
+    }
+
+    // ------------------------------------------------------------------ achievements
+
+    /// <summary>
+    /// Plays and wins every match of the Bronze Cup and claims it, as cup mode does.
+    /// </summary>
+    static void WinBronzeCup(GameStateManager gsm)
+    {
+        gsm.DoTransformWithResult(TransformApi.CreateCupMode, new TransformApi.CreateCupModeParams { CupKey = "BronzeCup" });
+        for (int match = 0; match < 3; match++)
+        {
+            gsm.DoTransform(TransformApi.__DebugQuickPlayCupMatch, new TransformApi.__DebugQuickPlayCupMatchParams { result = MatchResult.Win, cupKey = "BronzeCup" });
+        }
+        gsm.DoTransformWithResult(TransformApi.TryClaimCupModeRewards);
+    }
+
+    [Fact]
+    public void WinningTheCupUnlocksItsAchievementAndTheLockItGatesThenPaysOnce()
+    {
+        GameStateManager gsm = NewTeam();
+        PlayerPrefs.DeleteKey("ButtonLockState_WinBronzeCup");
+        var root = new GameObject("PlayMode");
+        var lockObject = new GameObject("SilverCupLock");
+        lockObject.transform.SetParent(root.transform);
+        ButtonLockState buttonLock = lockObject.AddComponent<ButtonLockState>();
+        SetField(buttonLock, "unlockId", "WinBronzeCup");
+        bool opened = false;
+        buttonLock.OnUnlock += () => opened = true;
+        var unlocker = new CupModeUnlockController(gsm);
+        ButtonLockState.Initialize(root.transform, unlocker);
+        Assert.True(lockObject.activeSelf);
+        Assert.Equal("Win the Bronze Cup to unlock", buttonLock.GetDescription());
+        Assert.Empty(gsm.DoTransformWithResult(TransformApi.UpdateAchievementState));
+
+        WinBronzeCup(gsm);
+
+        Assert.True(unlocker.IsUnlocked("WinBronzeCup"));
+        Assert.True(new AchievementUnlockController(gsm).IsUnlocked("WinBronzeCup"));
+        ButtonLockState.OnTransitionInComplete(root.transform, "Unlock");
+        Assert.True(opened);
+        Assert.False(lockObject.activeSelf);
+
+        int premium = Balance(gsm, CurrencyType.Premium);
+        var claim = new TransformApi.ClaimPendingRewardInput { rewardIds = new List<string> { "WinBronzeCup" } };
+        gsm.DoTransform(TransformApi.ClaimPendingReward, claim);
+        Assert.Equal(premium + 10, Balance(gsm, CurrencyType.Premium));
+        gsm.DoTransform(TransformApi.ClaimPendingReward, claim);
+        Assert.Equal(premium + 10, Balance(gsm, CurrencyType.Premium));
+        Assert.True(gsm.GetGameStateProxy(TeamType.User).GetDocument<AchievementState>().HasClaimed("WinBronzeCup"));
+    }
+
+    [Fact]
+    public void AnAchievementSumsItsStatOverItsCategoryAndIsGrantedOnce()
+    {
+        GameStateManager gsm = NewTeam();
+        // Recorded as WriteMatchResults records each match: Record.<game type>.<difficulty>.
+        var tracker = gsm.GetGameStateProxy(TeamType.User).GetDocument<AchievementStatTracker>();
+        tracker.SetStat(3, AchievementStat.GP, "Record", "QUICK_MATCH", "Amateur");
+        tracker.SetStat(1, AchievementStat.GP, "Record", "CUP_MODE", "Pro");
+        tracker.SetStat(9, AchievementStat.GP, "DailyTrophy", "Intro");
+        Assert.Empty(gsm.DoTransformWithResult(TransformApi.UpdateAchievementState));
+
+        tracker.SetStat(1, AchievementStat.GP, "Record", "DAILY_TROPHY", "Pro");
+        Assert.Equal(new[] { "Play5Matches" }, gsm.DoTransformWithResult(TransformApi.UpdateAchievementState));
+        Assert.Empty(gsm.DoTransformWithResult(TransformApi.UpdateAchievementState));
+        Assert.True(new AchievementUnlockController(gsm).IsUnlocked("Play5Matches"));
+        Assert.False(new AchievementUnlockController(gsm).IsUnlocked("FinishDailyTrophy"));
+    }
+
+    // ------------------------------------------------------------------ the server
+
+    static int FreePort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>
+    /// Boots the game as stubs/Player does, against the server stand-in on port, and waits until
+    /// the server holds the new team.
+    /// </summary>
+    static GameStateManager Boot(int port)
+    {
+        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
+        {
+            Object.DestroyImmediate(root);
+        }
+        string dataFolder = Directory.CreateTempSubdirectory("cardstests").FullName;
+        global::Player.LoadBootScene(dataFolder);
+        string streamingAssets = Path.Combine(dataFolder, "StreamingAssets");
+        Directory.CreateDirectory(Path.Combine(streamingAssets, "bbsoccer"));
+        string buildConfig = File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer", "BuildConfig.json"));
+        File.WriteAllText(Path.Combine(streamingAssets, "bbsoccer", "BuildConfig.json"), buildConfig.Replace("127.0.0.1:5080", "127.0.0.1:" + port));
+        Application.streamingAssetsPath = streamingAssets;
+        Assert.True(global::Player.RunUntilBoot(600));
+        GameStateManager gsm = Manager<GameStateManager>.Instance;
+        RunFramesUntil(() => gsm.GetTeamPrivateCode() != string.Empty);
+        Assert.NotEqual(string.Empty, gsm.GetTeamPrivateCode());
+        return gsm;
+    }
+
+    /// <summary>
+    /// Runs frames of the booted game, in real time so that the server's replies come in.
+    /// </summary>
+    static void RunFramesUntil(System.Func<bool> done)
+    {
+        for (int frame = 0; frame < 600 && !done(); frame++)
+        {
+            System.Threading.Thread.Sleep(10);
+            Application.RunFrame(0.01f);
+        }
+    }
+
+    [Fact]
+    public void TheServerReplaysTheCardJobsToTheSameTeam()
+    {
+        int port = FreePort();
+        using (SkyServer server = SkyServer.Start(port))
+        {
+            try
+            {
+                GameStateManager gsm = Boot(port);
+                TeamData team = gsm.GetMyTeamData();
+                List<PlayerData> cards = Cards(gsm, "bronze_mid_01", "bronze_mid_01", "bronze_fwd_01", "bronze_def_01");
+                cards.AddRange(Cards(gsm, SilverSet));
+                Assert.True(Fuse(gsm, cards[0]._id, cards.Skip(3).Take(1)).success);
+                Assert.True(Evolve(gsm, cards[0]._id, cards[1]._id));
+                string forward = team.lineup.players.First(id => Player(gsm, id).role == PlayerRole.FWD);
+                gsm.DoTransform(TransformApi.SwapPlayers, new TransformApi.SwapRequest(forward, cards[2]._id));
+                var sell = new TransformApi.SellCardParams { cardsToSellDict = new SortedDictionary<string, InventoryItemType> { { forward, InventoryItemType.Player } } };
+                Assert.True(gsm.DoTransformWithResult(TransformApi.SellCards, sell));
+                gsm.DoTransform(TransformApi.UpdateTeamName, new TransformApi.UpdateTeamNameParams("Rovers"));
+                gsm.DoTransform(TransformApi.UpdateTeamTexture, new TransformApi.UpdateTeamTextureParams("hoops"));
+                gsm.DoTransform(TransformApi.UpdateTeamPalette, new TransformApi.UpdateTeamPaletteParams("blue_gold"));
+                ClaimCatalogReward(gsm, 2);
+                gsm.DoTransformWithResult(TransformApi.UpdateAchievementState);
+
+                bool answered = false, valid = false;
+                int error = -1;
+                gsm.SendCurrentTransactionToServer("Test", (e, v, id) => { answered = true; error = e; valid = v; });
+                RunFramesUntil(() => answered);
+
+                Assert.True(answered);
+                Assert.Equal(0, error);
+                Assert.True(valid);
+            }
+            finally
+            {
+                foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
+                {
+                    Object.DestroyImmediate(root);
+                }
+                SkyApiSports.OnError = null;
+                Application.streamingAssetsPath = null;
+            }
+        }
     }
 }

@@ -23,7 +23,7 @@ public class MatchTests : IDisposable
     public MatchTests()
     {
         // The server stand-in finds the tuning above the current folder.
-        Directory.SetCurrentDirectory(Path.GetDirectoryName(TestsFolder()));
+        Directory.SetCurrentDirectory(RepoFolder());
         Unload();
     }
 
@@ -42,9 +42,9 @@ public class MatchTests : IDisposable
         SkyApiSports.OnError = null;
     }
 
-    static string TestsFolder([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+    static string RepoFolder([System.Runtime.CompilerServices.CallerFilePath] string here = "")
     {
-        return Path.GetDirectoryName(here);
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", ".."));
     }
 
     static int FreePort()
@@ -134,7 +134,7 @@ public class MatchTests : IDisposable
     /// (ties go to the user, only attacking moments score), then overtime moments while level. The
     /// result goes to the match exit (MatchFlowUIBehaviour.MatchExitHelper), which writes it.
     /// </summary>
-    static TransformApi.WriteMatchResultsOutParams PlayMatch(out int playerScore, out int opponentScore)
+    static void PlayMatch(out int playerScore, out int opponentScore)
     {
         MatchFlowData matchFlow = MatchFlowBehaviour.GetMatchFlowData();
         hhRandom random = new hhRandom(5);
@@ -183,7 +183,48 @@ public class MatchTests : IDisposable
             }
         }
         MatchFlowUIBehaviour.MatchExitHelper(playerScore, opponentScore);
-        return MatchResultsFileCache.Write();
+    }
+
+    /// <summary>
+    /// A new team as the boot makes it when the server has none, without a server.
+    /// </summary>
+    static GameStateManager NewTeam()
+    {
+        Application.dataPath = Path.Combine(RepoFolder(), "003_Interactivity");
+        Application.persistentDataPath = Directory.CreateTempSubdirectory("matchtests").FullName;
+        new GameObject(DebugManager.GameObjectName).AddComponent<DebugManager>();
+        dortelor.game.BuildConfig.Load();
+        Sky.TuningCache.Instance.Init();
+        Sky.TuningCache.Instance.PopulateLocalTuningCache();
+        Sky.TuningCache.Instance.LoadCachedTuningFromDisk();
+        Manager<GameStateManager>.Instance.Terminate();
+        GameStateManager game = Manager<GameStateManager>.Instance;
+        game.OnTuningLoaded(Sky.TuningCache.Instance.tuningData);
+        game.LoadGamestateFromServer(null);
+        return game;
+    }
+
+    /// <summary>
+    /// What MatchFlowUIBehaviour.MatchExitHelper writes for a final score.
+    /// </summary>
+    static TransformApi.WriteMatchResultsOutParams WriteResult(GameStateManager game, int goals, int opponentGoals, MatchResult result)
+    {
+        var writeParams = new TransformApi.WriteMatchResultsParams
+        {
+            matchResult = result,
+            opponentRecord = game.GetGameStateProxy(TeamType.User).GetDocument<MatchInputData>().teams[TeamType.Opponent].record,
+            goals = goals,
+            opponentGoals = opponentGoals
+        };
+        MatchResultsFileCache.Save(writeParams);
+        return MatchResultsFileCache.Write(writeParams);
+    }
+
+    static int Balance(GameStateManager game, CurrencyType type)
+    {
+        int amount;
+        game.GetGameStateProxy(TeamType.User).user.currency.balance.TryGetValue(type, out amount);
+        return amount;
     }
 
     [Fact]
@@ -213,17 +254,16 @@ public class MatchTests : IDisposable
             MatchInputData input = game.GetGameStateProxy(TeamType.User).GetDocument<MatchInputData>();
             Assert.Equal(GameType.QUICK_MATCH, input.gameType);
             Assert.Equal(RewardGeneratorTuningData.RewardClass.Random, input.rewardClass);
-            TransformApi.WriteMatchResultsOutParams results = PlayMatch(out playerScore, out opponentScore);
+            int goals = game.GetMyTeamData().record.GoalsScored;
+            PlayMatch(out playerScore, out opponentScore);
 
-            TeamData team = game.GetMyTeamData();
-            Assert.Equal(2, team.record.GamesPlayed);
-            Assert.Null(game.GetGameStateProxy(TeamType.User).GetDocument<MatchInputData>());
+            GameStateProxy user = game.GetGameStateProxy(TeamType.User);
+            Assert.Equal(2, user.userTeam.record.GamesPlayed);
+            Assert.Equal(goals + playerScore, user.userTeam.record.GoalsScored);
+            Assert.Null(user.GetDocument<MatchInputData>());
             MatchResult result = playerScore > opponentScore ? MatchResult.Win : playerScore < opponentScore ? MatchResult.Loss : MatchResult.Draw;
-            Assert.Equal(result, game.GetGameStateProxy(TeamType.User).GetDocument<MatchResultData>().matchResult);
-            Assert.NotNull(results.LadderRewards);
-
-            // UIScreen_PostMatchFlow's next button: the reward screens follow.
-            MatchResultFlow.DisplayMatchResults(result, GameType.QUICK_MATCH, results);
+            Assert.Equal(result, user.GetDocument<MatchResultData>().matchResult);
+            Assert.Equal(2, user.GetDocument<AchievementStatTracker>().GetValue(AchievementStat.GP, "Record", "QUICK_MATCH", Difficulty));
 
             // The transaction (the new team's and both matches') is checked by the server.
             bool? valid = null;
@@ -259,5 +299,123 @@ public class MatchTests : IDisposable
             Assert.Equal(otherTeam, Assert.Single(random)._id);
             Assert.Equal(otherTeam, Assert.Single(byRating)._id);
         }
+    }
+
+    [Fact]
+    public void WithTooLittleEnergyTheMatchIsRefusedAndNothingIsCharged()
+    {
+        GameStateManager game = NewTeam();
+        GameStateData opponent = new LocalMatchmaker(Difficulty).GetMatches()[0];
+        Assert.True(CreateMatchInput(game, opponent));
+        WriteResult(game, 1, 0, MatchResult.Win);
+
+        // UIScreen_SelectOpponentQuickMatch checks the energy before the pre-match screen; each
+        // match takes one, until none is left.
+        int cost = game.tuning.quickmatch.MatchInfo.energyCost;
+        int matches = 0;
+        while (EnergyData.CheckSufficientEnergy(game.GetGameStateProxy(TeamType.User), EnergyType.GameEnergy, cost))
+        {
+            Assert.True(CreateMatchInput(game, opponent));
+            matches++;
+        }
+        Assert.Equal(game.GetGameStateProxy(TeamType.User).user.GetEnergyByType(EnergyType.GameEnergy).GetEnergyMaxValue(game.tuning) / cost, matches);
+        Assert.Equal(0, Energy(game));
+
+        Assert.False(CreateMatchInput(game, opponent));
+        Assert.Equal(0, Energy(game));
+        Assert.Equal(matches + 1, game.GetGameStateProxy(TeamType.User).user.gamesStarted);
+    }
+
+    [Fact]
+    public void AWinAndALossRecordTheirStatsAndTheRewardsOfTheDifficultysRewardClass()
+    {
+        GameStateManager game = NewTeam();
+        GameStateData opponent = new LocalMatchmaker(Difficulty).GetMatches()[0];
+        RewardGeneratorData rewards = game.tuning.rewardgenerator.Generators[RewardGeneratorTuningData.RewardClass.Random];
+        int standard = Balance(game, CurrencyType.Standard);
+        int premium = Balance(game, CurrencyType.Premium);
+
+        Assert.True(CreateMatchInput(game, opponent));
+        TransformApi.WriteMatchResultsOutParams won = WriteResult(game, 2, 1, MatchResult.Win);
+
+        TeamData team = game.GetMyTeamData();
+        Assert.Equal(1, team.record.Wins);
+        Assert.Equal(2, team.record.GoalsScored);
+        Assert.Equal(1, team.record.GoalsConceded);
+        AchievementStatTracker stats = game.GetGameStateProxy(TeamType.User).GetDocument<AchievementStatTracker>();
+        string[] quickMatch = { "Record", "QUICK_MATCH", Difficulty };
+        Assert.Equal(1, stats.GetValue(AchievementStat.W, quickMatch));
+        Assert.Equal(2, stats.GetValue(AchievementStat.GF, quickMatch));
+        Assert.Equal(1, stats.GetValue(AchievementStat.GA, quickMatch));
+        PlayerData card = Assert.Single(won.PostMatchRewards.PlayerCards);
+        Assert.Contains(card._id, team.inventory.players);
+        Assert.Equal(standard + (int)rewards.Win.Currency[CurrencyType.Standard][0], Balance(game, CurrencyType.Standard));
+        Assert.Equal(premium + (int)rewards.Win.Currency[CurrencyType.Premium][0], Balance(game, CurrencyType.Premium));
+        Assert.Empty(won.LadderRewards);
+
+        standard = Balance(game, CurrencyType.Standard);
+        Assert.True(CreateMatchInput(game, opponent));
+        TransformApi.WriteMatchResultsOutParams lost = WriteResult(game, 0, 3, MatchResult.Loss);
+
+        Assert.Equal(1, team.record.Losses);
+        Assert.Equal(1, stats.GetValue(AchievementStat.L, quickMatch));
+        Assert.Empty(lost.PostMatchRewards.PlayerCards);
+        Assert.Equal(standard + (int)rewards.Loss.Currency[CurrencyType.Standard][0], Balance(game, CurrencyType.Standard));
+
+        // Without a match input there is no result to write.
+        Assert.ThrowsAny<Exception>(() => WriteResult(game, 1, 0, MatchResult.Win));
+    }
+
+    [Fact]
+    public void AMatchLeftUnfinishedIsWrittenAsTheLossSavedAtItsStart()
+    {
+        GameStateManager game = NewTeam();
+        Assert.True(CreateMatchInput(game, new LocalMatchmaker(Difficulty).GetMatches()[0]));
+
+        // ModalDialogManager.ShowMatchResultsWaiting writes what was last saved: the pre-match
+        // screen saves a 0-1 loss before the match starts.
+        MatchResultsFileCache.Write();
+
+        TeamData team = game.GetMyTeamData();
+        Assert.Equal(1, team.record.Losses);
+        Assert.Equal(1, team.record.GoalsConceded);
+        Assert.Equal(MatchResult.Loss, game.GetGameStateProxy(TeamType.User).GetDocument<MatchResultData>().matchResult);
+    }
+
+    [Fact]
+    public void MomentsScoreByTheMatchFlowTuningAndALevelTotalGoesToOvertime()
+    {
+        GameStateManager game = NewTeam();
+        MatchFlowData matchFlow = game.tuning.matchflow;
+        var state = new MatchFlowBehaviour.MatchFlowState(matchFlow);
+
+        // A scored attack counts for the user, a conceded save for the opponent, a missed pass
+        // for neither.
+        state.Score.Add(matchFlow.GetScore(MatchFlowData.Moment.Shoot, true));
+        state.Score.Add(matchFlow.GetScore(MatchFlowData.Moment.Save, false));
+        state.Score.Add(matchFlow.GetScore(MatchFlowData.Moment.Pass, false));
+        int playerScore, opponentScore;
+        state.GetScores(out playerScore, out opponentScore);
+        Assert.Equal(1, playerScore);
+        Assert.Equal(1, opponentScore);
+        Assert.Equal(0, state.GetTotalScore());
+
+        state.Score.Add(matchFlow.GetScore(MatchFlowData.Moment.Pass, true));
+        Assert.Equal(1, state.GetTotalScore());
+    }
+
+    [Fact]
+    public void AMiniGamesDifficultyComesFromThePlayersSkillLeadInTheInteractivityTuning()
+    {
+        NewTeam();
+        Interactivity.Util.RefreshTuning();
+
+        Assert.Equal(DifficultyLevel.VERY_EASY, MatchFlowUtil.GetDifficultyLevel(25));
+        Assert.Equal(DifficultyLevel.EASY, MatchFlowUtil.GetDifficultyLevel(5));
+        Assert.Equal(DifficultyLevel.AVERAGE, MatchFlowUtil.GetDifficultyLevel(0));
+        Assert.Equal(DifficultyLevel.HARD, MatchFlowUtil.GetDifficultyLevel(-10));
+        Assert.Equal(DifficultyLevel.VERY_HARD, MatchFlowUtil.GetDifficultyLevel(-30));
+        // A tutorial's override is kept.
+        Assert.Equal(DifficultyLevel.EASY, MatchFlowUtil.GetDifficultyLevel(-30, DifficultyLevel.EASY));
     }
 }

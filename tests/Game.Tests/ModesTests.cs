@@ -21,22 +21,37 @@ public class ModesTests : IDisposable
     // Mondays at 20:00 UTC.
     static readonly DateTime Monday = new DateTime(2030, 6, 3, 21, 0, 0, DateTimeKind.Utc);
 
-    readonly string dataFolder = Directory.CreateTempSubdirectory("modestests").FullName;
+    readonly int port;
     readonly SkyServer server;
-    readonly GameStateManager game;
+    GameStateManager game;
 
     /// <summary>
     /// Boots a new install against a server stand-in of its own: the game with a new team.
     /// </summary>
     public ModesTests()
     {
-        Unload();
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         server = SkyServer.Start(port);
+        BootNewInstall();
+    }
 
+    /// <summary>
+    /// Loads the boot scene as stubs/Player does, with a data folder of its own and BuildConfig.json
+    /// pointed at the server, and runs frames until the boot completes and the server holds the new
+    /// team.
+    /// </summary>
+    void BootNewInstall()
+    {
+        Unload();
+        // A new process starts without the cup view model's session lists and cached opponents.
+        CupViewModel.Instance().ClearNewlyUnlockedCups();
+        CupViewModel.Instance().ClearNewlyWonCups();
+        CupModeSim.ClearOpponentGameStateData();
+
+        string dataFolder = Directory.CreateTempSubdirectory("modestests").FullName;
         Player.LoadBootScene(dataFolder);
         string buildConfig = Path.Combine(dataFolder, "StreamingAssets", "bbsoccer", "BuildConfig.json");
         Directory.CreateDirectory(Path.GetDirectoryName(buildConfig));
@@ -44,6 +59,7 @@ public class ModesTests : IDisposable
         Application.streamingAssetsPath = Path.GetDirectoryName(Path.GetDirectoryName(buildConfig));
         Assert.True(Player.RunUntilBoot(FrameLimit));
         game = Manager<GameStateManager>.Instance;
+        Assert.True(RunUntil(() => game.GetTeamPrivateCode() != string.Empty));
     }
 
     public void Dispose()
@@ -100,22 +116,84 @@ public class ModesTests : IDisposable
         }
     }
 
+    [Fact]
+    public void EachLaterDayPaysTheNextRewardInTurnAndAWeekLaterANewCardStarts()
+    {
+        IDailyReward daily = InterfaceInjector.GetInterface<IDailyReward>();
+        List<DailyRewardTuningData.Reward> rewards;
+        daily.GetRewardList(out rewards);
+        // Monday, Tuesday, then Thursday: a missed day does not skip a reward of the list.
+        DateTime[] days = { Monday, Monday.AddDays(1), Monday.AddDays(3) };
+        for (int i = 0; i < days.Length; i++)
+        {
+            using (new ServerTime.FreezeGun(days[i]))
+            {
+                Assert.Equal(DailyRewardClaimResult.OK, daily.CanClaimDailyReward());
+                GeneralReward reward;
+                Assert.True(daily.ClaimRewardForCurrentDay(out reward));
+                Assert.Same(rewards[i].Rewards, reward);
+            }
+        }
+        List<int> claimedDays;
+        daily.GetClaimedDays(out claimedDays);
+        Assert.Equal(new[] { 0, 1, 3 }, claimedDays);
+        Assert.Equal(Monday.Date.AddDays(7).AddHours(20), daily.GetEndDate().DateTime);
+
+        // The card ends with its week; the next Monday the screen's question starts a new card.
+        using (new ServerTime.FreezeGun(Monday.AddDays(7)))
+        {
+            Assert.Equal(DailyRewardClaimResult.OK, daily.CanClaimDailyReward());
+            Assert.Equal(0, daily.GetRewardedDays());
+            GeneralReward reward;
+            Assert.True(daily.ClaimRewardForCurrentDay(out reward));
+            Assert.Same(rewards[0].Rewards, reward);
+        }
+    }
+
+    [Fact]
+    public void ACardStartedMidWeekEndsWithTheWeekAndRefusesADayClaimedTwice()
+    {
+        IDailyReward daily = InterfaceInjector.GetInterface<IDailyReward>();
+        DateTime wednesday = Monday.AddDays(2);
+        using (new ServerTime.FreezeGun(wednesday))
+        {
+            Assert.Equal(DailyRewardClaimResult.OK, daily.CanClaimDailyReward());
+            GeneralReward reward;
+            Assert.True(daily.ClaimRewardForCurrentDay(out reward));
+            Assert.Equal(Monday.Date.AddDays(7).AddHours(20), daily.GetEndDate().DateTime);
+        }
+        using (new ServerTime.FreezeGun(wednesday.AddHours(2)))
+        {
+            // The card's days count from Wednesday: the day just claimed is refused as claimed.
+            Assert.Equal(DailyRewardClaimResult.ErrorRewardClaimed, daily.CanClaimDailyReward());
+        }
+        using (new ServerTime.FreezeGun(wednesday.AddDays(1)))
+        {
+            GeneralReward reward;
+            Assert.True(daily.ClaimRewardForCurrentDay(out reward));
+            List<int> claimedDays;
+            daily.GetClaimedDays(out claimedDays);
+            Assert.Equal(new[] { 0, 1 }, claimedDays);
+        }
+    }
+
     /// <summary>
     /// A match as the screens play it, won or lost by the given score: UIScreen_PreMatchFlow makes
     /// the match input with the chosen opponent, MatchFlowUIBehaviour.MatchExitHelper writes the
     /// result.
     /// </summary>
-    TransformApi.WriteMatchResultsOutParams PlayMatch(GameType type, GameStateData opponent, string difficulty, int goals, int opponentGoals, string cupOpponentId = "")
+    TransformApi.WriteMatchResultsOutParams PlayMatch(GameType type, GameStateData opponent, string difficulty, int goals, int opponentGoals, string cupOpponentId = "", string tournamentId = "")
     {
         GameStateProxy user = game.GetGameStateProxy(TeamType.User);
+        TeamData opponentTeam = opponent.GetDocument<TeamData>();
         var input = new TransformApi.CreateMatchInputParams();
         input.gameType = type;
         input.matchID = string.Empty;
         input.teams = new TeamTypesDict<MatchInputData.Team>();
         input.teams[TeamType.User] = new MatchInputData.Team { id = user.id, name = user.userTeam.name, record = user.userTeam.record };
-        input.teams[TeamType.Opponent] = new MatchInputData.Team { id = opponent._id, name = opponent.team.name, record = opponent.team.record, cupModeId = cupOpponentId };
+        input.teams[TeamType.Opponent] = new MatchInputData.Team { id = opponent._id, name = opponentTeam.name, record = opponentTeam.record, cupModeId = cupOpponentId };
         input.difficulty = difficulty;
-        input.tournamentId = string.Empty;
+        input.tournamentId = tournamentId;
         input.StartTime = new SportsTimeTicks(ServerTime.UtcNow);
         MatchResultsFileCache.Clear();
         Assert.True(game.DoTransformWithResult<bool, TransformApi.CreateMatchInputParams>(TransformApi.CreateMatchInput, input));
@@ -124,7 +202,7 @@ public class ModesTests : IDisposable
         var result = new TransformApi.WriteMatchResultsParams
         {
             matchResult = goals > opponentGoals ? MatchResult.Win : goals < opponentGoals ? MatchResult.Loss : MatchResult.Draw,
-            opponentRecord = opponent.team.record,
+            opponentRecord = opponentTeam.record,
             goals = goals,
             opponentGoals = opponentGoals
         };
@@ -182,8 +260,9 @@ public class ModesTests : IDisposable
         List<GeneralReward> ladderRewards = PlayTrophyMatches(3, 0);
         Assert.Equal(trophy.tuningSnapshot.CompletionReward, ladderRewards.Single().Id);
         Assert.False(trophy.IsComplete());
+        Assert.True(ServerAccepts());
 
-        using (new ServerTime.FreezeGun(new DateTime(trophy.StartTimeTicks, DateTimeKind.Utc) + trophy.Duration))
+        using (new ServerTime.FreezeGun(new DateTime(trophy.StartTimeTicks, DateTimeKind.Utc) + trophy.Duration + TimeSpan.FromMinutes(1)))
         {
             Assert.True(trophy.IsComplete());
             int standard = Balance(CurrencyType.Standard);
@@ -196,6 +275,34 @@ public class ModesTests : IDisposable
             Assert.Equal(standard + first.Currency[CurrencyType.Standard], Balance(CurrencyType.Standard));
             Assert.Null(game.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>());
             Assert.Equal(1, game.GetMyTeamData().dailyTrophyAlltime[DailyTrophyType.Intro].Wins);
+            Assert.True(ServerAccepts());
+        }
+    }
+
+    [Fact]
+    public void ATrophyClaimedBeforeItsEndPaysNothingAndAPlaceWithoutARewardCountsALoss()
+    {
+        StartNewTrophy(DailyTrophyType.Pro);
+        PlayTrophyMatches(0, 3);
+        DailyTrophyState trophy = game.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>();
+
+        var early = game.DoTransformWithResult<TransformApi.ClaimDailyTrophyRewardResult>(TransformApi.ClaimDailyTrophyReward);
+        Assert.Equal(0, early.finalRank);
+        Assert.Empty(early.rewards);
+        Assert.Same(trophy, game.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>());
+
+        using (new ServerTime.FreezeGun(new DateTime(trophy.StartTimeTicks, DateTimeKind.Utc) + trophy.Duration + TimeSpan.FromMinutes(1)))
+        {
+            int standard = Balance(CurrencyType.Standard), premium = Balance(CurrencyType.Premium);
+            var result = game.DoTransformWithResult<TransformApi.ClaimDailyTrophyRewardResult>(TransformApi.ClaimDailyTrophyReward);
+
+            // Three losses leave the team below the rewarded places.
+            Assert.False(trophy.tuningSnapshot.PlaceRewards.ContainsKey(result.finalRank));
+            Assert.Empty(result.rewards);
+            Assert.Equal(standard, Balance(CurrencyType.Standard));
+            Assert.Equal(premium, Balance(CurrencyType.Premium));
+            Assert.Equal(1, game.GetMyTeamData().dailyTrophyAlltime[DailyTrophyType.Pro].Losses);
+            Assert.Null(game.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>());
         }
     }
 
@@ -227,6 +334,7 @@ public class ModesTests : IDisposable
         Assert.Equal(bronze.TableTeamCount - 1, cups.GetCupMatchesLeftCount("BronzeCup"));
         PlayCup(cups, "BronzeCup", 2, 0);
         Assert.Equal(0, cups.GetCurrentCupStandings("BronzeCup").UserIndex);
+        Assert.True(ServerAccepts());
 
         int standard = Balance(CurrencyType.Standard), premium = Balance(CurrencyType.Premium);
         IList<GeneralReward> rewards = cups.GetCupRewards("BronzeCup");
@@ -262,6 +370,33 @@ public class ModesTests : IDisposable
         Assert.Equal("SilverCup", cups.GetCurrentCupKey());
     }
 
+    [Fact]
+    public void ALostCupPaysNothingAndKeepsTheNextCupLockedUntilAWin()
+    {
+        ICupViewModel cups = InterfaceInjector.GetInterface<ICupViewModel>();
+        Assert.True(cups.StartCup("BronzeCup"));
+        // A cup that is not finished pays nothing, and no other cup starts while it runs.
+        Assert.Empty(cups.GetCupRewards("BronzeCup"));
+        Assert.False(cups.StartCup("SilverCup"));
+        Assert.Equal(CupState.Unavailable, cups.GetCupData("SilverCup").State);
+
+        PlayCup(cups, "BronzeCup", 0, 2);
+        Assert.Equal(game.tuning.cupmode.Cups["BronzeCup"].TableTeamCount - 1, cups.GetCurrentCupStandings("BronzeCup").UserIndex);
+        int premium = Balance(CurrencyType.Premium);
+        Assert.Empty(cups.GetCupRewards("BronzeCup"));
+        Assert.Equal(premium, Balance(CurrencyType.Premium));
+        Assert.True(cups.EndCup("BronzeCup"));
+        Assert.False(cups.EndCup("BronzeCup"));
+        Assert.Equal(CupLockState.Locked, cups.GetCupData("SilverCup").LockState);
+        Assert.Equal(CupWonState.None, cups.GetCupData("BronzeCup").WonState);
+
+        // The first win after a loss still pays.
+        Assert.True(cups.StartCup("BronzeCup"));
+        PlayCup(cups, "BronzeCup", 2, 0);
+        Assert.Equal(game.tuning.cupmode.Cups["BronzeCup"].Rewards.Length, cups.GetCupRewards("BronzeCup").Count);
+        Assert.Equal(CupWonState.NewlyWon, cups.GetCupData("BronzeCup").WonState);
+    }
+
     // ------------------------------------------------------------------ tournament
 
     /// <summary>
@@ -275,6 +410,17 @@ public class ModesTests : IDisposable
             Application.RunFrame(0.015f);
         }
         return done();
+    }
+
+    /// <summary>
+    /// Sends the transforms made so far as the game's interval send does; true when the server
+    /// stand-in, replaying them, accepts the result.
+    /// </summary>
+    bool ServerAccepts()
+    {
+        bool? accepted = null;
+        game.SendCurrentTransactionToServer("Test", (error, valid, id) => accepted = error == 0 && valid);
+        return RunUntil(() => accepted.HasValue) && accepted.Value;
     }
 
     static ITournament Weekly()
@@ -293,9 +439,7 @@ public class ModesTests : IDisposable
         TournamentState entered = game.GetGameStateProxy(TeamType.User).GetDocument<TournamentStates>()["Weekly"];
 
         // The entry goes to the server with the game's next send; the server then ranks the team.
-        bool? accepted = null;
-        game.SendCurrentTransactionToServer("Test", (error, valid, id) => accepted = error == 0 && valid);
-        Assert.True(RunUntil(() => accepted.HasValue) && accepted.Value);
+        Assert.True(ServerAccepts());
         bool loaded = false;
         weekly.UpdateLeaderboard(() => loaded = true, true);
         Assert.True(RunUntil(() => loaded));
@@ -321,9 +465,41 @@ public class ModesTests : IDisposable
             Assert.False(game.GetGameStateProxy(TeamType.User).GetDocument<TournamentStates>().ContainsKey("Weekly"));
 
             // The server accepts the finalization too.
-            accepted = null;
-            game.SendCurrentTransactionToServer("Test", (error, valid, id) => accepted = error == 0 && valid);
-            Assert.True(RunUntil(() => accepted.HasValue) && accepted.Value);
+            Assert.True(ServerAccepts());
+        }
+    }
+
+    [Fact]
+    public void TheServerRanksATournamentsTeamsByPointsAndASecondPlacePaysItsTier()
+    {
+        // A first team enters and wins a tournament match.
+        Assert.True(Weekly().Start());
+        TransformApi.WriteMatchResultsOutParams won = PlayMatch(GameType.TOURNAMENT, new LocalMatchmaker("Random").GetMatches()[0], "Random", 1, 0, tournamentId: "Weekly");
+        Assert.Equal(game.tuning.tournament.PointMapDict["Results"].Map["Win"], won.TournamentPoints);
+        Assert.True(ServerAccepts());
+        string firstTeam = game.GetLocalTeamId();
+
+        // A second install on the same server enters without playing.
+        BootNewInstall();
+        ITournament weekly = Weekly();
+        Assert.True(weekly.Start());
+        TournamentState entered = game.GetGameStateProxy(TeamType.User).GetDocument<TournamentStates>()["Weekly"];
+        Assert.True(ServerAccepts());
+        bool loaded = false;
+        weekly.UpdateLeaderboard(() => loaded = true, true);
+        Assert.True(RunUntil(() => loaded));
+        Assert.Equal(2, weekly.Place);
+        Assert.Equal(new[] { firstTeam, game.GetLocalTeamId() }, weekly.Leaderboard.TopRows.Select(row => row.TeamId));
+
+        using (new ServerTime.FreezeGun(entered.FinalizeSpanTicks.DateTime.AddMinutes(1)))
+        {
+            weekly.Refresh();
+            GeneralReward reward = null;
+            int completeError = -1;
+            weekly.Complete((error, tierReward) => { completeError = error; reward = tierReward; });
+            Assert.True(RunUntil(() => completeError >= 0));
+            Assert.Equal(0, completeError);
+            Assert.Equal(entered.TournamentSnapshotData.PlaceRewards["2-10"].Currency, reward.Currency);
         }
     }
 }

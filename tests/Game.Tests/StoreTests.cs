@@ -14,9 +14,9 @@ using ZendaTro;
 public class StoreTests : IDisposable
 {
     const int FrameLimit = 600;
-    const string GoldSmall = "com.mirorex.google.bbsoccer.gold_small";
     const string GoldLarge = "com.mirorex.google.bbsoccer.gold_large";
     const string BucksSmall = "com.mirorex.google.bbsoccer.bucks_small";
+    const string StarterOffer = "com.mirorex.google.bbsoccer.starter_offer";
 
     readonly int port = FreePort();
     readonly SkyServer server;
@@ -87,16 +87,37 @@ public class StoreTests : IDisposable
         return User(gsm).GetEnergyByType(EnergyType.GameEnergy).GetCurrentEnergyData(gsm.tuning).energyLevel;
     }
 
+    static int MaxEnergy(GameStateManager gsm)
+    {
+        return User(gsm).GetEnergyByType(EnergyType.GameEnergy).GetEnergyMaxValue(gsm.tuning);
+    }
+
     static void RunFrames(int count)
     {
         for (int i = 0; i < count; i++) Application.RunFrame(0.05f);
     }
 
     /// <summary>
-    /// Buys a currency item as its store tile does and runs frames until the billing answer has
-    /// come back; returns the reward when the purchase was paid, null when it failed.
+    /// Sends the transforms made so far and waits for the server's answer: true when it found
+    /// them valid.
     /// </summary>
-    static GeneralReward BuyCurrency(string storeId, out bool failed)
+    static bool ServerAccepts(GameStateManager gsm)
+    {
+        bool? valid = null;
+        gsm.SendCurrentTransactionToServer("StoreTests", (error, isValid, id) => valid = error == 0 && isValid);
+        for (int frame = 0; frame < FrameLimit && valid == null; frame++)
+        {
+            System.Threading.Thread.Sleep(15);
+            Application.RunFrame();
+        }
+        return valid == true;
+    }
+
+    /// <summary>
+    /// Buys a billing item as its store tile does (IAPUICurrencyItem) and runs frames until the
+    /// billing answer is in; returns the reward of a paid purchase, null for a failed one.
+    /// </summary>
+    static GeneralReward BuyWithMoney(string storeId, out bool failed)
     {
         GeneralReward bought = null;
         bool fail = false;
@@ -108,55 +129,97 @@ public class StoreTests : IDisposable
         tile.item = Unibiller.GetPurchasableItemByLocalId(storeId);
         tile.PerformTransaction();
         Assert.True(PurchaseManager.Instance.TranscationPending);
-        RunFrames(3);
+        RunFrames(2);
         PurchaseManager.Instance.onPurchased -= onPurchased;
         PurchaseManager.Instance.onFailed -= onFailed;
+        Assert.False(PurchaseManager.Instance.TranscationPending);
         failed = fail;
         return bought;
     }
 
-    [Fact]
-    public void ACardPackBoughtWithGoldPaysAndAddsItsCards()
+    /// <summary>
+    /// Buys a card pack as its store tile does (IAPUICardPackItem); returns the reward, or null
+    /// when the transaction ended with nothing bought.
+    /// </summary>
+    static GeneralReward BuyPack(string cardPackType)
     {
-        GameStateManager gsm = NewTeam();
-        int gold = Balance(gsm, CurrencyType.Premium);
-        var pack = new GameObject("Pack").AddComponent<IAPUICardPackItem>();
-        pack.cardPackType = "BronzePack";
         GeneralReward bought = null;
         Action<GeneralReward> onPurchased = reward => bought = reward;
         PurchaseManager.Instance.onPurchased += onPurchased;
-
-        pack.PerformTransaction();
-
+        var tile = new GameObject("Pack").AddComponent<IAPUICardPackItem>();
+        tile.cardPackType = cardPackType;
+        tile.PerformTransaction();
         PurchaseManager.Instance.onPurchased -= onPurchased;
-        Assert.Equal(gold - 20, Balance(gsm, CurrencyType.Premium));
-        PlayerData card = Assert.Single(bought.PlayerCards);
-        Assert.Contains(card._id, gsm.GetMyTeamData().inventory.players);
         Assert.False(PurchaseManager.Instance.TranscationPending);
+        return bought;
     }
 
+    /// <summary>
+    /// Plays a rewarded video as the store's video tile does and runs frames until the ad
+    /// stand-in has played it to the end.
+    /// </summary>
+    static void WatchVideo(string rewardType)
+    {
+        var tile = new GameObject("Video").AddComponent<IAPUIRewardedVideoItem>();
+        tile.RewardType = rewardType;
+        tile.PerformTransaction();
+        RunFrames(8);
+    }
+
+    static List<VideoRequest> OptimisticVideos(GameStateManager gsm)
+    {
+        return gsm.GetGameStateProxy(TeamType.User).GetDocument<OptimisticRewardState>().optimisticVideoRequests;
+    }
+
+    // ---- the jobs ----
+
     [Fact]
-    public void GoldBoughtWithMoneyIsUnpaidUnlessMarkedPaidThenCreditedWithItsBonus()
+    public void ACardPackIsPaidWithGoldAndAddsItsCardsAndTooLittleGoldIsRefused()
     {
         GameStateManager gsm = NewTeam();
         int gold = Balance(gsm, CurrencyType.Premium);
-        int maxEnergy = User(gsm).GetEnergyByType(EnergyType.GameEnergy).GetEnergyMaxValue(gsm.tuning);
+        TeamData team = gsm.GetMyTeamData();
+        int cards = team.inventory.players.Count;
+
+        GeneralReward bought = BuyPack("BronzePack");
+
+        PlayerData card = Assert.Single(bought.PlayerCards);
+        Assert.Equal(gold - 20, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(cards + 1, team.inventory.players.Count);
+        Assert.Contains(card._id, team.inventory.players);
+        Assert.Equal(ItemRank.Bronze, card.rank);
+
+        // 30 gold left: the 50 gold pack is refused (the tile then ends the transaction and asks
+        // for gold in a dialog) and the state stays as it was.
+        var multi = new TransformApi.PurchaseCardPackParams { cardPackType = "BronzePack_x3" };
+        Assert.Null(gsm.DoTransformWithResult<InventoryItemList, TransformApi.PurchaseCardPackParams>(TransformApi.PurchaseCardPack, multi));
+        Assert.Equal(gold - 20, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(cards + 1, team.inventory.players.Count);
+        Assert.True(ServerAccepts(gsm));
+    }
+
+    [Fact]
+    public void GoldBoughtWithMoneyIsUnpaidUntilMarkedPaidThenCreditedWithItsBonus()
+    {
+        GameStateManager gsm = NewTeam();
+        int gold = Balance(gsm, CurrencyType.Premium);
+        int maxEnergy = MaxEnergy(gsm);
 
         bool failed;
-        Assert.Null(BuyCurrency(GoldLarge, out failed));
+        Assert.Null(BuyWithMoney(GoldLarge, out failed));
         Assert.True(failed);
-        Assert.False(PurchaseManager.Instance.TranscationPending);
         Assert.Equal(gold, Balance(gsm, CurrencyType.Premium));
 
         Unibiller.MarkPaidForTest(GoldLarge);
-        GeneralReward reward = BuyCurrency(GoldLarge, out failed);
+        GeneralReward reward = BuyWithMoney(GoldLarge, out failed);
 
         Assert.False(failed);
         Assert.Equal(600, reward.Currency[CurrencyType.Premium]);
         Assert.True(reward.IsBonusIncluded);
         Assert.Equal(5, reward.EnergyExtension[EnergyType.GameEnergy]);
         Assert.Equal(gold + 600, Balance(gsm, CurrencyType.Premium));
-        Assert.Equal(maxEnergy + 5, User(gsm).GetEnergyByType(EnergyType.GameEnergy).GetEnergyMaxValue(gsm.tuning));
+        Assert.Equal(maxEnergy + 5, MaxEnergy(gsm));
+        Assert.True(ServerAccepts(gsm));
     }
 
     [Fact]
@@ -167,6 +230,7 @@ public class StoreTests : IDisposable
         gsm.DoTransform(TransformApi.__DebugClearEnergy);
         Assert.Equal(0, Energy(gsm));
 
+        // As the energy dialog's refill button buys it.
         var refill = new TransformApi.PurchaseEnergyParams { type = EnergyType.GameEnergy, energyChangeType = "GameEnergy_Refill" };
         Assert.True(gsm.DoTransformWithResult<bool, TransformApi.PurchaseEnergyParams>(TransformApi.PurchaseEnergy, refill));
         Assert.Equal(10, Energy(gsm));
@@ -175,17 +239,21 @@ public class StoreTests : IDisposable
         gsm.DoTransform(TransformApi.__DebugClearEnergy);
         gsm.DoTransform(TransformApi.LevelRefillEnergy);
         Assert.Equal(10, Energy(gsm));
+        Assert.Equal(gold - 10, Balance(gsm, CurrencyType.Premium));
     }
 
     [Fact]
-    public void AnOfferIsActivatedThenClaimedAndAOneTimeOfferOnlyOnce()
+    public void OffersAreActivatedWhenListedAndClaimedAndAOneTimeOfferIsClaimedOnce()
     {
         GameStateManager gsm = NewTeam();
         int bucks = Balance(gsm, CurrencyType.Standard);
-        List<IStoreOffer> offers = InterfaceInjector.GetInterface<IStoreOfferModel>().GetActiveOffers();
+        int gold = Balance(gsm, CurrencyType.Premium);
+        IStoreOfferModel model = InterfaceInjector.GetInterface<IStoreOfferModel>();
+        List<IStoreOffer> offers = model.GetActiveOffers();
         Assert.Equal(2, offers.Count);
         IStoreOffer daily = offers.Single(o => o.IsOfferRepeating());
         IStoreOffer starter = offers.Single(o => !o.IsOfferRepeating());
+        Assert.Equal(StoreOfferClaimResult.OK, daily.CanClaimOffer());
 
         bool claimed = false;
         GeneralReward reward = null;
@@ -194,23 +262,145 @@ public class StoreTests : IDisposable
         Assert.Equal(250, reward.Currency[CurrencyType.Standard]);
         Assert.Equal(bucks + 250, Balance(gsm, CurrencyType.Standard));
 
+        // The one-time offer is bought with money: its claim pays nothing here and ends it.
         starter.ClaimOffer(true, (success, r) => claimed = success);
         Assert.True(claimed);
-        starter.ClaimOffer(true, (success, r) => claimed = success);
-        Assert.False(claimed);
+        Assert.Equal(gold, Balance(gsm, CurrencyType.Premium));
         Assert.Equal(StoreOfferClaimResult.OfferClaimed, starter.CanClaimOffer());
+        Assert.DoesNotContain(model.GetActiveOffers(), o => !o.IsOfferRepeating());
+        var again = new TransformApi.ClaimStoreOfferParams { offerKey = "StarterOffer", billingPlatform = "UnityEditor", UtcNowTicks = new SportsTimeTicks(ServerTime.UtcNowTicks) };
+        Assert.Throws<InvalidTransformationException>(() => gsm.DoTransformWithResult(TransformApi.ClaimStoreOffer, again));
     }
 
     [Fact]
-    public void AFinishedVideoGrantsItsRewardAndTheServerEventsGrantAndDropOne()
+    public void AWatchedVideoIsRewardedAndTheServersRewardAndValidationEventsGrantAndDropOne()
     {
         GameStateManager gsm = NewTeam();
         int bucks = Balance(gsm, CurrencyType.Standard);
+        int gold = Balance(gsm, CurrencyType.Premium);
 
-        RewardedVideoManager.Instance.ShowVideo("Standard");
-        RunFrames(8);
+        WatchVideo("Standard");
 
         Assert.Equal(bucks + 500, Balance(gsm, CurrencyType.Standard));
-        VideoRequest request = Assert.Single(gsm.GetGameStateProxy(TeamType.User).GetDocument<OptimisticRewardState>().optimisticVideoRequests);
+        VideoRequest request = Assert.Single(OptimisticVideos(gsm));
+        Assert.Null(gsm.GetGameStateProxy(TeamType.User).GetDocument<OptimisticRewardState>().pending);
+
+        var currency = new CurrencyRewardData { RewardType = RewardType.Currency, Reward = new CurrencyDict() };
+        currency.Reward.Add(CurrencyType.Premium, 10);
+        Sky.LongLivedConnection.HandleThirdPartyRewardEvent(new Sky.ThirdPartyRewardEventData { _id = "reward-1", Reward = currency, Type = "TapJoyReward" });
+        Assert.Equal(gold + 10, Balance(gsm, CurrencyType.Premium));
+
+        Sky.LongLivedConnection.HandleThirdPartyValidationEvent(new Sky.ThirdPartyVideoValidationData { _id = "validation-1", VideoHash = request.GetId() });
+        Assert.Empty(OptimisticVideos(gsm));
+        Assert.True(ServerAccepts(gsm));
+    }
+
+    // ---- the rules they rest on ----
+
+    [Fact]
+    public void AMultiPackDealsItsRoleListInOrderAndAnUnsoldPackIsRefused()
+    {
+        GameStateManager gsm = NewTeam();
+
+        GeneralReward bought = BuyPack("BronzePack_x3");
+
+        Assert.Equal(new[] { PlayerRole.DEF, PlayerRole.MID, PlayerRole.FWD }, bought.PlayerCards.Select(p => p.role));
+        Assert.Equal(0, Balance(gsm, CurrencyType.Premium));
+        var unsold = new TransformApi.PurchaseCardPackParams { cardPackType = "StarterPack" };
+        Assert.Null(gsm.DoTransformWithResult<InventoryItemList, TransformApi.PurchaseCardPackParams>(TransformApi.PurchaseCardPack, unsold));
+    }
+
+    [Fact]
+    public void APaidItemIsCreditedAsItsStoreListSaysAndItsBonusOnlyUpToItsRedemptions()
+    {
+        GameStateManager gsm = NewTeam();
+        int gold = Balance(gsm, CurrencyType.Premium);
+        int bucks = Balance(gsm, CurrencyType.Standard);
+        int maxEnergy = MaxEnergy(gsm);
+        bool failed;
+
+        Unibiller.MarkPaidForTest(BucksSmall);
+        GeneralReward reward = BuyWithMoney(BucksSmall, out failed);
+        Assert.Equal(5000, reward.Currency[CurrencyType.Standard]);
+        Assert.False(reward.IsBonusIncluded);
+        Assert.Equal(bucks + 5000, Balance(gsm, CurrencyType.Standard));
+
+        // The offer's item (the Specials list) gives its reward: gold and an energy extension.
+        Unibiller.MarkPaidForTest(StarterOffer);
+        reward = BuyWithMoney(StarterOffer, out failed);
+        Assert.Equal(300, reward.Currency[CurrencyType.Premium]);
+        Assert.Equal(gold + 300, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(maxEnergy + 2, MaxEnergy(gsm));
+
+        // The energy bonus may be redeemed once: the second large pack comes without it.
+        Unibiller.MarkPaidForTest(GoldLarge);
+        Assert.True(BuyWithMoney(GoldLarge, out failed).IsBonusIncluded);
+        Unibiller.MarkPaidForTest(GoldLarge);
+        Assert.False(BuyWithMoney(GoldLarge, out failed).IsBonusIncluded);
+        Assert.Equal(gold + 300 + 1200, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(maxEnergy + 2 + 5, MaxEnergy(gsm));
+        Assert.Equal(2, gsm.GetGameStateProxy(TeamType.User).purchaseHistoryData.purchaseRecords[GoldLarge].Count);
+        Assert.True(ServerAccepts(gsm));
+    }
+
+    [Fact]
+    public void EnergyIsNotSoldForTooLittleGoldNorUnderAnUnknownName()
+    {
+        GameStateManager gsm = NewTeam();
+        BuyPack("BronzePack_x3");
+        gsm.DoTransform(TransformApi.__DebugClearEnergy);
+
+        var refill = new TransformApi.PurchaseEnergyParams { type = EnergyType.GameEnergy, energyChangeType = "GameEnergy_Refill" };
+        Assert.False(gsm.DoTransformWithResult<bool, TransformApi.PurchaseEnergyParams>(TransformApi.PurchaseEnergy, refill));
+        refill.energyChangeType = "GameEnergy_Full";
+        Assert.False(gsm.DoTransformWithResult<bool, TransformApi.PurchaseEnergyParams>(TransformApi.PurchaseEnergy, refill));
+        Assert.Equal(0, Energy(gsm));
+        Assert.Equal(0, Balance(gsm, CurrencyType.Premium));
+    }
+
+    [Fact]
+    public void AClaimedRepeatingOfferWaitsOutItsCooldownAndStaysListed()
+    {
+        GameStateManager gsm = NewTeam();
+        IStoreOfferModel model = InterfaceInjector.GetInterface<IStoreOfferModel>();
+        IStoreOffer daily = model.GetActiveOffers().Single(o => o.IsOfferRepeating());
+        daily.ClaimOffer(true, (success, r) => { });
+        int bucks = Balance(gsm, CurrencyType.Standard);
+
+        bool claimed = true;
+        GeneralReward reward = null;
+        daily.ClaimOffer(true, (success, r) => { claimed = success; reward = r; });
+
+        Assert.False(claimed);
+        Assert.Null(reward.Currency);
+        Assert.Equal(bucks, Balance(gsm, CurrencyType.Standard));
+        Assert.Equal(StoreOfferClaimResult.OfferOnCoolDown, daily.CanClaimOffer());
+        Assert.Contains(model.GetActiveOffers(), o => o.IsOfferRepeating());
+        Assert.Equal(250, daily.GetRewardItems().Currency[CurrencyType.Standard]);
+    }
+
+    [Fact]
+    public void VideosAreRewardedAtOnceOnlyUpToTheOptimisticLimitAndAClaimedServerRewardGivesNothing()
+    {
+        GameStateManager gsm = NewTeam();
+        int gold = Balance(gsm, CurrencyType.Premium);
+
+        // A gold video gives the amount drawn from the reward generator's table (5 here).
+        for (int video = 0; video < 4; video++)
+        {
+            WatchVideo("Premium");
+        }
+        Assert.Equal(gold + 3 * 5, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(3, OptimisticVideos(gsm).Count);
+
+        var currency = new CurrencyRewardData { RewardType = RewardType.Currency, Reward = new CurrencyDict() };
+        currency.Reward.Add(CurrencyType.Premium, 10);
+        Sky.LongLivedConnection.HandleThirdPartyRewardEvent(new Sky.ThirdPartyRewardEventData { _id = "reward-1", Reward = currency, Type = "TapJoyReward", Claimed = true });
+        Assert.Equal(gold + 3 * 5, Balance(gsm, CurrencyType.Premium));
+
+        // Once the server has validated one, the next video is rewarded at once again.
+        Sky.LongLivedConnection.HandleThirdPartyValidationEvent(new Sky.ThirdPartyVideoValidationData { VideoHash = OptimisticVideos(gsm)[0].GetId() });
+        WatchVideo("Premium");
+        Assert.Equal(gold + 4 * 5, Balance(gsm, CurrencyType.Premium));
     }
 }

@@ -2,7 +2,7 @@ namespace ZendaTro
 {
     public enum AchievementStat
     {
-        W = 0,
+        W = 1,
         L,
         D,
         GP,

@@ -2316,7 +2316,7 @@ public static ClaimStoreOfferResult ClaimStoreOffer(ApiParams apiParams, GameSta
         
         // This class is never saved, it just gives us a location to record our update results.
         AchievementStatTracker computed = new AchievementStatTracker();
-        UpdateStats(computed, new string[]{"Delta"}, inParams);
+        UpdateStats(computed, new string[]{"Record"}, inParams);
 
         List<GeneralReward> ladderRewards = tournamentState.PostMatchUpdate(apiParams, gameState, computed, inParams.matchResult);
         outParams.LadderRewards.AddRange(ladderRewards);
