@@ -1,8 +1,9 @@
 // Stands in for the host (the engine's player): does the engine's part of starting the game and no
 // more. It sets the data folders, loads the boot scene (LoadBootScene: the objects the boot scene
-// carries, which the game finds by name or type, with dalnevex.soccer.MainBootstrap and the
-// Sky.SkyClient that SkyApiSports finds) and runs frames until the game raises BootCompleteEvent
-// (exit code 0) or the frame limit is reached (exit code 1). The game's log goes to the console.
+// carries, which the game finds by name or type, with dalnevex.soccer.MainBootstrap, the
+// Sky.SkyClient that SkyApiSports finds and the TutorialManagerBehaviour that runs the tutorial)
+// and runs frames until the game raises BootCompleteEvent (exit code 0) or the frame limit is
+// reached (exit code 1). The game's log goes to the console.
 // Scenes and prefabs are not written: a prefab field the code uses holds a blank placeholder object
 // carrying the component the field is typed as, and the one scene the boot needs the content of, the
 // interactivity scene, is given to the engine stand-in (Application.sceneContents). The screens'
@@ -69,6 +70,14 @@ public static class Player
         }
         cards.SetActive(true);
 
+        // The tutorial manager finds its camera child and its back button listener in Awake.
+        GameObject tutorials = new GameObject("TutorialManager");
+        tutorials.SetActive(false);
+        new GameObject("TutorialCamera").AddComponent<Camera>().transform.SetParent(tutorials.transform);
+        tutorials.AddComponent<BackButtonListener>();
+        tutorials.AddComponent<TutorialManagerBehaviour>();
+        tutorials.SetActive(true);
+
         Application.sceneContents["Interactivity"] = LoadInteractivityScene;
 
         GameObject boot = new GameObject("Boot");
@@ -90,7 +99,7 @@ public static class Player
             new GameObject(moment).transform.SetParent(interactivity.transform);
         }
         interactivity.tag = "GameScriptObject";
-        interactivity.AddComponent<Interactivity.InteractivityManager>();
+        interactivity.AddComponent<Interactivity.InteractivityManager>().GenericPlayerDbg = GenericPlayer();
         Child(interactivity, "temp");
         Child(interactivity, "temp_nis");
         GameObject shared = Child(interactivity, "SharedObjects");
@@ -124,7 +133,9 @@ public static class Player
         Interactivity.BallKicker2 kicker = script.Kicker.AddComponent<Interactivity.BallKicker2>();
         kicker.maxHeightObject = kicker.highHeightObject = kicker.centreHeightObject = kicker.bottomHeightObject = Child(game, "Net");
         script.OpponentGoalie = Child(game, "OpponentGoalie");
+        script.OpponentGoalie.AddComponent<Animator>();
         script.PlayerGoalie = Child(game, "PlayerGoalie");
+        script.PlayerGoalie.AddComponent<Animator>();
         script.KickToPosObject = Child(game, "KickToPos");
         script.TargetPositions = Child(game, "TargetPositions");
         Child(script.TargetPositions, "TargetPosition0");
@@ -134,9 +145,29 @@ public static class Player
         if (script.BallPrefab.GetComponent<Interactivity.Ball>() == null)
         {
             script.BallPrefab.tag = "Ball";
+            foreach (string trail in new[] { "trail_default", "trail_slow", "trail_med", "trail_fast" })
+            {
+                Part(script.BallPrefab, "Ball/" + trail);
+            }
             script.BallPrefab.AddComponent<Rigidbody>();
             script.BallPrefab.AddComponent<Interactivity.Ball>();
         }
+    }
+
+    /// <summary>
+    /// The generic player model the mini-games put on their characters outside a match: a
+    /// placeholder prefab with its animator, its skinned mesh and its skeleton.
+    /// </summary>
+    static GameObject GenericPlayer()
+    {
+        GameObject prefab = Resources.Load<GameObject>("GenericPlayerDbg");
+        if (prefab.GetComponent<Animator>() == null)
+        {
+            prefab.AddComponent<Animator>();
+            Part(prefab, "GenericPlayerDbg/mesh").AddComponent<SkinnedMeshRenderer>();
+            Part(prefab, "GenericPlayerDbg/skeleton");
+        }
+        return prefab;
     }
 
     /// <summary>

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: Resources and TextAsset. Text assets are read from
 // Application.dataPath/Resources (the file as named, or with .txt/.json/.bytes). Prefabs are not written:
 // a load that asks for a GameObject (or any object) where no text asset is gets a blank prefab of that
-// name, which callers instantiate. Art, sounds and animations are not written either: their loads answer null.
+// name, which callers instantiate. Art, sounds and animations are not written either: their loads answer null,
+// but a material load gets a blank material, which callers paint.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +54,7 @@ namespace UnityEngine
         {
             Object text = systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) ? LoadText(path) : null;
             if (text == null && systemTypeInstance.IsAssignableFrom(typeof(GameObject))) return LoadPrefab(path);
+            if (systemTypeInstance == typeof(Material)) return new Material((Shader)null) { name = Path.GetFileName(path) };
             return text;
         }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Threading;
 using dalnevex.soccer;
 using dortelor.tech.ui;
 using Newtonsoft.Json.Linq;
@@ -14,58 +10,9 @@ using Xunit;
 // The start (issue 6): MainBootstrap boots as stubs/Player joins it (Player.LoadBootScene and
 // Player.RunUntilBoot), against the server stand-in on a free loopback port, and the branches the
 // boot rests on when the server is not there.
-public class BootTests : IDisposable
+public class BootTests : TestGame
 {
-    const int FrameLimit = 600;
-
     readonly string dataFolder = Directory.CreateTempSubdirectory("boottests").FullName;
-
-    public BootTests()
-    {
-        Unload();
-    }
-
-    public void Dispose()
-    {
-        Unload();
-        Application.streamingAssetsPath = null;
-    }
-
-    /// <summary>
-    /// Ends the last start as the process' end would: no scene object, no coroutine and no error
-    /// handler is left.
-    /// </summary>
-    static void Unload()
-    {
-        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
-        {
-            UnityEngine.Object.DestroyImmediate(root);
-        }
-        SkyApiSports.OnError = null;
-    }
-
-    static int FreePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    /// <summary>
-    /// Loads the boot scene as stubs/Player does, with the shipped BuildConfig.json pointed at port.
-    /// </summary>
-    void LoadBootScene(int port)
-    {
-        Unload();
-        Player.LoadBootScene(dataFolder);
-        string streamingAssets = Path.Combine(dataFolder, "StreamingAssets");
-        Directory.CreateDirectory(Path.Combine(streamingAssets, "bbsoccer"));
-        string buildConfig = File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer", "BuildConfig.json"));
-        File.WriteAllText(Path.Combine(streamingAssets, "bbsoccer", "BuildConfig.json"), buildConfig.Replace("127.0.0.1:5080", "127.0.0.1:" + port));
-        Application.streamingAssetsPath = streamingAssets;
-    }
 
     /// <summary>
     /// The id of the team the server holds for the install (GetServerGameState), null for none.
@@ -86,8 +33,7 @@ public class BootTests : IDisposable
         int port = FreePort();
         using (SkyServer server = SkyServer.Start(port))
         {
-            LoadBootScene(port);
-            Assert.True(Player.RunUntilBoot(FrameLimit));
+            Boot(port, dataFolder);
 
             string installID = Sky.SkyClient.installationID;
             string teamID = Manager<GameStateManager>.Instance.GetLocalTeamId();
@@ -96,19 +42,14 @@ public class BootTests : IDisposable
             Assert.NotNull(teamID);
             // The CreateNewTeam transaction is accepted: the server stores the team for the install
             // and gives it a private code, which the client keeps.
-            for (int frame = 0; frame < FrameLimit && Manager<GameStateManager>.Instance.GetTeamPrivateCode() == string.Empty; frame++)
-            {
-                Thread.Sleep(15);
-                Application.RunFrame();
-            }
+            RunFramesUntil(() => Manager<GameStateManager>.Instance.GetTeamPrivateCode() != string.Empty);
             Assert.NotEqual(string.Empty, Manager<GameStateManager>.Instance.GetTeamPrivateCode());
             Assert.Equal(teamID, ServerTeamOfInstall(server, installID));
             Assert.Equal(1, Manager<GameStateManager>.Instance.GetGameStateProxy(ZendaTro.TeamType.User).user.sessionNumber);
             Assert.Equal(Scenes.Splash, ScreenManager.Instance.CurrentScreen);
 
             // Second start: same data folder, same server.
-            LoadBootScene(port);
-            Assert.True(Player.RunUntilBoot(FrameLimit));
+            Boot(port, dataFolder);
 
             Assert.Equal(installID, Sky.SkyClient.installationID);
             Assert.Equal(teamID, Manager<GameStateManager>.Instance.GetLocalTeamId());
@@ -124,7 +65,7 @@ public class BootTests : IDisposable
         EventManager.EventListenerHandle listener = EventManager.AddListener<ShowMessageBoxEvent>((e, target) => box = e.config);
         try
         {
-            LoadBootScene(FreePort());
+            LoadBootScene(dataFolder, FreePort());
             bool booted = Player.RunUntilBoot(FrameLimit, () =>
             {
                 if (box != null && !answered)
@@ -148,17 +89,12 @@ public class BootTests : IDisposable
         }
     }
 
-    static string TestsFolder([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-    {
-        return Path.GetDirectoryName(here);
-    }
-
     [Fact]
     public void TheShippedTuningHashIsTheHashOfTheShippedTuningCache()
     {
         // A second start unpacks the shipped tuning_cache again only when the shipped sha1 differs
         // from the one it saved (TuningCache.UpdateLocalTuningCacheHashToken).
-        string folder = Path.Combine(TestsFolder(), "../../003_Interactivity/Resources", Sky.TuningCache.LocalTuningCacheFilePath);
+        string folder = Path.Combine(RepoFolder(), "003_Interactivity/Resources", Sky.TuningCache.LocalTuningCacheFilePath);
         byte[] cache = File.ReadAllBytes(Path.Combine(folder, "tuning_cache"));
         string sha1 = File.ReadAllText(Path.Combine(folder, "sha1"));
         Assert.Equal(Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(cache)).ToLowerInvariant(), sha1);

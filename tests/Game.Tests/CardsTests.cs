@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using dalnevex.soccer;
 using TMPro;
 using UnityEngine;
@@ -13,24 +10,8 @@ using ZendaTro;
 // catalog and achievements, each through the calls its screen makes (UIScreen_Upgrade,
 // UIScreen_PlayerInfo, UIScreen_Customize, UIScreen_Catalog_Team, the unlock controllers), on a new
 // team made as the game makes it on boot.
-public class CardsTests
+public class CardsTests : TestGame
 {
-    static GameStateManager NewTeam([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-    {
-        Application.dataPath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../003_Interactivity"));
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("cardstests").FullName;
-        if (DebugManager.GetDebugManager() == null) new GameObject(DebugManager.GameObjectName).AddComponent<DebugManager>();
-        dortelor.game.BuildConfig.Load();
-        Sky.TuningCache.Instance.Init();
-        Sky.TuningCache.Instance.PopulateLocalTuningCache();
-        Sky.TuningCache.Instance.LoadCachedTuningFromDisk();
-        Manager<GameStateManager>.Instance.Terminate();
-        GameStateManager gsm = Manager<GameStateManager>.Instance;
-        gsm.OnTuningLoaded(Sky.TuningCache.Instance.tuningData);
-        gsm.LoadGamestateFromServer(null);
-        return gsm;
-    }
-
     /// <summary>
     /// New cards in the inventory, made as the debug tools make them.
     /// </summary>
@@ -43,13 +24,6 @@ public class CardsTests
     static PlayerData Player(GameStateManager gsm, string id)
     {
         return gsm.GetGameStateProxy(TeamType.User).players[id];
-    }
-
-    static int Balance(GameStateManager gsm, CurrencyType type)
-    {
-        int amount;
-        gsm.GetGameStateProxy(TeamType.User).user.currency.balance.TryGetValue(type, out amount);
-        return amount;
     }
 
     static PlayerProgressionResults Fuse(GameStateManager gsm, string baseId, IEnumerable<PlayerData> fodder)
@@ -470,93 +444,36 @@ public class CardsTests
 
     // ------------------------------------------------------------------ the server
 
-    static int FreePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    /// <summary>
-    /// Boots the game as stubs/Player does, against the server stand-in on port, and waits until
-    /// the server holds the new team.
-    /// </summary>
-    static GameStateManager Boot(int port)
-    {
-        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
-        {
-            Object.DestroyImmediate(root);
-        }
-        string dataFolder = Directory.CreateTempSubdirectory("cardstests").FullName;
-        global::Player.LoadBootScene(dataFolder);
-        string streamingAssets = Path.Combine(dataFolder, "StreamingAssets");
-        Directory.CreateDirectory(Path.Combine(streamingAssets, "bbsoccer"));
-        string buildConfig = File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer", "BuildConfig.json"));
-        File.WriteAllText(Path.Combine(streamingAssets, "bbsoccer", "BuildConfig.json"), buildConfig.Replace("127.0.0.1:5080", "127.0.0.1:" + port));
-        Application.streamingAssetsPath = streamingAssets;
-        Assert.True(global::Player.RunUntilBoot(600));
-        GameStateManager gsm = Manager<GameStateManager>.Instance;
-        RunFramesUntil(() => gsm.GetTeamPrivateCode() != string.Empty);
-        Assert.NotEqual(string.Empty, gsm.GetTeamPrivateCode());
-        return gsm;
-    }
-
-    /// <summary>
-    /// Runs frames of the booted game, in real time so that the server's replies come in.
-    /// </summary>
-    static void RunFramesUntil(System.Func<bool> done)
-    {
-        for (int frame = 0; frame < 600 && !done(); frame++)
-        {
-            System.Threading.Thread.Sleep(10);
-            Application.RunFrame(0.01f);
-        }
-    }
-
     [Fact]
     public void TheServerReplaysTheCardJobsToTheSameTeam()
     {
         int port = FreePort();
         using (SkyServer server = SkyServer.Start(port))
         {
-            try
-            {
-                GameStateManager gsm = Boot(port);
-                TeamData team = gsm.GetMyTeamData();
-                List<PlayerData> cards = Cards(gsm, "bronze_mid_01", "bronze_mid_01", "bronze_fwd_01", "bronze_def_01");
-                cards.AddRange(Cards(gsm, SilverSet));
-                Assert.True(Fuse(gsm, cards[0]._id, cards.Skip(3).Take(1)).success);
-                Assert.True(Evolve(gsm, cards[0]._id, cards[1]._id));
-                string forward = team.lineup.players.First(id => Player(gsm, id).role == PlayerRole.FWD);
-                gsm.DoTransform(TransformApi.SwapPlayers, new TransformApi.SwapRequest(forward, cards[2]._id));
-                var sell = new TransformApi.SellCardParams { cardsToSellDict = new SortedDictionary<string, InventoryItemType> { { forward, InventoryItemType.Player } } };
-                Assert.True(gsm.DoTransformWithResult(TransformApi.SellCards, sell));
-                gsm.DoTransform(TransformApi.UpdateTeamName, new TransformApi.UpdateTeamNameParams("Rovers"));
-                gsm.DoTransform(TransformApi.UpdateTeamTexture, new TransformApi.UpdateTeamTextureParams("hoops"));
-                gsm.DoTransform(TransformApi.UpdateTeamPalette, new TransformApi.UpdateTeamPaletteParams("blue_gold"));
-                ClaimCatalogReward(gsm, 2);
-                gsm.DoTransformWithResult(TransformApi.UpdateAchievementState);
+            GameStateManager gsm = BootNewTeam(port);
+            TeamData team = gsm.GetMyTeamData();
+            List<PlayerData> cards = Cards(gsm, "bronze_mid_01", "bronze_mid_01", "bronze_fwd_01", "bronze_def_01");
+            cards.AddRange(Cards(gsm, SilverSet));
+            Assert.True(Fuse(gsm, cards[0]._id, cards.Skip(3).Take(1)).success);
+            Assert.True(Evolve(gsm, cards[0]._id, cards[1]._id));
+            string forward = team.lineup.players.First(id => Player(gsm, id).role == PlayerRole.FWD);
+            gsm.DoTransform(TransformApi.SwapPlayers, new TransformApi.SwapRequest(forward, cards[2]._id));
+            var sell = new TransformApi.SellCardParams { cardsToSellDict = new SortedDictionary<string, InventoryItemType> { { forward, InventoryItemType.Player } } };
+            Assert.True(gsm.DoTransformWithResult(TransformApi.SellCards, sell));
+            gsm.DoTransform(TransformApi.UpdateTeamName, new TransformApi.UpdateTeamNameParams("Rovers"));
+            gsm.DoTransform(TransformApi.UpdateTeamTexture, new TransformApi.UpdateTeamTextureParams("hoops"));
+            gsm.DoTransform(TransformApi.UpdateTeamPalette, new TransformApi.UpdateTeamPaletteParams("blue_gold"));
+            ClaimCatalogReward(gsm, 2);
+            gsm.DoTransformWithResult(TransformApi.UpdateAchievementState);
 
-                bool answered = false, valid = false;
-                int error = -1;
-                gsm.SendCurrentTransactionToServer("Test", (e, v, id) => { answered = true; error = e; valid = v; });
-                RunFramesUntil(() => answered);
+            bool answered = false, valid = false;
+            int error = -1;
+            gsm.SendCurrentTransactionToServer("Test", (e, v, id) => { answered = true; error = e; valid = v; });
+            RunFramesUntil(() => answered);
 
-                Assert.True(answered);
-                Assert.Equal(0, error);
-                Assert.True(valid);
-            }
-            finally
-            {
-                foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
-                {
-                    Object.DestroyImmediate(root);
-                }
-                SkyApiSports.OnError = null;
-                Application.streamingAssetsPath = null;
-            }
+            Assert.True(answered);
+            Assert.Equal(0, error);
+            Assert.True(valid);
         }
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The game's behaviours on the engine stand-in, frame by frame (Application.RunFrame).
-public class EngineTests
+public class EngineTests : TestGame
 {
     const float Frame = 0.05f;
 

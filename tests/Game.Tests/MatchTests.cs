@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using dalnevex.soccer;
 using dortelor.tech;
 using UnityEngine;
@@ -15,82 +11,9 @@ using ZendaTro;
 // input with its energy cost, the match's moments as the card select screen's simulation plays
 // them, the result with its stats and rewards, and its transaction checked by the server stand-in;
 // each through the classes the screens call, on a game booted against the server stand-in.
-public class MatchTests : IDisposable
+public class MatchTests : TestGame
 {
-    const int FrameLimit = 600;
     const string Difficulty = "Random";
-
-    public MatchTests()
-    {
-        // The server stand-in finds the tuning above the current folder.
-        Directory.SetCurrentDirectory(RepoFolder());
-        Unload();
-    }
-
-    public void Dispose()
-    {
-        Unload();
-        Application.streamingAssetsPath = null;
-    }
-
-    static void Unload()
-    {
-        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
-        {
-            UnityEngine.Object.DestroyImmediate(root);
-        }
-        SkyApiSports.OnError = null;
-    }
-
-    static string RepoFolder([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-    {
-        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", ".."));
-    }
-
-    static int FreePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    static void RunFramesUntil(Func<bool> done)
-    {
-        for (int frame = 0; frame < FrameLimit && !done(); frame++)
-        {
-            Thread.Sleep(15);
-            Application.RunFrame();
-        }
-        Assert.True(done());
-    }
-
-    /// <summary>
-    /// Boots a new install as stubs/Player does against the server stand-in on port, and waits
-    /// until the server has accepted the new team (it answers with the team's private code).
-    /// </summary>
-    static GameStateManager Boot(int port)
-    {
-        Unload();
-        string dataFolder = Directory.CreateTempSubdirectory("matchtests").FullName;
-        Player.LoadBootScene(dataFolder);
-        string streamingAssets = Path.Combine(dataFolder, "StreamingAssets", "bbsoccer");
-        Directory.CreateDirectory(streamingAssets);
-        string buildConfig = File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer", "BuildConfig.json"));
-        File.WriteAllText(Path.Combine(streamingAssets, "BuildConfig.json"), buildConfig.Replace("127.0.0.1:5080", "127.0.0.1:" + port));
-        Application.streamingAssetsPath = Path.GetDirectoryName(streamingAssets);
-        Assert.True(Player.RunUntilBoot(FrameLimit));
-        GameStateManager game = Manager<GameStateManager>.Instance;
-        RunFramesUntil(() => game.GetTeamPrivateCode() != string.Empty);
-        return game;
-    }
-
-    static int Energy(GameStateManager game)
-    {
-        GameStateProxy user = game.GetGameStateProxy(TeamType.User);
-        return user.user.GetEnergyByType(EnergyType.GameEnergy).GetCurrentEnergyData(user.tuning).energyLevel;
-    }
 
     /// <summary>
     /// What UIScreen_PreMatchFlow.OnSetup does with the chosen opponent: the match teams, then the
@@ -186,25 +109,6 @@ public class MatchTests : IDisposable
     }
 
     /// <summary>
-    /// A new team as the boot makes it when the server has none, without a server.
-    /// </summary>
-    static GameStateManager NewTeam()
-    {
-        Application.dataPath = Path.Combine(RepoFolder(), "003_Interactivity");
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("matchtests").FullName;
-        new GameObject(DebugManager.GameObjectName).AddComponent<DebugManager>();
-        dortelor.game.BuildConfig.Load();
-        Sky.TuningCache.Instance.Init();
-        Sky.TuningCache.Instance.PopulateLocalTuningCache();
-        Sky.TuningCache.Instance.LoadCachedTuningFromDisk();
-        Manager<GameStateManager>.Instance.Terminate();
-        GameStateManager game = Manager<GameStateManager>.Instance;
-        game.OnTuningLoaded(Sky.TuningCache.Instance.tuningData);
-        game.LoadGamestateFromServer(null);
-        return game;
-    }
-
-    /// <summary>
     /// What MatchFlowUIBehaviour.MatchExitHelper writes for a final score.
     /// </summary>
     static TransformApi.WriteMatchResultsOutParams WriteResult(GameStateManager game, int goals, int opponentGoals, MatchResult result)
@@ -220,20 +124,13 @@ public class MatchTests : IDisposable
         return MatchResultsFileCache.Write(writeParams);
     }
 
-    static int Balance(GameStateManager game, CurrencyType type)
-    {
-        int amount;
-        game.GetGameStateProxy(TeamType.User).user.currency.balance.TryGetValue(type, out amount);
-        return amount;
-    }
-
     [Fact]
     public void AQuickMatchAgainstALocalOpponentIsChargedPlayedAndRecordedAndTheServerAcceptsIt()
     {
         int port = FreePort();
         using (SkyServer server = SkyServer.Start(port))
         {
-            GameStateManager game = Boot(port);
+            GameStateManager game = BootNewTeam(port);
             int energy = Energy(game);
 
             // UIScreen_Main / UIScreen_SelectOpponentQuickMatch: the local matchmaker's opponent.
@@ -268,7 +165,7 @@ public class MatchTests : IDisposable
             // The transaction (the new team's and both matches') is checked by the server.
             bool? valid = null;
             game.SendCurrentTransactionToServer("Test", (error, accepted, transactionID) => valid = accepted);
-            RunFramesUntil(() => valid != null);
+            Assert.True(RunFramesUntil(() => valid != null));
             Assert.True(valid);
         }
     }
@@ -279,14 +176,14 @@ public class MatchTests : IDisposable
         int port = FreePort();
         using (SkyServer server = SkyServer.Start(port))
         {
-            string otherTeam = Boot(port).GetLocalTeamId();
-            GameStateManager game = Boot(port);
+            string otherTeam = BootNewTeam(port).GetLocalTeamId();
+            GameStateManager game = BootNewTeam(port);
             Assert.NotEqual(otherTeam, game.GetLocalTeamId());
 
             // UIScreen_Main's tournament match and the find opponents overlay ask the server.
             IMatchmaker matchmaker = ServerMatchmaker.Start(game.GetLocalTeamId(), 1, GameType.QUICK_MATCH, null);
             Assert.Equal(1, matchmaker.GetNumOpponents());
-            RunFramesUntil(matchmaker.IsComplete);
+            Assert.True(RunFramesUntil(matchmaker.IsComplete));
             GameStateData opponent = Assert.Single(matchmaker.GetMatches());
             Assert.Equal(otherTeam, opponent._id);
             Assert.All(opponent.GetDocument<TeamData>().lineup.players, id => Assert.NotNull(opponent.GetTransformPlayerData(null, id)));
@@ -295,7 +192,7 @@ public class MatchTests : IDisposable
             CoroutineManager.StartCoroutine(SkyApiSports.FindRandomTeams(3, (error, teams) => random = teams));
             int rating = (int)game.GetMyTeamData().CalculateTeamRating(game.GetGameStateProxy(TeamType.User).players[game.GetMyTeamData().lineup.players]);
             CoroutineManager.StartCoroutine(SkyApiSports.FindRandomTeamByRating(rating, 1000, 3, (error, teams) => byRating = teams));
-            RunFramesUntil(() => random != null && byRating != null);
+            Assert.True(RunFramesUntil(() => random != null && byRating != null));
             Assert.Equal(otherTeam, Assert.Single(random)._id);
             Assert.Equal(otherTeam, Assert.Single(byRating)._id);
         }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using ClientInterfaces;
 using dalnevex.soccer;
 using UnityEngine;
@@ -13,15 +10,13 @@ using ZendaTro;
 // The game modes (issue 9) through the view models and managers the screens call, on a game booted
 // as stubs/Player starts it against the server stand-in: the daily reward, the daily trophy, cup
 // mode and a tournament, then the rules they rest on.
-public class ModesTests : IDisposable
+public class ModesTests : TestGame
 {
-    const int FrameLimit = 600;
-
     // A Monday at 21:00 UTC: the first hour of a day of the tuning's reward week, which starts on
     // Mondays at 20:00 UTC.
     static readonly DateTime Monday = new DateTime(2030, 6, 3, 21, 0, 0, DateTimeKind.Utc);
 
-    readonly int port;
+    readonly int port = FreePort();
     readonly SkyServer server;
     GameStateManager game;
 
@@ -30,59 +25,14 @@ public class ModesTests : IDisposable
     /// </summary>
     public ModesTests()
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
         server = SkyServer.Start(port);
-        BootNewInstall();
+        game = BootNewTeam(port);
     }
 
-    /// <summary>
-    /// Loads the boot scene as stubs/Player does, with a data folder of its own and BuildConfig.json
-    /// pointed at the server, and runs frames until the boot completes and the server holds the new
-    /// team.
-    /// </summary>
-    void BootNewInstall()
+    public override void Dispose()
     {
-        Unload();
-        // A new process starts without the cup view model's session lists and cached opponents.
-        CupViewModel.Instance().ClearNewlyUnlockedCups();
-        CupViewModel.Instance().ClearNewlyWonCups();
-        CupModeSim.ClearOpponentGameStateData();
-
-        string dataFolder = Directory.CreateTempSubdirectory("modestests").FullName;
-        Player.LoadBootScene(dataFolder);
-        string buildConfig = Path.Combine(dataFolder, "StreamingAssets", "bbsoccer", "BuildConfig.json");
-        Directory.CreateDirectory(Path.GetDirectoryName(buildConfig));
-        File.WriteAllText(buildConfig, File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer", "BuildConfig.json")).Replace("127.0.0.1:5080", "127.0.0.1:" + port));
-        Application.streamingAssetsPath = Path.GetDirectoryName(Path.GetDirectoryName(buildConfig));
-        Assert.True(Player.RunUntilBoot(FrameLimit));
-        game = Manager<GameStateManager>.Instance;
-        Assert.True(RunUntil(() => game.GetTeamPrivateCode() != string.Empty));
-    }
-
-    public void Dispose()
-    {
-        Unload();
-        Application.streamingAssetsPath = null;
+        base.Dispose();
         server.Dispose();
-    }
-
-    static void Unload()
-    {
-        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
-        {
-            UnityEngine.Object.DestroyImmediate(root);
-        }
-        SkyApiSports.OnError = null;
-    }
-
-    int Balance(CurrencyType type)
-    {
-        int amount;
-        game.GetGameStateProxy(TeamType.User).user.currency.balance.TryGetValue(type, out amount);
-        return amount;
     }
 
     // ------------------------------------------------------------------ daily reward
@@ -95,7 +45,7 @@ public class ModesTests : IDisposable
         {
             // The screen asks first: with no card yet, asking starts the reward cycle.
             Assert.Equal(DailyRewardClaimResult.OK, daily.CanClaimDailyReward());
-            int standard = Balance(CurrencyType.Standard);
+            int standard = Balance(game, CurrencyType.Standard);
 
             GeneralReward reward;
             Assert.True(daily.ClaimRewardForCurrentDay(out reward));
@@ -103,7 +53,7 @@ public class ModesTests : IDisposable
             List<DailyRewardTuningData.Reward> rewards;
             daily.GetRewardList(out rewards);
             Assert.Equal(rewards[0].Rewards.Currency[CurrencyType.Standard], reward.Currency[CurrencyType.Standard]);
-            Assert.Equal(standard + reward.Currency[CurrencyType.Standard], Balance(CurrencyType.Standard));
+            Assert.Equal(standard + reward.Currency[CurrencyType.Standard], Balance(game, CurrencyType.Standard));
             Assert.Equal(1, daily.GetRewardedDays());
         }
         using (new ServerTime.FreezeGun(Monday.AddHours(22)))
@@ -260,22 +210,22 @@ public class ModesTests : IDisposable
         List<GeneralReward> ladderRewards = PlayTrophyMatches(3, 0);
         Assert.Equal(trophy.tuningSnapshot.CompletionReward, ladderRewards.Single().Id);
         Assert.False(trophy.IsComplete());
-        Assert.True(ServerAccepts());
+        Assert.True(ServerAccepts(game));
 
         using (new ServerTime.FreezeGun(new DateTime(trophy.StartTimeTicks, DateTimeKind.Utc) + trophy.Duration + TimeSpan.FromMinutes(1)))
         {
             Assert.True(trophy.IsComplete());
-            int standard = Balance(CurrencyType.Standard);
+            int standard = Balance(game, CurrencyType.Standard);
             var result = game.DoTransformWithResult<TransformApi.ClaimDailyTrophyRewardResult>(TransformApi.ClaimDailyTrophyReward);
 
             Assert.Equal(1, result.finalRank);
             LadderReward first = game.tuning.dailytrophy.Rewards[DailyTrophyType.Intro][trophy.tuningSnapshot.PlaceRewards[1]];
             GeneralReward reward = result.rewards.Single();
             Assert.Equal("1st Place", reward.Title);
-            Assert.Equal(standard + first.Currency[CurrencyType.Standard], Balance(CurrencyType.Standard));
+            Assert.Equal(standard + first.Currency[CurrencyType.Standard], Balance(game, CurrencyType.Standard));
             Assert.Null(game.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>());
             Assert.Equal(1, game.GetMyTeamData().dailyTrophyAlltime[DailyTrophyType.Intro].Wins);
-            Assert.True(ServerAccepts());
+            Assert.True(ServerAccepts(game));
         }
     }
 
@@ -293,14 +243,14 @@ public class ModesTests : IDisposable
 
         using (new ServerTime.FreezeGun(new DateTime(trophy.StartTimeTicks, DateTimeKind.Utc) + trophy.Duration + TimeSpan.FromMinutes(1)))
         {
-            int standard = Balance(CurrencyType.Standard), premium = Balance(CurrencyType.Premium);
+            int standard = Balance(game, CurrencyType.Standard), premium = Balance(game, CurrencyType.Premium);
             var result = game.DoTransformWithResult<TransformApi.ClaimDailyTrophyRewardResult>(TransformApi.ClaimDailyTrophyReward);
 
             // Three losses leave the team below the rewarded places.
             Assert.False(trophy.tuningSnapshot.PlaceRewards.ContainsKey(result.finalRank));
             Assert.Empty(result.rewards);
-            Assert.Equal(standard, Balance(CurrencyType.Standard));
-            Assert.Equal(premium, Balance(CurrencyType.Premium));
+            Assert.Equal(standard, Balance(game, CurrencyType.Standard));
+            Assert.Equal(premium, Balance(game, CurrencyType.Premium));
             Assert.Equal(1, game.GetMyTeamData().dailyTrophyAlltime[DailyTrophyType.Pro].Losses);
             Assert.Null(game.GetGameStateProxy(TeamType.User).GetDocument<DailyTrophyState>());
         }
@@ -334,13 +284,13 @@ public class ModesTests : IDisposable
         Assert.Equal(bronze.TableTeamCount - 1, cups.GetCupMatchesLeftCount("BronzeCup"));
         PlayCup(cups, "BronzeCup", 2, 0);
         Assert.Equal(0, cups.GetCurrentCupStandings("BronzeCup").UserIndex);
-        Assert.True(ServerAccepts());
+        Assert.True(ServerAccepts(game));
 
-        int standard = Balance(CurrencyType.Standard), premium = Balance(CurrencyType.Premium);
+        int standard = Balance(game, CurrencyType.Standard), premium = Balance(game, CurrencyType.Premium);
         IList<GeneralReward> rewards = cups.GetCupRewards("BronzeCup");
         Assert.Equal(bronze.Rewards.Length, rewards.Count);
-        Assert.Equal(standard + bronze.Rewards[0].Currency[CurrencyType.Standard], Balance(CurrencyType.Standard));
-        Assert.Equal(premium + bronze.Rewards[1].Currency[CurrencyType.Premium], Balance(CurrencyType.Premium));
+        Assert.Equal(standard + bronze.Rewards[0].Currency[CurrencyType.Standard], Balance(game, CurrencyType.Standard));
+        Assert.Equal(premium + bronze.Rewards[1].Currency[CurrencyType.Premium], Balance(game, CurrencyType.Premium));
         Assert.True(cups.EndCup("BronzeCup"));
         Assert.Equal(string.Empty, cups.GetCurrentCupKey());
         Assert.Equal(CupLockState.NewlyUnlocked, cups.GetCupData("SilverCup").LockState);
@@ -348,25 +298,25 @@ public class ModesTests : IDisposable
         // Won again, the cup pays nothing.
         Assert.True(cups.StartCup("BronzeCup"));
         PlayCup(cups, "BronzeCup", 2, 0);
-        premium = Balance(CurrencyType.Premium);
+        premium = Balance(game, CurrencyType.Premium);
         Assert.Empty(cups.GetCupRewards("BronzeCup"));
-        Assert.Equal(premium, Balance(CurrencyType.Premium));
+        Assert.Equal(premium, Balance(game, CurrencyType.Premium));
         Assert.True(cups.EndCup("BronzeCup"));
 
         // A restart of a running cup costs its price and clears the cup; without the funds it is refused.
         int cost = cups.GetRestartCost().currencyCost[CurrencyType.Premium];
         Assert.True(cups.StartCup("SilverCup"));
-        while (Balance(CurrencyType.Premium) >= cost)
+        while (Balance(game, CurrencyType.Premium) >= cost)
         {
-            premium = Balance(CurrencyType.Premium);
+            premium = Balance(game, CurrencyType.Premium);
             Assert.True(cups.RestartCup("SilverCup"));
-            Assert.Equal(premium - cost, Balance(CurrencyType.Premium));
+            Assert.Equal(premium - cost, Balance(game, CurrencyType.Premium));
             Assert.Equal(string.Empty, cups.GetCurrentCupKey());
             Assert.True(cups.StartCup("SilverCup"));
         }
-        premium = Balance(CurrencyType.Premium);
+        premium = Balance(game, CurrencyType.Premium);
         Assert.False(cups.RestartCup("SilverCup"));
-        Assert.Equal(premium, Balance(CurrencyType.Premium));
+        Assert.Equal(premium, Balance(game, CurrencyType.Premium));
         Assert.Equal("SilverCup", cups.GetCurrentCupKey());
     }
 
@@ -382,9 +332,9 @@ public class ModesTests : IDisposable
 
         PlayCup(cups, "BronzeCup", 0, 2);
         Assert.Equal(game.tuning.cupmode.Cups["BronzeCup"].TableTeamCount - 1, cups.GetCurrentCupStandings("BronzeCup").UserIndex);
-        int premium = Balance(CurrencyType.Premium);
+        int premium = Balance(game, CurrencyType.Premium);
         Assert.Empty(cups.GetCupRewards("BronzeCup"));
-        Assert.Equal(premium, Balance(CurrencyType.Premium));
+        Assert.Equal(premium, Balance(game, CurrencyType.Premium));
         Assert.True(cups.EndCup("BronzeCup"));
         Assert.False(cups.EndCup("BronzeCup"));
         Assert.Equal(CupLockState.Locked, cups.GetCupData("SilverCup").LockState);
@@ -398,30 +348,6 @@ public class ModesTests : IDisposable
     }
 
     // ------------------------------------------------------------------ tournament
-
-    /// <summary>
-    /// Runs frames until done() or the frame limit; returns done().
-    /// </summary>
-    static bool RunUntil(Func<bool> done)
-    {
-        for (int frame = 0; frame < FrameLimit && !done(); frame++)
-        {
-            System.Threading.Thread.Sleep(15);
-            Application.RunFrame(0.015f);
-        }
-        return done();
-    }
-
-    /// <summary>
-    /// Sends the transforms made so far as the game's interval send does; true when the server
-    /// stand-in, replaying them, accepts the result.
-    /// </summary>
-    bool ServerAccepts()
-    {
-        bool? accepted = null;
-        game.SendCurrentTransactionToServer("Test", (error, valid, id) => accepted = error == 0 && valid);
-        return RunUntil(() => accepted.HasValue) && accepted.Value;
-    }
 
     static ITournament Weekly()
     {
@@ -439,10 +365,10 @@ public class ModesTests : IDisposable
         TournamentState entered = game.GetGameStateProxy(TeamType.User).GetDocument<TournamentStates>()["Weekly"];
 
         // The entry goes to the server with the game's next send; the server then ranks the team.
-        Assert.True(ServerAccepts());
+        Assert.True(ServerAccepts(game));
         bool loaded = false;
         weekly.UpdateLeaderboard(() => loaded = true, true);
-        Assert.True(RunUntil(() => loaded));
+        Assert.True(RunFramesUntil(() => loaded));
         Assert.Equal(1, weekly.Place);
         Assert.Equal(game.GetLocalTeamId(), weekly.Leaderboard.NearMeRows[weekly.Leaderboard.MyIndexInNearMe].TeamId);
 
@@ -451,21 +377,21 @@ public class ModesTests : IDisposable
         {
             weekly.Refresh();
             Assert.Equal(TournamentCompletionState.Finished, weekly.State);
-            int standard = Balance(CurrencyType.Standard), premium = Balance(CurrencyType.Premium);
+            int standard = Balance(game, CurrencyType.Standard), premium = Balance(game, CurrencyType.Premium);
             GeneralReward reward = null;
             int completeError = -1;
             weekly.Complete((error, tierReward) => { completeError = error; reward = tierReward; });
-            Assert.True(RunUntil(() => completeError >= 0));
+            Assert.True(RunFramesUntil(() => completeError >= 0));
 
             Assert.Equal(0, completeError);
             LadderReward first = entered.TournamentSnapshotData.PlaceRewards["1"];
             Assert.Equal(first.Currency, reward.Currency);
-            Assert.Equal(standard + first.Currency[CurrencyType.Standard], Balance(CurrencyType.Standard));
-            Assert.Equal(premium + first.Currency[CurrencyType.Premium], Balance(CurrencyType.Premium));
+            Assert.Equal(standard + first.Currency[CurrencyType.Standard], Balance(game, CurrencyType.Standard));
+            Assert.Equal(premium + first.Currency[CurrencyType.Premium], Balance(game, CurrencyType.Premium));
             Assert.False(game.GetGameStateProxy(TeamType.User).GetDocument<TournamentStates>().ContainsKey("Weekly"));
 
             // The server accepts the finalization too.
-            Assert.True(ServerAccepts());
+            Assert.True(ServerAccepts(game));
         }
     }
 
@@ -476,18 +402,18 @@ public class ModesTests : IDisposable
         Assert.True(Weekly().Start());
         TransformApi.WriteMatchResultsOutParams won = PlayMatch(GameType.TOURNAMENT, new LocalMatchmaker("Random").GetMatches()[0], "Random", 1, 0, tournamentId: "Weekly");
         Assert.Equal(game.tuning.tournament.PointMapDict["Results"].Map["Win"], won.TournamentPoints);
-        Assert.True(ServerAccepts());
+        Assert.True(ServerAccepts(game));
         string firstTeam = game.GetLocalTeamId();
 
         // A second install on the same server enters without playing.
-        BootNewInstall();
+        game = BootNewTeam(port);
         ITournament weekly = Weekly();
         Assert.True(weekly.Start());
         TournamentState entered = game.GetGameStateProxy(TeamType.User).GetDocument<TournamentStates>()["Weekly"];
-        Assert.True(ServerAccepts());
+        Assert.True(ServerAccepts(game));
         bool loaded = false;
         weekly.UpdateLeaderboard(() => loaded = true, true);
-        Assert.True(RunUntil(() => loaded));
+        Assert.True(RunFramesUntil(() => loaded));
         Assert.Equal(2, weekly.Place);
         Assert.Equal(new[] { firstTeam, game.GetLocalTeamId() }, weekly.Leaderboard.TopRows.Select(row => row.TeamId));
 
@@ -497,7 +423,7 @@ public class ModesTests : IDisposable
             GeneralReward reward = null;
             int completeError = -1;
             weekly.Complete((error, tierReward) => { completeError = error; reward = tierReward; });
-            Assert.True(RunUntil(() => completeError >= 0));
+            Assert.True(RunFramesUntil(() => completeError >= 0));
             Assert.Equal(0, completeError);
             Assert.Equal(entered.TournamentSnapshotData.PlaceRewards["2-10"].Currency, reward.Currency);
         }

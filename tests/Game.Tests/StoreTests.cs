@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using ClientInterfaces;
 using dalnevex.soccer;
@@ -10,10 +9,10 @@ using ZendaTro;
 
 // The store (issue 8): card packs for game currency, currency for money through the billing
 // stand-in, energy, store offers and rewarded videos, each through the classes the store screen
-// and its items call, on a new team made as the game makes it on boot.
-public class StoreTests : IDisposable
+// and its items call, on a new team made as the game makes it on boot (a new install booted
+// against the server stand-in).
+public class StoreTests : TestGame
 {
-    const int FrameLimit = 600;
     const string GoldLarge = "com.mirorex.google.bbsoccer.gold_large";
     const string BucksSmall = "com.mirorex.google.bbsoccer.bucks_small";
     const string StarterOffer = "com.mirorex.google.bbsoccer.starter_offer";
@@ -23,68 +22,18 @@ public class StoreTests : IDisposable
 
     public StoreTests()
     {
-        Unload();
         server = SkyServer.Start(port);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        Unload();
+        base.Dispose();
         server.Dispose();
-        Application.streamingAssetsPath = null;
-    }
-
-    static void Unload()
-    {
-        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
-        {
-            UnityEngine.Object.DestroyImmediate(root);
-        }
-        SkyApiSports.OnError = null;
-    }
-
-    static int FreePort()
-    {
-        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        listener.Start();
-        int free = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return free;
-    }
-
-    /// <summary>
-    /// A new install booted as stubs/Player starts the game, against the server stand-in: the
-    /// game made a new team and the boot is complete.
-    /// </summary>
-    GameStateManager NewTeam()
-    {
-        Unload();
-        string dataFolder = Directory.CreateTempSubdirectory("storetests").FullName;
-        Player.LoadBootScene(dataFolder);
-        string streamingAssets = Path.Combine(dataFolder, "StreamingAssets", "bbsoccer");
-        Directory.CreateDirectory(streamingAssets);
-        string buildConfig = File.ReadAllText(Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer", "BuildConfig.json"));
-        File.WriteAllText(Path.Combine(streamingAssets, "BuildConfig.json"), buildConfig.Replace("127.0.0.1:5080", "127.0.0.1:" + port));
-        Application.streamingAssetsPath = Path.GetDirectoryName(streamingAssets);
-        Assert.True(Player.RunUntilBoot(FrameLimit));
-        return Manager<GameStateManager>.Instance;
     }
 
     static UserData User(GameStateManager gsm)
     {
         return gsm.GetGameStateProxy(TeamType.User).user;
-    }
-
-    static int Balance(GameStateManager gsm, CurrencyType type)
-    {
-        int amount;
-        User(gsm).currency.balance.TryGetValue(type, out amount);
-        return amount;
-    }
-
-    static int Energy(GameStateManager gsm)
-    {
-        return User(gsm).GetEnergyByType(EnergyType.GameEnergy).GetCurrentEnergyData(gsm.tuning).energyLevel;
     }
 
     static int MaxEnergy(GameStateManager gsm)
@@ -95,22 +44,6 @@ public class StoreTests : IDisposable
     static void RunFrames(int count)
     {
         for (int i = 0; i < count; i++) Application.RunFrame(0.05f);
-    }
-
-    /// <summary>
-    /// Sends the transforms made so far and waits for the server's answer: true when it found
-    /// them valid.
-    /// </summary>
-    static bool ServerAccepts(GameStateManager gsm)
-    {
-        bool? valid = null;
-        gsm.SendCurrentTransactionToServer("StoreTests", (error, isValid, id) => valid = error == 0 && isValid);
-        for (int frame = 0; frame < FrameLimit && valid == null; frame++)
-        {
-            System.Threading.Thread.Sleep(15);
-            Application.RunFrame();
-        }
-        return valid == true;
     }
 
     /// <summary>
@@ -176,7 +109,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void ACardPackIsPaidWithGoldAndAddsItsCardsAndTooLittleGoldIsRefused()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         int gold = Balance(gsm, CurrencyType.Premium);
         TeamData team = gsm.GetMyTeamData();
         int cards = team.inventory.players.Count;
@@ -201,7 +134,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void GoldBoughtWithMoneyIsUnpaidUntilMarkedPaidThenCreditedWithItsBonus()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         int gold = Balance(gsm, CurrencyType.Premium);
         int maxEnergy = MaxEnergy(gsm);
 
@@ -225,7 +158,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void EnergyIsRefilledForGoldAndByALevelRefill()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         int gold = Balance(gsm, CurrencyType.Premium);
         gsm.DoTransform(TransformApi.__DebugClearEnergy);
         Assert.Equal(0, Energy(gsm));
@@ -245,7 +178,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void OffersAreActivatedWhenListedAndClaimedAndAOneTimeOfferIsClaimedOnce()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         int bucks = Balance(gsm, CurrencyType.Standard);
         int gold = Balance(gsm, CurrencyType.Premium);
         IStoreOfferModel model = InterfaceInjector.GetInterface<IStoreOfferModel>();
@@ -275,7 +208,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void AWatchedVideoIsRewardedAndTheServersRewardAndValidationEventsGrantAndDropOne()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         int bucks = Balance(gsm, CurrencyType.Standard);
         int gold = Balance(gsm, CurrencyType.Premium);
 
@@ -300,7 +233,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void AMultiPackDealsItsRoleListInOrderAndAnUnsoldPackIsRefused()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
 
         GeneralReward bought = BuyPack("BronzePack_x3");
 
@@ -313,7 +246,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void APaidItemIsCreditedAsItsStoreListSaysAndItsBonusOnlyUpToItsRedemptions()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         int gold = Balance(gsm, CurrencyType.Premium);
         int bucks = Balance(gsm, CurrencyType.Standard);
         int maxEnergy = MaxEnergy(gsm);
@@ -346,7 +279,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void EnergyIsNotSoldForTooLittleGoldNorUnderAnUnknownName()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         BuyPack("BronzePack_x3");
         gsm.DoTransform(TransformApi.__DebugClearEnergy);
 
@@ -361,7 +294,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void AClaimedRepeatingOfferWaitsOutItsCooldownAndStaysListed()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         IStoreOfferModel model = InterfaceInjector.GetInterface<IStoreOfferModel>();
         IStoreOffer daily = model.GetActiveOffers().Single(o => o.IsOfferRepeating());
         daily.ClaimOffer(true, (success, r) => { });
@@ -382,7 +315,7 @@ public class StoreTests : IDisposable
     [Fact]
     public void VideosAreRewardedAtOnceOnlyUpToTheOptimisticLimitAndAClaimedServerRewardGivesNothing()
     {
-        GameStateManager gsm = NewTeam();
+        GameStateManager gsm = Boot(port);
         int gold = Balance(gsm, CurrencyType.Premium);
 
         // A gold video gives the amount drawn from the reward generator's table (5 here).

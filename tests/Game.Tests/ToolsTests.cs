@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using dalnevex.soccer;
 using dortelor.tech.ui;
@@ -13,36 +11,21 @@ using Xunit;
 using ZendaTro;
 
 // Issue 11: the tutorials, the options (sound and music switches, account recovery) and the debug
-// tools, on a game booted as stubs/Player starts it against the server stand-in. The boot scene
-// here also carries what these jobs need of it: the TutorialManagerBehaviour (with its
-// "TutorialCamera" child) and, as blank screens, the screens the tutorial steps wait on and the
-// options screen with its switches and team code field.
-public class ToolsTests : IDisposable
+// tools, on a game booted as stubs/Player starts it against the server stand-in (its boot scene
+// carries the TutorialManagerBehaviour). The screens these jobs need are given here as blank
+// screens: the screens the tutorial steps wait on and the options screen with its switches and
+// team code field.
+public class ToolsTests : TestGame
 {
-    const int FrameLimit = 600;
     static readonly Scenes[] BlankScreens = { Scenes.MatchFlow, Scenes.MatchFlowCardSelect, Scenes.PostMatchFlow, Scenes.Customize };
 
     readonly string dataFolder = Directory.CreateTempSubdirectory("toolstests").FullName;
+    readonly int port = FreePort();
     readonly SkyServer server;
-    readonly int port;
-    TutorialManagerBehaviour tutorials;
-    ModalDialogManager dialogs;
     bool bootComplete;
-
-    static string ThisFile([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-    {
-        return here;
-    }
 
     public ToolsTests()
     {
-        // The server and the player look for the repository above the current folder.
-        Directory.SetCurrentDirectory(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "../..")));
-        Unload();
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
         server = SkyServer.Start(port);
         foreach (Scenes scene in BlankScreens)
         {
@@ -52,15 +35,14 @@ public class ToolsTests : IDisposable
         EventManager.AddListener<BootCompleteEvent>(OnBootComplete);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        Unload();
+        base.Dispose();
         foreach (Scenes scene in BlankScreens.Append(Scenes.Options))
         {
             Application.sceneContents.Remove(scene.ToString());
         }
         EventManager.RemoveListener<BootCompleteEvent>(OnBootComplete);
-        Application.streamingAssetsPath = null;
         server.Dispose();
     }
 
@@ -70,74 +52,12 @@ public class ToolsTests : IDisposable
     }
 
     /// <summary>
-    /// Ends the last start as the process' end would: no scene object, no listener of the
-    /// tutorial manager and no manager instance this test made is left, and the tutorial user
-    /// state is dropped.
-    /// </summary>
-    void Unload()
-    {
-        if (tutorials != null)
-        {
-            foreach (string listener in new[] { "OnReboot", "OnSkyInitializeCompleteEvent", "OnTutorialComplete", "OnBootCompleteEvent", "TriggerEvent" })
-            {
-                MethodInfo method = typeof(TutorialManagerBehaviour).GetMethod(listener, BindingFlags.Instance | BindingFlags.NonPublic);
-                Type eventType = method.GetParameters()[0].ParameterType;
-                typeof(EventManager).GetMethod("RemoveListener", BindingFlags.Static | BindingFlags.NonPublic, new[] { typeof(Type), typeof(Delegate) })
-                    .Invoke(null, new object[] { eventType, Delegate.CreateDelegate(typeof(EventManager.EventDelegate<>).MakeGenericType(eventType), tutorials, method) });
-            }
-            EventManager.RemoveListener<ScreenEvent.TransitionInComplete>(TutorialManagerBehaviour.OnScreenTransitionInComplete);
-            EventManager.RemoveListener<ScreenEvent.TransitionOutComplete>(TutorialManagerBehaviour.OnScreenTransitionOutComplete);
-            EventManager.RemoveListener<ScreenEvent.TransitionInStart>(TutorialManagerBehaviour.OnScreenTransitionInStart);
-            typeof(TutorialManagerBehaviour).GetField("userState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            tutorials = null;
-        }
-        if (dialogs != null)
-        {
-            typeof(ModalDialogManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            dialogs = null;
-        }
-        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null))
-        {
-            UnityEngine.Object.DestroyImmediate(root);
-        }
-        SkyApiSports.OnError = null;
-    }
-
-    /// <summary>
-    /// Starts the game with the data folder (one install) as stubs/Player does, with the tutorial
-    /// manager in the boot scene and the shipped streaming assets pointed at this test's server.
+    /// Starts the game with the data folder (one install) as stubs/Player does, against this
+    /// test's server.
     /// </summary>
     void Start(string folder = null)
     {
-        Unload();
-        folder = folder ?? dataFolder;
-        Player.LoadBootScene(folder);
-
-        GameObject manager = new GameObject("TutorialManager");
-        manager.SetActive(false);
-        new GameObject("TutorialCamera").AddComponent<Camera>().transform.SetParent(manager.transform);
-        manager.AddComponent<BackButtonListener>();
-        tutorials = manager.AddComponent<TutorialManagerBehaviour>();
-        manager.SetActive(true);
-
-        string shipped = Path.Combine(Application.dataPath, "StreamingAssets", "bbsoccer");
-        string streamingAssets = Path.Combine(folder, "StreamingAssets");
-        Directory.CreateDirectory(Path.Combine(streamingAssets, "bbsoccer"));
-        File.WriteAllText(Path.Combine(streamingAssets, "bbsoccer", "BuildConfig.json"), File.ReadAllText(Path.Combine(shipped, "BuildConfig.json")).Replace("127.0.0.1:5080", "127.0.0.1:" + port));
-        File.Copy(Path.Combine(shipped, "screentutorials.json"), Path.Combine(streamingAssets, "bbsoccer", "screentutorials.json"), true);
-        Application.streamingAssetsPath = streamingAssets;
-
-        Assert.True(Player.RunUntilBoot(FrameLimit));
-    }
-
-    static bool RunFramesUntil(Func<bool> done)
-    {
-        for (int frame = 0; frame < FrameLimit && !done(); frame++)
-        {
-            System.Threading.Thread.Sleep(5);
-            Application.RunFrame(0.02f);
-        }
-        return done();
+        Boot(port, folder ?? dataFolder);
     }
 
     /// <summary>
@@ -230,7 +150,7 @@ public class ToolsTests : IDisposable
         Show(Scenes.Customize);
         Assert.True(TutorialManagerBehaviour.IsTutorialComplete("PostMatch_B"));
         Assert.False(TutorialManagerBehaviour.IsTutorialComplete("PostMatch_B_2"));
-        Assert.True(RunFramesUntil(() => File.Exists(TutorialStateFile) && File.ReadAllText(TutorialStateFile).Contains("PostMatch_B\"")));
+        Assert.True(RunFramesUntil(() => File.Exists(TutorialStateFile) && File.ReadAllText(TutorialStateFile).Contains("PostMatch_B_2\"")));
 
         // The second start reads the state back and opens the screen of the step it is at.
         Start();
@@ -257,7 +177,7 @@ public class ToolsTests : IDisposable
 
     static ScreenTutorials ShippedTutorials()
     {
-        return Newtonsoft.Json.JsonConvert.DeserializeObject<ScreenTutorials>(File.ReadAllText(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../003_Interactivity/StreamingAssets/bbsoccer/screentutorials.json")));
+        return Newtonsoft.Json.JsonConvert.DeserializeObject<ScreenTutorials>(File.ReadAllText(Path.Combine(RepoFolder(), "003_Interactivity/StreamingAssets/bbsoccer/screentutorials.json")));
     }
 
     [Fact]
@@ -381,7 +301,7 @@ public class ToolsTests : IDisposable
         // and sets a layer on the screens' camera).
         GameObject dialogsObject = new GameObject("ModalDialogManager");
         dialogsObject.AddComponent<BackButtonListener>();
-        dialogs = dialogsObject.AddComponent<ModalDialogManager>();
+        dialogsObject.AddComponent<ModalDialogManager>();
         ScreenManager.Instance.UICamera = Part<Camera>(ScreenManager.Instance.gameObject, "UICamera");
         bootComplete = false;
         TutorialManagerBehaviour.Skip();

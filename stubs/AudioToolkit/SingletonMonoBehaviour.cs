@@ -1,3 +1,4 @@
+// Stand-in for the Audio Toolkit's SingletonMonoBehaviour.
 using UnityEngine;
 
 /// <summary>

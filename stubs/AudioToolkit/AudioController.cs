@@ -1,3 +1,4 @@
+// Stand-in for the Audio Toolkit's AudioController (with AudioItem and AudioCategory): no audio output.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,0 +1,42 @@
+using System.Threading;
+using dalnevex.soccer;
+using Interactivity;
+using UnityEngine;
+using Xunit;
+using ZendaTro;
+
+// A mini-game (issue 7): InteractivityManager starts the shooting game's script on a booted game,
+// and the script's own rules turn the input the engine stand-in gives (no touch) into the moment's
+// result.
+public class MiniGameTests : TestGame
+{
+    [Fact]
+    public void WithNoTouchTheShotTimerRunsOutAndTheShootingMomentIsLost()
+    {
+        int port = FreePort();
+        using (SkyServer server = SkyServer.Start(port))
+        {
+            Boot(port);
+
+            // MatchFlowBehaviour: the screen's load sets the manager up, StartInteraction starts the moment.
+            InteractivityManager manager = InteractivityManager.Get();
+            manager.Initialize();
+            manager.gameObject.SetActive(true);
+            bool? result = null;
+            InteractivityInputData input = new InteractivityInputData();
+            input.Moment = MatchFlowData.Moment.Shoot;
+            input.IsFromMatchFlow = false;
+            manager.StartNewGame(input);
+            GameScript game = manager.GetActiveGameScript();
+            Assert.IsType<ShootingGameScript>(game);
+            game.OnResult += success => result = success;
+
+            for (int frame = 0; frame < 2000 && result == null; frame++)
+            {
+                Thread.Sleep(15);
+                Application.RunFrame();
+            }
+            Assert.False(result);
+        }
+    }
+}
