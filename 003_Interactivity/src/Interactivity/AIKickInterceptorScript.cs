@@ -8,15 +8,9 @@ namespace Interactivity
 	/// toward the point where the ball crosses its plane: all the way, on time, when it is to save
 	/// the shot, only half way when the shot is to beat it.
 	/// </summary>
-	public class AIKickInterceptorScript : MonoBehaviour
+	public class AIKickInterceptorScript : AIRunnerScript
 	{
 		public Action<GameObject, GameObject, Vector3> TouchBallEvent;
-
-		private Vector3 v3MoveFrom;
-		private Vector3 v3MoveTo;
-		private float fMoveTime;
-		private float fElapsedTime;
-		private bool bMoving;
 
 		public void Reset(Vector3 resetPos, Vector3 lookAtPos)
 		{
@@ -37,11 +31,7 @@ namespace Interactivity
 				target = Vector3.Lerp(transform.position, target, 0.5f);
 			}
 
-			v3MoveFrom = transform.position;
-			v3MoveTo = target;
-			fMoveTime = timeToIntercept;
-			fElapsedTime = 0.0f;
-			bMoving = true;
+			MoveTo(target, timeToIntercept);
 		}
 
 		public void EmoteResult(bool bSuccess)
@@ -50,22 +40,6 @@ namespace Interactivity
 			if (anim != null)
 			{
 				anim.SetTrigger(bSuccess ? "Happy" : "Sad");
-			}
-		}
-
-		void Update()
-		{
-			if (!bMoving)
-			{
-				return;
-			}
-
-			fElapsedTime += Time.deltaTime;
-			float t = fMoveTime > 0.0f ? Mathf.Clamp01(fElapsedTime / fMoveTime) : 1.0f;
-			transform.position = Vector3.Lerp(v3MoveFrom, v3MoveTo, t);
-			if (t >= 1.0f)
-			{
-				bMoving = false;
 			}
 		}
 
