@@ -10,7 +10,8 @@
 // scenes are not: ScreenManager records a screen asked for, and a message box (no dialog screen, no
 // ModalDialogManager) waits for the answer given to its ShowMessageBoxEvent's callback.
 //
-// Arguments: [data folder (persistentDataPath; default: a folder under the temp folder)] [frame limit]
+// Arguments: [data folder (persistentDataPath, the cache in its cache folder; default: a folder under
+// the temp folder)] [frame limit]
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -53,6 +54,7 @@ public static class Player
         Directory.CreateDirectory(dataFolder);
         Application.dataPath = Path.Combine(FindRepoFolder(), "003_Interactivity");
         Application.persistentDataPath = dataFolder;
+        Application.temporaryCachePath = Path.Combine(dataFolder, "cache");
 
         bootComplete = false;
         EventManager.RemoveListener<BootCompleteEvent>(OnBootComplete);

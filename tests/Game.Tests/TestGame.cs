@@ -112,14 +112,13 @@ public abstract class TestGame : IDisposable
     }
 
     /// <summary>
-    /// Loads the boot scene as stubs/Player does for the install in dataFolder, its caches there
-    /// too, with the shipped streaming assets copied into it and BuildConfig.json pointed at port.
+    /// Loads the boot scene as stubs/Player does for the install in dataFolder, with the shipped
+    /// streaming assets copied into it and BuildConfig.json pointed at port.
     /// </summary>
     public static void LoadBootScene(string dataFolder, int port)
     {
         Unload();
         Player.LoadBootScene(dataFolder);
-        Application.temporaryCachePath = Path.Combine(dataFolder, "cache");
         string shipped = Path.Combine(Application.dataPath, "StreamingAssets");
         string streamingAssets = Path.Combine(dataFolder, "StreamingAssets");
         foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
