@@ -7,8 +7,8 @@
 // Scenes and prefabs are not written: a prefab field the code uses holds a blank placeholder object
 // carrying the component the field is typed as, and the one scene the boot needs the content of, the
 // interactivity scene, is given to the engine stand-in (Application.sceneContents). The screens'
-// scenes are not: ScreenManager records a screen asked for, and a message box (no dialog screen, no
-// ModalDialogManager) waits for the answer given to its ShowMessageBoxEvent's callback.
+// scenes are not: ScreenManager records a screen asked for; only the modal-dialog screen, which the
+// boot scene's ModalDialogManager shows message boxes and dialogs on, is in the boot scene.
 //
 // Arguments: [data folder (persistentDataPath, the cache in its cache folder; default: a folder under
 // the temp folder)] [frame limit]
@@ -61,7 +61,8 @@ public static class Player
         EventManager.AddListener<BootCompleteEvent>(OnBootComplete);
 
         new GameObject(DebugManager.GameObjectName).AddComponent<DebugManager>();
-        new GameObject("ScreenManager").AddComponent<ScreenManager>();
+        ScreenManager screens = new GameObject("ScreenManager").AddComponent<ScreenManager>();
+        screens.UICamera = Child(screens.gameObject, "UICamera").AddComponent<Camera>();
 
         GameObject cards = new GameObject("CardManager");
         cards.SetActive(false);
@@ -80,12 +81,78 @@ public static class Player
         tutorials.AddComponent<TutorialManagerBehaviour>();
         tutorials.SetActive(true);
 
+        LoadModalDialogs();
+
         Application.sceneContents["Interactivity"] = LoadInteractivityScene;
 
         GameObject boot = new GameObject("Boot");
         boot.AddComponent<Sky.SkyClient>();
         boot.AddComponent<dalnevex.soccer.MainBootstrap>();
         return boot;
+    }
+
+    /// <summary>
+    /// The ModalDialogManager with its back button listener and the placeholder prefabs it instantiates
+    /// (the gold and bucks dialogs' extra buttons, the waiting spinner), and the modal-dialog screen,
+    /// which registers with ScreenManager when the boot binds the loaded screens, with the parts its
+    /// code reads: the button prefab, the button lists, the texts, the decorators, the close button,
+    /// the dialog box and the parent of custom dialogs.
+    /// </summary>
+    static void LoadModalDialogs()
+    {
+        GameObject dialogs = new GameObject("ModalDialogManager");
+        dialogs.SetActive(false);
+        dialogs.AddComponent<BackButtonListener>();
+        ModalDialogManager manager = dialogs.AddComponent<ModalDialogManager>();
+        SetField(manager, "Gold_OfferWall_Button", ButtonPrefab("Gold_OfferWall_Button").gameObject);
+        SetField(manager, "Bucks_Movie_Button", ButtonPrefab("Bucks_Movie_Button").gameObject);
+        GameObject spinner = Resources.Load<GameObject>("WaitingSpinnerDialog");
+        if (spinner.GetComponent<ModalDialog_WaitingSpinner>() == null)
+        {
+            SetField(spinner.AddComponent<ModalDialog_WaitingSpinner>(), "Buttons", new UI_Custom_Modal_Dialog.CustomButton[0]);
+        }
+        SetField(manager, "WaitingSpinnerDialogPrefab", spinner);
+        dialogs.SetActive(true);
+
+        GameObject screen = new GameObject("Root_ModalDialog");
+        screen.SetActive(false);
+        screen.AddComponent<Canvas>();
+        screen.AddComponent<Animation>();
+        UI_Modal_Dialog dialog = screen.AddComponent<UI_Modal_Dialog>();
+        dialog.SceneType = Scenes.ModalDialog;
+        SetField(dialog, "GenericModalButtonPrefab", ButtonPrefab("GenericModalButton"));
+        GameObject box = Child(screen, "ModalDialogBox");
+        SetField(dialog, "DialogBoxParent", screen);
+        SetField(dialog, "ModalDialogBox", box);
+        SetField(dialog, "TitleText", Child(box, "TitleText").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(dialog, "MessageText", Child(box, "MessageText").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(dialog, "ButtonListHorizontal", Child(box, "ButtonListHorizontal"));
+        SetField(dialog, "ButtonListVertical", Child(box, "ButtonListVertical"));
+        GameObject grid = Child(box, "ButtonListGrid");
+        grid.AddComponent<UnityEngine.UI.GridLayoutGroup>();
+        SetField(dialog, "ButtonListGrid", grid);
+        GameObject decorator = Child(box, "DecoratorObject");
+        SetField(dialog, "DecoratorObject", decorator);
+        foreach (string field in new[] { "BatteryGameDecoratorObject", "BatteryEventDecoratorObject", "GoldDecoratorObject", "BucksDecoratorObject", "TrophyDecoratorObject" })
+        {
+            SetField(dialog, field, Child(decorator, field));
+        }
+        SetField(dialog, "CloseButton", Child(box, "CloseButton").AddComponent<UnityEngine.UI.Button>());
+        screen.SetActive(true);
+    }
+
+    /// <summary>
+    /// A blank placeholder prefab carrying a button and its label.
+    /// </summary>
+    static UnityEngine.UI.Button ButtonPrefab(string name)
+    {
+        GameObject prefab = Resources.Load<GameObject>(name);
+        if (prefab.GetComponent<UnityEngine.UI.Button>() == null)
+        {
+            prefab.AddComponent<UnityEngine.UI.Button>();
+            Part(prefab, name + "/Text").AddComponent<TMPro.TextMeshProUGUI>();
+        }
+        return prefab.GetComponent<UnityEngine.UI.Button>();
     }
 
     /// <summary>

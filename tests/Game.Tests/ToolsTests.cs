@@ -299,10 +299,6 @@ public class ToolsTests : TestGame
         // Accepting the success message: the recovered team replaces the local one and the game
         // boots again with it (the reboot clears the dialogs of the boot scene's ModalDialogManager
         // and sets a layer on the screens' camera).
-        GameObject dialogsObject = new GameObject("ModalDialogManager");
-        dialogsObject.AddComponent<BackButtonListener>();
-        dialogsObject.AddComponent<ModalDialogManager>();
-        ScreenManager.Instance.UICamera = Part<Camera>(ScreenManager.Instance.gameObject, "UICamera");
         bootComplete = false;
         TutorialManagerBehaviour.Skip();
         Game.LoadGamestateFromServer(gameState);

@@ -31,11 +31,15 @@ namespace ZendaTro
         }
 
         /// <summary>
-        /// Converts a JSON scalar (or an object key) to T: enums by name or number, other types
-        /// through Convert.
+        /// Converts a JSON scalar (or an object key, or the reader's current token) to T: enums by
+        /// name or number, other types through Convert.
         /// </summary>
         public static T ConvertValue<T>(object value)
         {
+            if (value is JsonReader reader)
+            {
+                value = reader.Value;
+            }
             if (value == null)
             {
                 return default(T);
