@@ -45,14 +45,13 @@ public static class Player
     }
 
     /// <summary>
-    /// Sets the data folders (the game's data in the repository's 003_Interactivity, the saved data
-    /// in dataFolder) and creates the boot scene's objects; returns the one with MainBootstrap, which
+    /// Sets the data folders (the saved data in dataFolder; the game's data is the engine stand-in's
+    /// own find, the repository's 003_Interactivity) and creates the boot scene's objects; returns the one with MainBootstrap, which
     /// boots from the next frame on.
     /// </summary>
     public static GameObject LoadBootScene(string dataFolder)
     {
         Directory.CreateDirectory(dataFolder);
-        Application.dataPath = Path.Combine(FindRepoFolder(), "003_Interactivity");
         Application.persistentDataPath = dataFolder;
         Application.temporaryCachePath = Path.Combine(dataFolder, "cache");
 
@@ -317,20 +316,5 @@ public static class Player
             type = type.BaseType;
         }
         type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    static string FindRepoFolder()
-    {
-        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-        {
-            for (DirectoryInfo folder = new DirectoryInfo(start); folder != null; folder = folder.Parent)
-            {
-                if (Directory.Exists(Path.Combine(folder.FullName, "003_Interactivity")))
-                {
-                    return folder.FullName;
-                }
-            }
-        }
-        return Directory.GetCurrentDirectory();
     }
 }

@@ -158,7 +158,6 @@ public abstract class TestGame : IDisposable
     public static GameStateManager NewTeam()
     {
         Unload();
-        Application.dataPath = Path.Combine(RepoFolder(), "003_Interactivity");
         Application.persistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
         Application.temporaryCachePath = Path.Combine(Application.persistentDataPath, "cache");
         new GameObject(DebugManager.GameObjectName).AddComponent<DebugManager>();
