@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using ClientInterfaces;
 using dalnevex.soccer;
@@ -18,6 +19,7 @@ public class ModesTests : TestGame
 
     readonly int port = FreePort();
     readonly SkyServer server;
+    Process serverProcess;
     GameStateManager game;
 
     /// <summary>
@@ -33,6 +35,11 @@ public class ModesTests : TestGame
     {
         base.Dispose();
         server.Dispose();
+        if (serverProcess != null)
+        {
+            serverProcess.Kill();
+            serverProcess.WaitForExit();
+        }
     }
 
     // ------------------------------------------------------------------ daily reward
@@ -275,6 +282,10 @@ public class ModesTests : TestGame
     [Fact]
     public void ACupIsPlayedItsFirstWinPaysOnceAndARestartIsChargedOrRefused()
     {
+        // The server replays the cup's draws in a process of its own, as the README starts it.
+        server.Dispose();
+        serverProcess = StartServerProcess(port);
+        game = BootNewTeam(port);
         ICupViewModel cups = InterfaceInjector.GetInterface<ICupViewModel>();
         CupModeTuningData.CupData bronze = game.tuning.cupmode.Cups["BronzeCup"];
         Assert.Equal(CupLockState.Locked, cups.GetCupData("SilverCup").LockState);
@@ -293,6 +304,7 @@ public class ModesTests : TestGame
         Assert.Equal(premium + bronze.Rewards[1].Currency[CurrencyType.Premium], Balance(game, CurrencyType.Premium));
         Assert.True(cups.EndCup("BronzeCup"));
         Assert.Equal(string.Empty, cups.GetCurrentCupKey());
+        Assert.True(ServerAccepts(game));
         Assert.Equal(CupLockState.NewlyUnlocked, cups.GetCupData("SilverCup").LockState);
 
         // Won again, the cup pays nothing.
@@ -318,6 +330,7 @@ public class ModesTests : TestGame
         Assert.False(cups.RestartCup("SilverCup"));
         Assert.Equal(premium, Balance(game, CurrencyType.Premium));
         Assert.Equal("SilverCup", cups.GetCurrentCupKey());
+        Assert.True(ServerAccepts(game));
     }
 
     [Fact]

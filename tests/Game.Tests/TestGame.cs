@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -206,5 +207,18 @@ public abstract class TestGame : IDisposable
     public static int Energy(GameStateManager game)
     {
         return game.GetGameStateProxy(TeamType.User).user.GetEnergyByType(EnergyType.GameEnergy).GetCurrentEnergyData(game.tuning).energyLevel;
+    }
+
+    /// <summary>
+    /// The server stand-in in a process of its own, as the README starts it, once it listens.
+    /// </summary>
+    public static Process StartServerProcess(int port)
+    {
+        Process server = Process.Start(new ProcessStartInfo("dotnet", "\"" + typeof(SkyServer).Assembly.Location + "\" " + port) { RedirectStandardOutput = true });
+        ManualResetEventSlim listening = new ManualResetEventSlim();
+        server.OutputDataReceived += (sender, e) => { if (e.Data != null && e.Data.StartsWith("SkyServer listening")) listening.Set(); };
+        server.BeginOutputReadLine();
+        Assert.True(listening.Wait(TimeSpan.FromSeconds(60)));
+        return server;
     }
 }

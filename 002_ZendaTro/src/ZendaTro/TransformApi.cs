@@ -196,7 +196,7 @@ namespace ZendaTro
 			state.Snapshot = DeepCopy.Copy(apiParams.tuning.cupmode.Setup.Snapshot);
 			
 			// Persist both simulation random classes between client/server calls: 
-			var cupRngRandom = new dortelor.tech.hhRandom(state.CupKey.GetHashCode());
+			var cupRngRandom = new dortelor.tech.hhRandom(BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(state.CupKey)), 0));
 			state.RandomState = Newtonsoft.Json.Linq.JObject.FromObject(cupRngRandom.GetState());
 			 
 			var simRng = new dortelor.tech.hhRandom(p.MatchSimRandomSeed);
