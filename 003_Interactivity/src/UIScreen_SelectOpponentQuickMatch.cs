@@ -102,11 +102,13 @@ public class UIScreen_SelectOpponentQuickMatch : UIScreen
 
         GameStateManager gsm = GameStateManager.Instance;
 
-        // With too little energy only the dialog is shown and StartingMatch is never cleared, so
-        // later button clicks on this screen are ignored until it transitions out.
+        // With too little energy only the dialog is shown; StartingMatch is cleared a frame later,
+        // once BTN_MatchFlow_OnClick has stored it, so the buttons work again after a refill.
         if (!EnergyData.CheckSufficientEnergy(gsm.GetGameStateProxy(TeamType.User), energyType, energyCost))
         {
             ModalDialogManager.Instance.ShowEnergyDialog(energyType);
+            yield return null;
+            StartingMatch = null;
         }
         else
         {

@@ -19,7 +19,7 @@ public class MatchTests : TestGame
     /// What UIScreen_PreMatchFlow.OnSetup does with the chosen opponent: the match teams, then the
     /// CreateMatchInput transform (false when refused) and, when it is made, the games count.
     /// </summary>
-    static bool CreateMatchInput(GameStateManager game, GameStateData opponent)
+    static bool CreateMatchInput(GameStateManager game, GameStateData opponent, string difficulty = Difficulty)
     {
         MatchFlowBehaviour behaviour = MatchFlowBehaviour.Instance ?? new GameObject("MatchFlow").AddComponent<MatchFlowBehaviour>();
         behaviour.SetupMatchTeams(opponent);
@@ -31,7 +31,7 @@ public class MatchTests : TestGame
         createInputParams.teams = new TeamTypesDict<MatchInputData.Team>();
         createInputParams.teams[TeamType.User] = new MatchInputData.Team { id = player.id, name = player.userTeam.name, record = player.userTeam.record };
         createInputParams.teams[TeamType.Opponent] = new MatchInputData.Team { id = opponentProxy.id, name = opponentProxy.userTeam.name, record = opponentProxy.userTeam.record, cupModeId = string.Empty };
-        createInputParams.difficulty = Difficulty;
+        createInputParams.difficulty = difficulty;
         createInputParams.tournamentId = string.Empty;
         createInputParams.StartTime = new SportsTimeTicks(ServerTime.UtcNow);
         MatchResultsFileCache.Clear();
@@ -167,6 +167,26 @@ public class MatchTests : TestGame
             game.SendCurrentTransactionToServer("Test", (error, accepted, transactionID) => valid = accepted);
             Assert.True(RunFramesUntil(() => valid != null));
             Assert.True(valid);
+        }
+    }
+
+    [Fact]
+    public void EachOpponentDifficultyOfTheTuningPlaysAQuickMatchWhoseResultTheServerAccepts()
+    {
+        int port = FreePort();
+        using (SkyServer server = SkyServer.Start(port))
+        {
+            GameStateManager game = BootNewTeam(port);
+            // UIScreen_SelectOpponentQuickMatch.OnSetup: an opponent for each button's difficulty.
+            List<string> difficulties = game.tuning.opponentdifficulty.Difficulty.Keys.ToList();
+            IList<GameStateData> opponents = MatchFlowBehaviour.FindOpponents(difficulties);
+            for (int i = 0; i < difficulties.Count; i++)
+            {
+                Assert.True(CreateMatchInput(game, opponents[i], difficulties[i]));
+                Assert.Equal(difficulties[i], game.GetGameStateProxy(TeamType.User).GetDocument<MatchInputData>().rewardClass.ToString());
+                WriteResult(game, 1, 0, MatchResult.Win);
+            }
+            Assert.True(ServerAccepts(game));
         }
     }
 

@@ -370,8 +370,12 @@ public class ToolsTests : TestGame
         int players = user.players.All.Count;
 
         Game.DoTransform(TransformApi.__DebugCreateBronzePlayer);
-        Game.DoTransform<TransformApi.CreatePlayerParams>(TransformApi.__DebugCreatePlayer, new TransformApi.CreatePlayerParams() { role = PlayerRole.KPR, rank = ItemRank.Silver });
-        Assert.Equal(players + 2, user.players.All.Count);
+        // The sandbox's player button takes each rank by name; the tuning holds a template of each.
+        for (ItemRank rank = ItemRank.Silver; rank <= ItemRank.Legend; rank++)
+        {
+            Game.DoTransform<TransformApi.CreatePlayerParams>(TransformApi.__DebugCreatePlayer, new TransformApi.CreatePlayerParams() { role = PlayerRole.KPR, rank = rank });
+        }
+        Assert.Equal(players + 8, user.players.All.Count);
 
         Game.DoTransform(TransformApi.__DebugClearUnusedCards);
         Assert.Equal(lineup, user.players.All.Count);

@@ -20,6 +20,9 @@ namespace ZendaTro
             BaseReward,
             Middle,
             Random,
+            Amateur,
+            Pro,
+            Beginner,
         }
 
         public Dictionary<RewardClass, RewardGeneratorData> Generators = new Dictionary<RewardClass, RewardGeneratorData>();
