@@ -300,15 +300,12 @@ public class TournamentMainModel : IModel, ITournament {
       if(ladderReward.Currency != null) {
         // Standard Currency
         if(ladderReward.Currency.ContainsKey(CurrencyType.Standard) == true && ladderReward.Currency[CurrencyType.Standard] > 0) {
-          // Named arguments are not used, so this call passes the value in the premiumCurrency
-          // slot (first parameter) and the DIAMOND call below passes its value as
-          // standardCurrency.
-          tierRewardsModel.Add(ladderReward.Currency[CurrencyType.Standard], 0);
+          tierRewardsModel.Add(standardCurrency: ladderReward.Currency[CurrencyType.Standard]);
         }
 
         // Premium Currency
         if(ladderReward.Currency.ContainsKey(CurrencyType.Premium) == true && ladderReward.Currency[CurrencyType.Premium] > 0) {
-          tierRewardsModel.Add(0, ladderReward.Currency[CurrencyType.Premium]);
+          tierRewardsModel.Add(premiumCurrency: ladderReward.Currency[CurrencyType.Premium]);
         }
       }
 

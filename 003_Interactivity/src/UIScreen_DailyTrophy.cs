@@ -629,7 +629,7 @@ public partial class UIScreen_DailyTrophy : UIScreen
                 StartCoroutine(_PlayAnimation("UI_DailyTrophy_NewTrophy_Out"));
 
                 _simState = DailyTrophySim.UpdateDailyTrophy(Manager<GameStateManager>.Instance.GetGameStateProxy((TeamType)0), null);
-                ClearTable(false);
+                StartCoroutine(ClearTable(false));
                 StartCoroutine(PopulateList(_simState));
             };
             findOpponentsScreen.Setup(setupParams);

@@ -1,6 +1,7 @@
 // Stand-in for the TextMesh Pro text components (TMPro) that the engine project carries: text and its
 // settings are kept; nothing is drawn or measured.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,7 +30,8 @@ namespace TMPro
 
     public class TMP_FontAsset : Object
     {
-        public Dictionary<int, TMP_Glyph> characterDictionary { get; } = new Dictionary<int, TMP_Glyph>();
+        // A glyph for each printable ASCII character, as a shipped font asset has them.
+        public Dictionary<int, TMP_Glyph> characterDictionary { get; } = Enumerable.Range(32, 95).ToDictionary(c => c, c => new TMP_Glyph { id = c });
     }
 
     public class TextMeshProUGUI : MaskableGraphic

@@ -261,16 +261,15 @@ public class CardsTests : TestGame
     }
 
     /// <summary>
-    /// The customize screen with its name label, whose font draws the letters given.
+    /// The customize screen with its name label.
     /// </summary>
-    static UIScreen_Customize CustomizeScreen(GameStateManager gsm, string letters)
+    static UIScreen_Customize CustomizeScreen(GameStateManager gsm)
     {
         if (ScreenManager.Instance == null) new GameObject("ScreenManager").AddComponent<ScreenManager>();
         var root = new GameObject("Customize");
         root.AddComponent<Canvas>();
         UIScreen_Customize screen = root.AddComponent<UIScreen_Customize>();
         TextMeshProUGUI label = new GameObject("TeamName").AddComponent<TextMeshProUGUI>();
-        foreach (char c in letters) label.font.characterDictionary[c] = null;
         label.text = gsm.GetMyTeamData().name;
         SetField(screen, "teamName", label);
         SetField(screen, "playerPosition", new GameObject("PlayerPosition"));
@@ -296,7 +295,7 @@ public class CardsTests : TestGame
     public void TheTeamTakesTheNameTexturePaletteChosenOnTheCustomizeScreen()
     {
         GameStateManager gsm = NewTeam();
-        TypeName(CustomizeScreen(gsm, "Rovers FC"), "Rovers FC");
+        TypeName(CustomizeScreen(gsm), "Rovers FC");
         // As SelectTextureButton.Select and SelectPaletteButton.Select do.
         gsm.DoTransform(TransformApi.UpdateTeamTexture, new TransformApi.UpdateTeamTextureParams("hoops"));
         gsm.DoTransform(TransformApi.UpdateTeamPalette, new TransformApi.UpdateTeamPaletteParams("red_white"));
@@ -314,14 +313,15 @@ public class CardsTests : TestGame
         GameStateManager gsm = NewTeam();
         string name = gsm.GetMyTeamData().name;
 
-        TypeName(CustomizeScreen(gsm, "Rovers"), string.Empty);
+        TypeName(CustomizeScreen(gsm), string.Empty);
         Assert.Equal(name, gsm.GetMyTeamData().name);
 
-        // Letters the font has no glyph for are dropped as they are typed: none is left here.
-        TypeName(CustomizeScreen(gsm, "Rovers"), "\u00e9\u00e8");
+        // Letters the font has no glyph for (it draws printable ASCII) are dropped as they are typed:
+        // none is left here.
+        TypeName(CustomizeScreen(gsm), "\u00e9\u00e8");
         Assert.Equal(name, gsm.GetMyTeamData().name);
 
-        TypeName(CustomizeScreen(gsm, "Rovers"), "Ro\u00e9vers");
+        TypeName(CustomizeScreen(gsm), "Ro\u00e9vers");
         Assert.Equal("Rovers", gsm.GetMyTeamData().name);
     }
 

@@ -377,6 +377,11 @@ public class ModesTests : TestGame
         Assert.Equal(TournamentCompletionState.InProgress, weekly.State);
         TournamentState entered = game.GetGameStateProxy(TeamType.User).GetDocument<TournamentStates>()["Weekly"];
 
+        // UIScreen_TournamentRewardsList: a tier's rewards show each currency under its own name.
+        ITournamentRewards tier = weekly.GetRewardTierRewards(false).Single(t => t.RewardTierKey == "1");
+        Assert.Equal(entered.TournamentSnapshotData.PlaceRewards["1"].Currency[CurrencyType.Standard], Enumerable.Range(0, tier.Count).Sum(tier.GetStandardCurrency));
+        Assert.Equal(entered.TournamentSnapshotData.PlaceRewards["1"].Currency[CurrencyType.Premium], Enumerable.Range(0, tier.Count).Sum(tier.GetPremiumCurrency));
+
         // The entry goes to the server with the game's next send; the server then ranks the team.
         Assert.True(ServerAccepts(game));
         bool loaded = false;
