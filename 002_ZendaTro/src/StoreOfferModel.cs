@@ -183,8 +183,6 @@ public class StoreOfferModel : IStoreOfferModel
             // Re-reads the state document instead of the stored reference so the claim check uses
             // current state.
             StoreOfferState state = gs.GetDocument<StoreOfferState>();
-            string cardPack = GetOfferCardPack();
-            string storeItem = GetIAPStoreItem();
 
             if (state.CanClaimOffer(offerKey, (long)timeFn(), gs.tuning.storeoffers) == StoreOfferClaimResult.OK)
             {

@@ -10,7 +10,7 @@ using dalnevex.soccer;
 /// <summary>
 /// One special offer: title, description, rewards, price and time left, with its buy button. The
 /// store shows pooled copies in its offer scroller; the offer pack dialog shows one with fromDialog
-/// set. Buying claims the offer and shows its reward.
+/// set. Buying claims the offer and shows its reward; an offer sold for money is bought first.
 /// </summary>
 public class StoreOfferViewModel : ViewModelBase<IStoreOffer>
 {
@@ -81,6 +81,7 @@ public class StoreOfferViewModel : ViewModelBase<IStoreOffer>
 
 		if (fromDialog)
 		{
+			BuyButton.onClick.RemoveListener(OnClickBuy);
 			BuyButton.onClick.AddListener(OnClickBuy);
 		}
 
@@ -108,7 +109,8 @@ public class StoreOfferViewModel : ViewModelBase<IStoreOffer>
 
 	private void RefreshTime()
 	{
-		if (Model != null && RemainingTime != null)
+		// A claimed one-time offer has no state left to count down.
+		if (Model != null && RemainingTime != null && Model.CanClaimOffer() != StoreOfferClaimResult.OfferClaimed)
 		{
 			RemainingTime.text = TimeSpanFormatHelper.Format(Model.GetOfferExpireTime() - ServerTime.UtcNow);
 		}
@@ -116,11 +118,42 @@ public class StoreOfferViewModel : ViewModelBase<IStoreOffer>
 
 	public void OnClickBuy()
 	{
-		if (Model == null)
+		// An offer that cannot be claimed now is neither sold nor claimed.
+		if (Model == null || Model.CanClaimOffer() != StoreOfferClaimResult.OK)
 		{
 			return;
 		}
 
+		// An offer sold for money is claimed only once the purchase of its billing item (found as
+		// StoreOffer.GetItemCost finds it) is paid; the purchase gives its goods.
+		string storeItem = Model.GetIAPStoreItem();
+		if (!string.IsNullOrEmpty(storeItem))
+		{
+			IAPStoreDataDict dict = GameStateManager.Instance.tuning.prices.IAPStores[Unibiller.BillingPlatform.ToString()];
+			string itemCode = dict[IAPStoreItemType.PremiumCurrency].ItemNameToId(storeItem) ?? dict[IAPStoreItemType.StandardCurrency].ItemNameToId(storeItem) ?? dict[IAPStoreItemType.Specials].ItemNameToId(storeItem);
+			PurchaseManager.Instance.onPurchased += OnOfferPaid;
+			PurchaseManager.Instance.onFailed += OnPurchaseEnded;
+			PurchaseManager.Instance.StartTransaction(Unibiller.GetPurchasableItemByLocalId(itemCode));
+			return;
+		}
+
+		ClaimOffer();
+	}
+
+	private void OnOfferPaid(GeneralReward paid)
+	{
+		OnPurchaseEnded();
+		ClaimOffer();
+	}
+
+	private void OnPurchaseEnded()
+	{
+		PurchaseManager.Instance.onPurchased -= OnOfferPaid;
+		PurchaseManager.Instance.onFailed -= OnPurchaseEnded;
+	}
+
+	private void ClaimOffer()
+	{
 		Model.ClaimOffer(!_fromDialog, (bool success, GeneralReward reward) =>
 		{
 			if (success)

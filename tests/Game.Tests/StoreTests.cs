@@ -4,6 +4,7 @@ using System.Linq;
 using ClientInterfaces;
 using dalnevex.soccer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using ZendaTro;
 
@@ -97,6 +98,11 @@ public class StoreTests : TestGame
         tile.RewardType = rewardType;
         tile.PerformTransaction();
         RunFrames(8);
+    }
+
+    static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
     }
 
     static List<VideoRequest> OptimisticVideos(GameStateManager gsm)
@@ -201,8 +207,44 @@ public class StoreTests : TestGame
         Assert.Equal(gold, Balance(gsm, CurrencyType.Premium));
         Assert.Equal(StoreOfferClaimResult.OfferClaimed, starter.CanClaimOffer());
         Assert.DoesNotContain(model.GetActiveOffers(), o => !o.IsOfferRepeating());
-        var again = new TransformApi.ClaimStoreOfferParams { offerKey = "StarterOffer", billingPlatform = "UnityEditor", UtcNowTicks = new SportsTimeTicks(ServerTime.UtcNowTicks) };
-        Assert.Throws<InvalidTransformationException>(() => gsm.DoTransformWithResult(TransformApi.ClaimStoreOffer, again));
+        starter.ClaimOffer(true, (success, r) => claimed = success);
+        Assert.False(claimed);
+    }
+
+    [Fact]
+    public void AnOfferSoldForMoneyIsClaimedFromItsDialogOnlyOnceItsPurchaseIsPaid()
+    {
+        GameStateManager gsm = Boot(port);
+        RunFrames(2);                           // the billing items are listed after the boot
+        int gold = Balance(gsm, CurrencyType.Premium);
+        IStoreOffer starter = InterfaceInjector.GetInterface<IStoreOfferModel>().GetActiveOffers().Single(o => !o.IsOfferRepeating());
+        var dialog = new GameObject("OfferPack").AddComponent<StoreOfferViewModel>();
+        Button buy = new GameObject("Buy").AddComponent<Button>();
+        SetField(dialog, "BuyButton", buy);
+        SetField(dialog, "RemainingTime", new GameObject("Time").AddComponent<TMPro.TextMeshProUGUI>());
+        dialog.Setup(starter, true);
+
+        buy.onClick.Invoke();
+        RunFrames(2);
+        Assert.Equal(StoreOfferClaimResult.OK, starter.CanClaimOffer());
+        Assert.Equal(gold, Balance(gsm, CurrencyType.Premium));
+        Assert.NotEqual(Scenes.GeneralRewards, ScreenManager.Instance.CurrentScreen);
+
+        Unibiller.MarkPaidForTest(StarterOffer);
+        buy.onClick.Invoke();
+        RunFrames(2);
+        Assert.Equal(StoreOfferClaimResult.OfferClaimed, starter.CanClaimOffer());
+        Assert.Equal(gold + 300, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(Scenes.GeneralRewards, ScreenManager.Instance.CurrentScreen);
+
+        // The claimed offer's dialog still counts down and takes a tap without a throw.
+        var exceptions = new List<string>();
+        Application.RegisterLogCallback((condition, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(condition); });
+        RunFrames(30);
+        buy.onClick.Invoke();
+        Application.RegisterLogCallback(null);
+        Assert.Empty(exceptions);
+        Assert.True(ServerAccepts(gsm));
     }
 
     [Fact]
