@@ -5,7 +5,8 @@
 // and runs frames until the game raises BootCompleteEvent (exit code 0) or the frame limit is
 // reached (exit code 1). The game's log goes to the console.
 // Scenes and prefabs are not written: a prefab field the code uses holds a blank placeholder object
-// carrying the component the field is typed as, and the one scene the boot needs the content of, the
+// carrying the component the field is typed as (or that the code takes from it) and the parts the code
+// reads, and the one scene the boot needs the content of, the
 // interactivity scene, is given to the engine stand-in (Application.sceneContents). The screens'
 // scenes are not: ScreenManager records a screen asked for; only the modal-dialog screen, which the
 // boot scene's ModalDialogManager shows message boxes and dialogs on, is in the boot scene.
@@ -92,10 +93,12 @@ public static class Player
 
     /// <summary>
     /// The ModalDialogManager with its back button listener and the placeholder prefabs it instantiates
-    /// (the gold and bucks dialogs' extra buttons, the waiting spinner), and the modal-dialog screen,
-    /// which registers with ScreenManager when the boot binds the loaded screens, with the parts its
-    /// code reads: the button prefab, the button lists, the texts, the decorators, the close button,
-    /// the dialog box and the parent of custom dialogs.
+    /// (the energy, gold and bucks dialogs' extra buttons with the texts it sets; the custom dialogs:
+    /// tutorial, ratings, waiting spinner, offer pack, trophy rewards, energy purchase bonus), and the
+    /// modal-dialog screen, which registers with ScreenManager when the boot binds the loaded screens,
+    /// with the parts its code reads: the button prefab, the button lists, the texts, the decorators
+    /// (the battery ones with the game and event energy bars), the close button, the dialog box and the
+    /// parent of custom dialogs.
     /// </summary>
     static void LoadModalDialogs()
     {
@@ -103,14 +106,35 @@ public static class Player
         dialogs.SetActive(false);
         dialogs.AddComponent<BackButtonListener>();
         ModalDialogManager manager = dialogs.AddComponent<ModalDialogManager>();
+        SetField(manager, "Energy_Refill_Button", ButtonPrefab("Energy_Refill_Button", "TextMeshPro Text", "CostText").gameObject);
+        SetField(manager, "Energy_Movie_Button", ButtonPrefab("Energy_Movie_Button").gameObject);
+        SetField(manager, "Energy_Wait_Button", ButtonPrefab("Energy_Wait_Button", "WaitTimeText").gameObject);
         SetField(manager, "Gold_OfferWall_Button", ButtonPrefab("Gold_OfferWall_Button").gameObject);
         SetField(manager, "Bucks_Movie_Button", ButtonPrefab("Bucks_Movie_Button").gameObject);
-        GameObject spinner = Resources.Load<GameObject>("WaitingSpinnerDialog");
-        if (spinner.GetComponent<ModalDialog_WaitingSpinner>() == null)
+        ModalDialog_Tutorial tutorial = DialogPrefab<ModalDialog_Tutorial>("Dialog_Tut_Prefab", "Button");
+        foreach (string field in new[] { "Title", "TopMessage", "BottomMessage", "ButtonText" })
         {
-            SetField(spinner.AddComponent<ModalDialog_WaitingSpinner>(), "Buttons", new UI_Custom_Modal_Dialog.CustomButton[0]);
+            SetField(tutorial, field, Part(tutorial.gameObject, "Dialog_Tut_Prefab/" + field).AddComponent<TMPro.TextMeshProUGUI>());
         }
-        SetField(manager, "WaitingSpinnerDialogPrefab", spinner);
+        SetField(manager, "Dialog_Tut_Prefab", tutorial.gameObject);
+        SetField(manager, "RatingsDialogPrefab", DialogPrefab<UI_Custom_Modal_Dialog>("RatingsDialog", "CloseButton").gameObject);
+        SetField(manager, "WaitingSpinnerDialogPrefab", DialogPrefab<ModalDialog_WaitingSpinner>("WaitingSpinnerDialog").gameObject);
+        UI_Custom_Modal_Dialog offer = DialogPrefab<UI_Custom_Modal_Dialog>("StoreOfferPackDialog", "CloseButton", "BuyButton");
+        if (offer.GetComponent<StoreOfferViewModel>() == null)
+        {
+            SetField(offer.gameObject.AddComponent<StoreOfferViewModel>(), "BuyButton", offer.GetButtons()[1].button);
+        }
+        SetField(manager, "StoreOfferPackDialogPrefab", offer.gameObject);
+        ModalDialog_DailyTrophy trophy = DialogPrefab<ModalDialog_DailyTrophy>("TrophyRewardsDialog", "CloseButton");
+        SetField(trophy, "PlaceRewardViews", new RewardCardView[0]);
+        SetField(manager, "TrophyRewardsDialogPrefab", trophy.gameObject);
+        ModalDialog_EnergyExtensionPurchaseBonus bonus = DialogPrefab<ModalDialog_EnergyExtensionPurchaseBonus>("EnergyPurchaseBonusDialog", "OkButton", "ProceedButton", "CancelButton");
+        foreach (string field in new[] { "OkButtonLayout", "ConfirmationButtonLayout" })
+        {
+            SetField(bonus, field, Part(bonus.gameObject, "EnergyPurchaseBonusDialog/" + field));
+        }
+        SetField(bonus, "ProceedButton", bonus.GetButtons()[1].button);
+        SetField(manager, "EnergyPurchaseBonusDialogPrefab", bonus.gameObject);
         dialogs.SetActive(true);
 
         GameObject screen = new GameObject("Root_ModalDialog");
@@ -136,22 +160,68 @@ public static class Player
         {
             SetField(dialog, field, Child(decorator, field));
         }
-        SetField(dialog, "CloseButton", Child(box, "CloseButton").AddComponent<UnityEngine.UI.Button>());
+        dialog.gameEnergy = EnergyBar(decorator.transform.Find("BatteryGameDecoratorObject").gameObject, ZendaTro.EnergyType.GameEnergy);
+        dialog.eventEnergy = EnergyBar(decorator.transform.Find("BatteryEventDecoratorObject").gameObject, ZendaTro.EnergyType.EventEnergy);
+        // The close button closes the dialog, as the scene wires it.
+        UnityEngine.UI.Button close = Child(box, "CloseButton").AddComponent<UnityEngine.UI.Button>();
+        close.onClick.AddListener(dialog.ForceClose);
+        SetField(dialog, "CloseButton", close);
         screen.SetActive(true);
     }
 
     /// <summary>
-    /// A blank placeholder prefab carrying a button and its label.
+    /// A blank placeholder prefab carrying a button and its labels (by default one, "Text").
     /// </summary>
-    static UnityEngine.UI.Button ButtonPrefab(string name)
+    static UnityEngine.UI.Button ButtonPrefab(string name, params string[] labels)
     {
         GameObject prefab = Resources.Load<GameObject>(name);
         if (prefab.GetComponent<UnityEngine.UI.Button>() == null)
         {
             prefab.AddComponent<UnityEngine.UI.Button>();
-            Part(prefab, name + "/Text").AddComponent<TMPro.TextMeshProUGUI>();
+            foreach (string label in labels.Length > 0 ? labels : new[] { "Text" })
+            {
+                Part(prefab, name + "/" + label).AddComponent<TMPro.TextMeshProUGUI>();
+            }
         }
         return prefab.GetComponent<UnityEngine.UI.Button>();
+    }
+
+    /// <summary>
+    /// A blank placeholder prefab carrying the custom dialog T and its buttons, each of which closes
+    /// the dialog; the first one also answers the back button.
+    /// </summary>
+    static T DialogPrefab<T>(string name, params string[] buttons) where T : UI_Custom_Modal_Dialog
+    {
+        GameObject prefab = Resources.Load<GameObject>(name);
+        if (prefab.GetComponent<T>() != null)
+        {
+            return prefab.GetComponent<T>();
+        }
+        T dialog = prefab.AddComponent<T>();
+        UI_Custom_Modal_Dialog.CustomButton[] customButtons = new UI_Custom_Modal_Dialog.CustomButton[buttons.Length];
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            customButtons[i] = new UI_Custom_Modal_Dialog.CustomButton();
+            customButtons[i].button = Part(prefab, name + "/" + buttons[i]).AddComponent<UnityEngine.UI.Button>();
+        }
+        SetField(dialog, "Buttons", customButtons);
+        SetField(dialog, "BackButton", buttons.Length > 0 ? customButtons[0].button : null);
+        return dialog;
+    }
+
+    /// <summary>
+    /// An energy bar of the modal-dialog screen with the parts it reads: the slider, the energy
+    /// text and the flash and full-recharge animations.
+    /// </summary>
+    static EnergyBarPercentage EnergyBar(GameObject parent, ZendaTro.EnergyType type)
+    {
+        EnergyBarPercentage bar = Child(parent, type + "Bar").AddComponent<EnergyBarPercentage>();
+        bar.ActiveEnergy = type;
+        SetField(bar, "slider", Child(bar.gameObject, "Slider").AddComponent<UnityEngine.UI.Slider>());
+        SetField(bar, "energyText", Child(bar.gameObject, "EnergyText").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(bar, "energyFlash", Child(bar.gameObject, "EnergyFlash").AddComponent<Animation>());
+        SetField(bar, "fullRecharge", Child(bar.gameObject, "FullRecharge").AddComponent<Animation>());
+        return bar;
     }
 
     /// <summary>

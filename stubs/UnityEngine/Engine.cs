@@ -43,14 +43,16 @@ namespace UnityEngine
 
         // ---- messages found by reflection ----
 
-        internal static MethodInfo FindMethod(Type type, string name, int parameterCount = 0)
+        // argumentType, when given, picks the overload whose parameter takes an argument of that type.
+        internal static MethodInfo FindMethod(Type type, string name, int parameterCount = 0, Type argumentType = null)
         {
-            var key = (type, name + "/" + parameterCount);
+            var key = (type, name + "/" + parameterCount + "/" + argumentType);
             if (methodCache.TryGetValue(key, out var cached)) return cached;
             MethodInfo found = null;
             for (var t = type; t != null && t != typeof(object) && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameterCount && !m.IsGenericMethodDefinition);
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameterCount && !m.IsGenericMethodDefinition
+                        && (argumentType == null || m.GetParameters()[0].ParameterType.IsAssignableFrom(argumentType)));
             methodCache[key] = found;
             return found;
         }
@@ -332,21 +334,44 @@ namespace UnityEngine
         static void Remap(Component copy, Dictionary<Object, Object> map)
         {
             if (copy is Transform) return;
-            for (var type = copy.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+            RemapFields(copy, typeof(Component), map);
+        }
+
+        // The engine copies the elements of an array of serializable classes too, with their references
+        // into the copied hierarchy. Listeners added at run time are not serialized: a copy's events
+        // start without them.
+        static void RemapFields(object copy, Type stop, Dictionary<Object, Object> map)
+        {
+            for (var type = copy.GetType(); type != null && type != stop; type = type.BaseType)
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (typeof(Object).IsAssignableFrom(field.FieldType))
                     {
                         if (field.GetValue(copy) is Object value && map.TryGetValue(value, out var mapped)) field.SetValue(copy, mapped);
                     }
-                    else if (field.FieldType.IsArray && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()) && field.GetValue(copy) is Array array)
+                    else if (typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType))
+                    {
+                        if (field.GetValue(copy) is Events.UnityEventBase unityEvent) field.SetValue(copy, Activator.CreateInstance(unityEvent.GetType(), true));
+                    }
+                    else if (field.FieldType.IsArray && IsCopiedElement(field.FieldType.GetElementType()) && field.GetValue(copy) is Array array)
                     {
                         var newArray = (Array)array.Clone();
                         for (int i = 0; i < newArray.Length; i++)
-                            if (newArray.GetValue(i) is Object value && map.TryGetValue(value, out var mapped)) newArray.SetValue(mapped, i);
+                            if (newArray.GetValue(i) is Object value) { if (map.TryGetValue(value, out var mapped)) newArray.SetValue(mapped, i); }
+                            else if (newArray.GetValue(i) is object element && IsCopiedElement(element.GetType()))
+                            {
+                                var elementCopy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(element, null);
+                                RemapFields(elementCopy, typeof(object), map);
+                                newArray.SetValue(elementCopy, i);
+                            }
                         field.SetValue(copy, newArray);
                     }
                 }
+        }
+
+        static bool IsCopiedElement(Type type)
+        {
+            return typeof(Object).IsAssignableFrom(type) || (type.IsClass && type.IsSerializable && type.Assembly != typeof(object).Assembly);
         }
 
         // ---- coroutines ----
@@ -367,7 +392,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, string methodName, object value)
         {
-            var method = FindMethod(owner.GetType(), methodName, value == null ? 0 : 1) ?? FindMethod(owner.GetType(), methodName, 1);
+            var method = FindMethod(owner.GetType(), methodName, value == null ? 0 : 1, value?.GetType()) ?? FindMethod(owner.GetType(), methodName, 1);
             if (method == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             var arguments = method.GetParameters().Length == 0 ? null : new[] { value };
             var routine = Call(method, owner, arguments) as IEnumerator;

@@ -155,24 +155,43 @@ public class StoreTests : TestGame
         Assert.True(ServerAccepts(gsm));
     }
 
+    /// <summary>
+    /// Shows the energy dialog as a play button does without energy and presses its refill button.
+    /// </summary>
+    static UI_Modal_Dialog PressRefill()
+    {
+        ModalDialogManager.Instance.ShowEnergyDialog();
+        RunFrames(1);
+        UI_Modal_Dialog dialog = ModalDialogManager.Instance.GetDialog();
+        dialog.transform.Find("ModalDialogBox/ButtonListVertical/Energy_Refill_Button(Clone)").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+        RunFrames(2);
+        return dialog;
+    }
+
     [Fact]
-    public void EnergyIsRefilledForGoldAndByALevelRefill()
+    public void EnergyIsRefilledForGoldThroughTheEnergyDialogWhichAsksForGoldWhenTooLittleIsLeft()
     {
         GameStateManager gsm = Boot(port);
-        int gold = Balance(gsm, CurrencyType.Premium);
+        BuyPack("BronzePack");
+        BuyPack("BronzePack");
         gsm.DoTransform(TransformApi.__DebugClearEnergy);
         Assert.Equal(0, Energy(gsm));
 
-        // As the energy dialog's refill button buys it.
-        var refill = new TransformApi.PurchaseEnergyParams { type = EnergyType.GameEnergy, energyChangeType = "GameEnergy_Refill" };
-        Assert.True(gsm.DoTransformWithResult<bool, TransformApi.PurchaseEnergyParams>(TransformApi.PurchaseEnergy, refill));
+        PressRefill();
         Assert.Equal(10, Energy(gsm));
-        Assert.Equal(gold - 10, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(0, Balance(gsm, CurrencyType.Premium));
+        Assert.True(ServerAccepts(gsm));
 
+        // Without gold, the second energy dialog's refill asks for gold: the gold dialog stays up.
         gsm.DoTransform(TransformApi.__DebugClearEnergy);
+        UI_Modal_Dialog dialog = PressRefill();
+        Assert.True(dialog.IsActive());
+        Assert.NotNull(dialog.transform.Find("ModalDialogBox/ButtonListVertical/Gold_OfferWall_Button(Clone)"));
+        Assert.Equal(0, Energy(gsm));
+
         gsm.DoTransform(TransformApi.LevelRefillEnergy);
         Assert.Equal(10, Energy(gsm));
-        Assert.Equal(gold - 10, Balance(gsm, CurrencyType.Premium));
+        Assert.Equal(0, Balance(gsm, CurrencyType.Premium));
     }
 
     [Fact]

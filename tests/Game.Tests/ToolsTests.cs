@@ -132,6 +132,18 @@ public class ToolsTests : TestGame
 
     // ------------------------------------------------------------------ tutorials
 
+    /// <summary>
+    /// Runs frames until the tutorial dialog that a step shows is up, closes it with its button and
+    /// runs frames until the modal-dialog screen is down.
+    /// </summary>
+    static void CloseTutorialDialog()
+    {
+        Assert.True(RunFramesUntil(() => ModalDialogManager.Instance.IsDialogActive()));
+        ModalDialog_Tutorial tutorial = ModalDialogManager.Instance.GetDialog().GetComponentInChildren<ModalDialog_Tutorial>();
+        tutorial.GetButtons()[0].button.OnPointerClick(null);
+        Assert.True(RunFramesUntil(() => !ModalDialogManager.Instance.GetDialog().GetSceneActiveState()));
+    }
+
     [Fact]
     public void ANewTeamStartsOnTheTutorialsScreenAndItsStepsAdvanceOnScreenEventsAndAreKept()
     {
@@ -141,13 +153,18 @@ public class ToolsTests : TestGame
         Assert.Equal(Scenes.Splash, ScreenManager.Instance.CurrentScreen);
         Assert.False(TutorialManagerBehaviour.IsTutorialComplete("Interactivity"));
 
-        // The first match: each step is done when its screen is left.
+        // The first match: each step shows its tutorial dialog when its screen is left and is done
+        // when the dialog is closed.
         Show(Scenes.MatchFlow);
         Show(Scenes.MatchFlowCardSelect);
+        Assert.False(TutorialManagerBehaviour.IsTutorialComplete("Interactivity"));
+        CloseTutorialDialog();
         Assert.True(TutorialManagerBehaviour.IsTutorialComplete("Interactivity"));
         Assert.False(TutorialManagerBehaviour.IsTutorialComplete("SelectPlayer_1"));
         Show(Scenes.PostMatchFlow);
+        CloseTutorialDialog();
         Show(Scenes.Customize);
+        CloseTutorialDialog();
         Assert.True(TutorialManagerBehaviour.IsTutorialComplete("PostMatch_B"));
         Assert.False(TutorialManagerBehaviour.IsTutorialComplete("PostMatch_B_2"));
         Assert.True(RunFramesUntil(() => File.Exists(TutorialStateFile) && File.ReadAllText(TutorialStateFile).Contains("PostMatch_B_2\"")));
@@ -159,6 +176,7 @@ public class ToolsTests : TestGame
         Assert.True(TutorialManagerBehaviour.IsTutorialSequenceFlowActive());
 
         Show(Scenes.MatchFlow);
+        CloseTutorialDialog();
         Assert.True(TutorialManagerBehaviour.IsTutorialComplete("PostMatch_B_2"));
         Assert.False(TutorialManagerBehaviour.IsTutorialSequenceFlowActive());
         Assert.Null(TutorialManagerBehaviour.GetInitialScreenOverride());
