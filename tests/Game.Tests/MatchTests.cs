@@ -244,6 +244,43 @@ public class MatchTests : TestGame
     }
 
     [Fact]
+    public void AMatchRefusedForEnergyStartsFromTheOpponentScreenAfterTheRefill()
+    {
+        int port = FreePort();
+        using (SkyServer server = SkyServer.Start(port))
+        {
+            GameStateManager game = BootNewTeam(port);
+            Assert.True(CreateMatchInput(game, new LocalMatchmaker(Difficulty).GetMatches()[0]));
+            WriteResult(game, 1, 0, MatchResult.Win);
+            game.DoTransform(TransformApi.__DebugClearEnergy);
+
+            // The top menu's energy bar and the opponent screen with one opponent button.
+            UIOverlay_TopMenu topMenu = BlankScreen<UIOverlay_TopMenu>(Scenes.TopMenu);
+            topMenu.UI_EnergyBar = new GameObject("EnergyBar").AddComponent<EnergyBarPercentage>();
+            topMenu.gameObject.SetActive(true);
+            UIScreen_SelectOpponentQuickMatch select = BlankScreen<UIScreen_SelectOpponentQuickMatch>(Scenes.SelectOpponentQuickMatch);
+            GameObject button = new GameObject("Opponent");
+            button.transform.SetParent(select.transform);
+            typeof(SelectTeamButton).GetField("difficulty", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(button.AddComponent<SelectTeamButton>(), Difficulty);
+            select.gameObject.SetActive(true);
+            CoroutineManager.StartCoroutine(ScreenManager.Instance.BindLoadedScreens(null));
+            ScreenManager.Instance.ShowScreen<UIScreen_SelectOpponentQuickMatch>(UIScreen.DEFAULT_TRANSITION_IN, UIScreen.DEFAULT_TRANSITION_OUT, screen => screen.Setup(new UIScreen_SelectOpponentQuickMatch.SetupParams()));
+            Assert.True(RunFramesUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.SelectOpponentQuickMatch && !ScreenManager.Instance.IsInTransition));
+
+            // Without energy the tap shows the energy dialog, whose refill button refills for gold.
+            select.BTN_MatchFlow_OnClick(0);
+            Assert.True(RunFramesUntil(() => ModalDialogManager.Instance.IsDialogActive()));
+            ModalDialogManager.Instance.GetDialog().transform.Find("ModalDialogBox/ButtonListVertical/Energy_Refill_Button(Clone)").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+            Assert.True(RunFramesUntil(() => Energy(game) > 0 && !ModalDialogManager.Instance.GetDialog().GetSceneActiveState()));
+
+            // The next tap starts the match.
+            select.BTN_MatchFlow_OnClick(0);
+            Assert.True(RunFramesUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.PreMatchFlow));
+            Assert.True(ServerAccepts(game));
+        }
+    }
+
+    [Fact]
     public void AWinAndALossRecordTheirStatsAndTheRewardsOfTheDifficultysRewardClass()
     {
         GameStateManager game = NewTeam();

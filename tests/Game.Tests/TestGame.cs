@@ -221,4 +221,17 @@ public abstract class TestGame : IDisposable
         Assert.True(listening.Wait(TimeSpan.FromSeconds(60)));
         return server;
     }
+
+    /// <summary>
+    /// A screen as its scene gives it (a "Root_" object with a canvas), without art.
+    /// </summary>
+    public static T BlankScreen<T>(Scenes scene) where T : UIScreen
+    {
+        GameObject root = new GameObject("Root_" + scene);
+        root.SetActive(false);
+        root.AddComponent<Canvas>();
+        T screen = root.AddComponent<T>();
+        screen.SceneType = scene;
+        return screen;
+    }
 }

@@ -69,19 +69,6 @@ public class ToolsTests : TestGame
         Assert.True(RunFramesUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition));
     }
 
-    /// <summary>
-    /// A screen as its scene gives it (a "Root_" object with a canvas), without art.
-    /// </summary>
-    static T BlankScreen<T>(Scenes scene) where T : UIScreen
-    {
-        GameObject root = new GameObject("Root_" + scene);
-        root.SetActive(false);
-        root.AddComponent<Canvas>();
-        T screen = root.AddComponent<T>();
-        screen.SceneType = scene;
-        return screen;
-    }
-
     static T Part<T>(GameObject parent, string name) where T : Component
     {
         GameObject part = new GameObject(name);
