@@ -16,7 +16,6 @@ public class AudioItem
 /// </summary>
 public class AudioCategory
 {
-    public string Name;
     public float Volume = 1f;
     public AudioItem[] AudioItems = new AudioItem[0];
 }
@@ -24,7 +23,7 @@ public class AudioCategory
 /// <summary>
 /// The game's sound front: sound effects and music by id, categories, pause and mute. This host
 /// has no audio output, so nothing is heard; the state callers ask about (which music plays, paused,
-/// enabled, muted) is kept. Items and categories are made when first asked for.
+/// enabled) is kept. Items and categories are made when first asked for.
 /// </summary>
 public class AudioController : SingletonMonoBehaviour<AudioController>
 {
@@ -34,7 +33,6 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
     private static bool _musicEnabled = true;
     private static bool _musicPaused = false;
     private static bool _allPaused = false;
-    private static bool _soundMuted = false;
 
     public static AudioItem GetAudioItem(string audioID)
     {
@@ -52,7 +50,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
         AudioCategory category;
         if (!_categories.TryGetValue(name, out category))
         {
-            category = new AudioCategory() { Name = name };
+            category = new AudioCategory();
             _categories[name] = category;
         }
         return category;
@@ -151,6 +149,5 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 
     public static void MuteSound(bool mute)
     {
-        _soundMuted = mute;
     }
 }

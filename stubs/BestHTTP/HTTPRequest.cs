@@ -129,7 +129,6 @@ namespace BestHTTP
             if (instance == null)
             {
                 GameObject go = new GameObject("HTTP Update Delegator");
-                go.hideFlags = HideFlags.HideAndDontSave;
                 DontDestroyOnLoad(go);
                 instance = go.AddComponent<HTTPUpdateDelegator>();
             }

@@ -106,7 +106,7 @@ namespace Edelweiss.Coroutine
                     continue;
                 }
                 IEnumerator nested = top.Current as IEnumerator;
-                if (nested != null && !(nested is CustomYieldInstruction))
+                if (nested != null)
                 {
                     routines.Push(nested);
                     continue;

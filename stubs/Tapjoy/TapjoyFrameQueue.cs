@@ -14,7 +14,6 @@ internal sealed class TapjoyFrameQueue : MonoBehaviour
         if (instance == null)
         {
             GameObject go = new GameObject("TapjoyUnity");
-            go.hideFlags = HideFlags.HideAndDontSave;
             DontDestroyOnLoad(go);
             instance = go.AddComponent<TapjoyFrameQueue>();
         }

@@ -14,7 +14,6 @@ internal sealed class BillingFrameQueue : MonoBehaviour
         if (instance == null)
         {
             GameObject go = new GameObject("Unibiller");
-            go.hideFlags = HideFlags.HideAndDontSave;
             DontDestroyOnLoad(go);
             instance = go.AddComponent<BillingFrameQueue>();
         }

@@ -16,7 +16,6 @@ public class Unibiller
     static List<PurchasableItem> items;
     static readonly HashSet<string> paidForTest = new HashSet<string>();
 
-    public static event Action<UnibillState> onBillerReady;
     public static event Action<PurchaseEvent> onPurchaseCompleteEvent;
     public static event Action<PurchasableItem> onPurchaseFailed;
 
@@ -39,21 +38,9 @@ public class Unibiller
         }
     }
 
-    public static PurchasableItem[] AllPurchasableItems
-    {
-        get { return items == null ? new PurchasableItem[0] : items.ToArray(); }
-    }
-
     public static void Initialise()
     {
         items = ReadInventory();
-        BillingFrameQueue.Enqueue(() =>
-        {
-            if (onBillerReady != null)
-            {
-                onBillerReady(UnibillState.SUCCESS);
-            }
-        });
     }
 
     /// <summary>The item with this store id, or null.</summary>

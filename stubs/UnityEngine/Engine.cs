@@ -397,14 +397,13 @@ namespace UnityEngine
             coroutine.resumeAt = 0f;
             object current = coroutine.routine.Current;
             coroutine.current = current;
-            if (current is IEnumerator nested && !(current is CustomYieldInstruction))
+            if (current is IEnumerator nested)
             {
                 var child = StartCoroutine(coroutine.owner, nested, null);
                 if (child != null && !child.finished) coroutine.waitFor = child;
             }
             else if (current is Coroutine other && !other.finished) coroutine.waitFor = other;
             else if (current is WaitForSeconds wait) coroutine.resumeAt = Time.time + wait.seconds;
-            else if (current is WaitForSecondsRealtime realtime) coroutine.resumeAt = Time.realtimeSinceStartup + realtime.seconds;
         }
 
         static void Finish(Coroutine coroutine)
@@ -425,7 +424,6 @@ namespace UnityEngine
             if (coroutine.waitFor != null) return false;
             if (current is WaitForEndOfFrame || current is WaitForFixedUpdate) return false;
             if (current is WaitForSeconds) return Time.time >= coroutine.resumeAt && Time.frameCount > coroutine.frame;
-            if (current is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= coroutine.resumeAt && Time.frameCount > coroutine.frame;
             if (current is AsyncOperation operation) return operation.isDone;
             if (current is CustomYieldInstruction custom) return !custom.keepWaiting;
             return Time.frameCount > coroutine.frame;
@@ -447,11 +445,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string methodName)
         {
             invokes.RemoveAll(i => i.owner == owner && (methodName == null || i.methodName == methodName));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return invokes.Any(i => i.owner == owner && (methodName == null || i.methodName == methodName));
         }
 
         static void RunInvokes()

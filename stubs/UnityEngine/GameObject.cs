@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -34,7 +32,7 @@ namespace UnityEngine
 
         GameObject(GameObject original)
         {
-            name = original.name; layer = original.layer; tag = original.tag; activeSelfFlag = original.activeSelfFlag; isStatic = original.isStatic;
+            name = original.name; layer = original.layer; tag = original.tag; activeSelfFlag = original.activeSelfFlag;
         }
         internal GameObject ShallowCopyGameObject() { return new GameObject(this); }
 
@@ -42,25 +40,15 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy { get { return !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public void SetActive(bool value) { Engine.SetActive(this, value); }
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (var t in transform.SelfAndDescendants()) t.gameObject.activeSelfFlag = state;
-            Engine.SetActive(this, state, true);
-        }
         public bool CompareTag(string tag) { return this.tag == tag; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -74,7 +62,7 @@ namespace UnityEngine
         Component AddComponentInternal(Type componentType)
         {
             foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var type in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
+                foreach (var type in new[] { required.m_Type0, required.m_Type1 })
                     if (type != null && components.Count > 0 && GetComponent(type) == null) AddComponent(type);
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObjectRef = this;
@@ -86,32 +74,24 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren<T>(false, results); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             return transform.SelfAndDescendants(includeInactive).SelectMany(t => t.gameObject.GetComponents(type)).ToArray();
         }
 
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentsInParent(typeof(T), includeInactive).FirstOrDefault(); }
         public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, false).FirstOrDefault(); }
         public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public void GetComponentsInParent<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInParent<T>(includeInactive)); }
-        public Component[] GetComponentsInParent(Type type) { return GetComponentsInParent(type, false); }
         public Component[] GetComponentsInParent(Type type, bool includeInactive)
         {
             var found = new List<Component>();
@@ -120,25 +100,13 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.SendMessage(new[] { this }, methodName, value, options); }
         public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
             Engine.SendMessage(transform.SelfAndDescendants().Select(t => t.gameObject), methodName, parameter, options);
-        }
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            var chain = new List<GameObject>();
-            for (var t = transform; t != null; t = t.parent) chain.Add(t.gameObject);
-            Engine.SendMessage(chain, methodName, value, options);
         }
 
         public static GameObject Find(string name)
@@ -158,9 +126,6 @@ namespace UnityEngine
             }
             return Engine.GameObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return Engine.GameObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.GameObjects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
-        public static GameObject CreatePrimitive(PrimitiveType type) { var go = new GameObject(type.ToString()); go.AddComponent<MeshFilter>(); go.AddComponent<MeshRenderer>(); return go; }
     }
 }

@@ -9,14 +9,10 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
-        public T Get<T>(string fieldName) { return Answer<T>(); }
         public T GetStatic<T>(string fieldName) { return Answer<T>(); }
-        public void Set<T>(string fieldName, T val) { }
-        public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
         static T Answer<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T); }
     }
@@ -29,39 +25,25 @@ namespace UnityEngine
     public static class Caching
     {
         public static bool ready { get { return true; } }
-        public static bool enabled { get; set; } = true;
         public static bool IsVersionCached(string url, int version) { return false; }
-        public static bool CleanCache() { return true; }
     }
 
     public sealed class AssetBundle : Object
     {
-        public Object mainAsset { get { return null; } }
         public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { done = true }; }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return LoadAsync(name, type); }
-        public Object Load(string name) { return null; }
-        public Object Load(string name, Type type) { return null; }
-        public bool Contains(string name) { return false; }
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     public sealed class WWW : CustomYieldInstruction, IDisposable
     {
-        public WWW(string url) { this.url = url; error = "WWW: the engine stand-in downloads nothing (" + url + ")"; }
+        public WWW(string url) { error = "WWW: the engine stand-in downloads nothing (" + url + ")"; }
 
-        public string url { get; }
         public string error { get; }
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-        public string text { get { return ""; } }
-        public byte[] bytes { get { return new byte[0]; } }
         public AssetBundle assetBundle { get { return null; } }
         public override bool keepWaiting { get { return !isDone; } }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
         public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
         public void Dispose() { }
     }
 }

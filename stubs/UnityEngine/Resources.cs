@@ -15,8 +15,6 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes, string name) { data = bytes; this.name = name; }
 
         public string text { get { return Encoding.UTF8.GetString(data); } }
@@ -59,12 +57,9 @@ namespace UnityEngine
         }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static T[] LoadAll<T>(string path) where T : Object { var one = Load<T>(path); return one == null ? new T[0] : new[] { one }; }
-        public static Object[] LoadAll(string path) { var one = Load(path); return one == null ? new Object[0] : new[] { one }; }
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
         public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { loaded = Load(path, type), done = true }; }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static Object GetBuiltinResource(Type type, string path) { return null; }
-        public static T GetBuiltinResource<T>(string path) where T : Object { return null; }
         public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.FindAllObjects(type).ToArray(); }
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Engine.FindAllObjects(typeof(T)).Cast<T>().ToArray(); }
         public static void UnloadAsset(Object assetToUnload) { }

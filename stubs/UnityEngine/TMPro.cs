@@ -23,8 +23,6 @@ namespace TMPro
 
     public class TMP_Glyph
     {
-        public int id;
-        public float x, y, width, height, xOffset, yOffset, xAdvance;
     }
 
     public class TMP_FontAsset : Object
@@ -32,7 +30,7 @@ namespace TMPro
         public Dictionary<int, TMP_Glyph> characterDictionary { get; } = new Dictionary<int, TMP_Glyph>();
     }
 
-    public class TextMeshProUGUI : MaskableGraphic
+    public class TextMeshProUGUI : Graphic
     {
         string textValue = "";
 
@@ -47,21 +45,13 @@ namespace TMPro
         public float fontSizeMax { get; set; } = 72f;
         public bool enableAutoSizing { get; set; }
         public bool enableCulling { get; set; }
-        public bool enableWordWrapping { get; set; } = true;
-        public bool richText { get; set; } = true;
         public float lineSpacing { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
         public VertexGradient ColorGradient { get; set; } = new VertexGradient(Color.white);
-        public bool enableVertexGradient { get; set; }
-        public float preferredWidth { get { return 0f; } }
         public float preferredHeight { get { return 0f; } }
 
-        public void SetText(string text) { this.text = text; }
         public void SetText(string text, float arg0) { this.text = Format(text, arg0); }
-        public void SetText(string text, float arg0, float arg1) { this.text = Format(text, arg0, arg1); }
-        public void SetText(string text, float arg0, float arg1, float arg2) { this.text = Format(text, arg0, arg1, arg2); }
-        public void ForceMeshUpdate() { }
 
         // TextMesh Pro replaces {0}, {1}, {2} (optionally {n:d} with d decimals) with the arguments.
         static string Format(string text, params float[] args)

@@ -8,17 +8,11 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static float realtimeSinceStartup { get; private set; }
-        public static float fixedTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static int renderedFrameCount { get { return frameCount; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static int captureFramerate { get; set; }
-
-        static float levelLoadTime;
 
         internal static void Advance(float seconds)
         {
@@ -28,9 +22,6 @@ namespace UnityEngine
             time += deltaTime;
             unscaledTime += seconds;
             realtimeSinceStartup += seconds;
-            fixedTime = time;
         }
-
-        internal static void LevelLoaded() { levelLoadTime = time; }
     }
 }

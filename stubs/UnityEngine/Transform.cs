@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
+    public enum Space { Self = 1 }
 
     public class Transform : Component, IEnumerable
     {
@@ -15,8 +15,6 @@ namespace UnityEngine
         Vector3 localPositionValue;
         Quaternion localRotationValue = Quaternion.identity;
         Vector3 localScaleValue = Vector3.one;
-
-        public bool hasChanged { get; set; }
 
         public Transform parent { get { return parentRef; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.parentRef != null) t = t.parentRef; return t; } }
@@ -46,12 +44,7 @@ namespace UnityEngine
         internal Transform CopyTransform() { var copy = (Transform)ShallowCopy(); copy.children = new List<Transform>(); copy.parentRef = null; return copy; }
         internal void AttachTo(Transform newParent) { parentRef = newParent; newParent.children.Add(this); }
 
-        public void DetachChildren() { foreach (var child in children.ToList()) child.SetParent(null); }
-        public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.parentRef) if (t == parent) return true; return false; }
-        public int GetSiblingIndex() { return parentRef == null ? 0 : parentRef.children.IndexOf(this); }
         public void SetSiblingIndex(int index) { if (parentRef == null) return; parentRef.children.Remove(this); parentRef.children.Insert(Math.Max(0, Math.Min(index, parentRef.children.Count)), this); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public Transform Find(string name)
         {
@@ -73,9 +66,9 @@ namespace UnityEngine
                 foreach (var t in child.SelfAndDescendants(includeInactive)) yield return t;
         }
 
-        public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; hasChanged = true; } }
-        public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; hasChanged = true; } }
+        public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; } }
+        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
+        public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
         public Vector3 localEulerAngles { get { return localRotationValue.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
@@ -88,40 +81,24 @@ namespace UnityEngine
             get { return parentRef == null ? localRotationValue : parentRef.rotation * localRotationValue; }
             set { localRotation = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentRef == null ? localScaleValue : Vector3.Scale(parentRef.lossyScale, localScaleValue); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
-        public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, point);
             return parentRef == null ? local : parentRef.TransformPoint(local);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = parentRef == null ? point : parentRef.InverseTransformPoint(point);
             Vector3 unrotated = Quaternion.Inverse(localRotationValue) * (p - localPositionValue);
             return new Vector3(Divide(unrotated.x, localScaleValue.x), Divide(unrotated.y, localScaleValue.y), Divide(unrotated.z, localScaleValue.z));
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-        public Vector3 TransformVector(Vector3 vector) { return TransformPoint(vector) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 vector) { return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero); }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : TransformDirection(translation); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Translate(Vector3 translation, Transform relativeTo) { position += relativeTo == null ? translation : relativeTo.TransformDirection(translation); }
         public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
         public void Rotate(Vector3 eulerAngles, Space relativeTo)
         {
@@ -129,29 +106,19 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = localRotationValue * q;
             else rotation = q * rotation;
         }
-        public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             if (relativeTo == Space.Self) localRotation = localRotationValue * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) { Vector3 d = worldPosition - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp); }
     }
 
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
+        public enum Axis { Horizontal = 0 }
         public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -177,11 +144,6 @@ namespace UnityEngine
         {
             get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
             set { Vector2 offset = value - offsetMin; sizeDelta -= offset; anchoredPosition += Vector2.Scale(offset, Vector2.one - pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-            set { Vector2 offset = value - offsetMax; sizeDelta += offset; anchoredPosition += Vector2.Scale(offset, pivot); }
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)
@@ -213,6 +175,5 @@ namespace UnityEngine
             p[axis] = end ? -inset - size * (1f - pivot[axis]) : inset + size * pivot[axis];
             anchorMin = min; anchorMax = max; sizeDelta = s; anchoredPosition = p;
         }
-        public void ForceUpdateRectTransforms() { }
     }
 }
