@@ -29,7 +29,7 @@ namespace TMPro
     public class TMP_FontAsset : Object
     {
         // A glyph for each printable ASCII character, as a shipped font asset has them.
-        public Dictionary<int, TMP_Glyph> characterDictionary { get; } = Enumerable.Range(32, 95).ToDictionary(c => c, c => new TMP_Glyph { id = c });
+        public Dictionary<int, TMP_Glyph> characterDictionary { get; } = Enumerable.Range(32, 95).ToDictionary(c => c, c => new TMP_Glyph());
     }
 
     public class TextMeshProUGUI : Graphic

@@ -17,10 +17,12 @@ public class LoggingTests
 
     static (List<string> console, List<string> listeners) Listen()
     {
+        // Only this test's thread: a request of an earlier test may still log from the thread pool.
+        int thread = System.Environment.CurrentManagedThreadId;
         var console = new List<string>();
         var listeners = new List<string>();
-        Application.RegisterLogCallback((condition, stack, type) => console.Add(type + ":" + condition));
-        global::Debug.OnLog = listeners.Add;
+        Application.RegisterLogCallback((condition, stack, type) => { if (System.Environment.CurrentManagedThreadId == thread) console.Add(type + ":" + condition); });
+        global::Debug.OnLog = message => { if (System.Environment.CurrentManagedThreadId == thread) listeners.Add(message); };
         return (console, listeners);
     }
 
