@@ -136,6 +136,29 @@ public class StoreOfferModel : IStoreOfferModel
             return storeOfferState.GetOfferData(offerKey).repeat;
         }
 
+        /// <summary>
+        /// The billing item that an offer's IAP store item is sold as.
+        /// </summary>
+        public static PurchasableItem GetIAPPurchasableItem(ITuningData tuning, string storeItem)
+        {
+            IAPStoreDataDict dict = tuning.prices.IAPStores[Unibiller.BillingPlatform.ToString()];
+            // Lookup order is premium currency, then standard currency, then specials; the
+            // first non-empty id wins.
+            string itemCode = dict[IAPStoreItemType.PremiumCurrency].ItemNameToId(storeItem);
+
+            if (string.IsNullOrEmpty(itemCode))
+            {
+                itemCode = dict[IAPStoreItemType.StandardCurrency].ItemNameToId(storeItem);
+            }
+
+            if (string.IsNullOrEmpty(itemCode))
+            {
+                itemCode = dict[IAPStoreItemType.Specials].ItemNameToId(storeItem);
+            }
+
+            return Unibiller.GetPurchasableItemByLocalId(itemCode);
+        }
+
         public Dictionary<CurrencyType, string> GetItemCost()
         {
             Dictionary<CurrencyType, string> costs = new Dictionary<CurrencyType, string>();
@@ -150,22 +173,7 @@ public class StoreOfferModel : IStoreOfferModel
             // Only IAP-backed offers get a price; other offers return an empty dictionary.
             if (!string.IsNullOrEmpty(storeItem))
             {
-                IAPStoreDataDict dict = gs.tuning.prices.IAPStores[Unibiller.BillingPlatform.ToString()];
-                // Lookup order is premium currency, then standard currency, then specials; the
-                // first non-empty id wins.
-                string itemCode = dict[IAPStoreItemType.PremiumCurrency].ItemNameToId(storeItem);
-
-                if (string.IsNullOrEmpty(itemCode))
-                {
-                    itemCode = dict[IAPStoreItemType.StandardCurrency].ItemNameToId(storeItem);
-                }
-
-                if (string.IsNullOrEmpty(itemCode))
-                {
-                    itemCode = dict[IAPStoreItemType.Specials].ItemNameToId(storeItem);
-                }
-
-                var item = Unibiller.GetPurchasableItemByLocalId(itemCode);
+                var item = GetIAPPurchasableItem(gs.tuning, storeItem);
                 // An empty localized price is shown as "Free?!".
                 costs.Add(CurrencyType.Real, string.IsNullOrEmpty(item.localizedPriceString) ? "Free?!" : item.localizedPriceString);
             }

@@ -124,16 +124,14 @@ public class StoreOfferViewModel : ViewModelBase<IStoreOffer>
 			return;
 		}
 
-		// An offer sold for money is claimed only once the purchase of its billing item (found as
-		// StoreOffer.GetItemCost finds it) is paid; the purchase gives its goods.
+		// An offer sold for money is claimed only once the purchase of its billing item is paid;
+		// the purchase gives its goods.
 		string storeItem = Model.GetIAPStoreItem();
 		if (!string.IsNullOrEmpty(storeItem))
 		{
-			IAPStoreDataDict dict = GameStateManager.Instance.tuning.prices.IAPStores[Unibiller.BillingPlatform.ToString()];
-			string itemCode = dict[IAPStoreItemType.PremiumCurrency].ItemNameToId(storeItem) ?? dict[IAPStoreItemType.StandardCurrency].ItemNameToId(storeItem) ?? dict[IAPStoreItemType.Specials].ItemNameToId(storeItem);
 			PurchaseManager.Instance.onPurchased += OnOfferPaid;
 			PurchaseManager.Instance.onFailed += OnPurchaseEnded;
-			PurchaseManager.Instance.StartTransaction(Unibiller.GetPurchasableItemByLocalId(itemCode));
+			PurchaseManager.Instance.StartTransaction(StoreOfferModel.StoreOffer.GetIAPPurchasableItem(GameStateManager.Instance.tuning, storeItem));
 			return;
 		}
 
