@@ -250,16 +250,6 @@ public class CardsTests : TestGame
 
     // ------------------------------------------------------------------ customize
 
-    static T Field<T>(object screen, string name)
-    {
-        return (T)screen.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen);
-    }
-
-    static void SetField(object screen, string name, object value)
-    {
-        screen.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(screen, value);
-    }
-
     /// <summary>
     /// The customize screen with its name label.
     /// </summary>
@@ -283,7 +273,7 @@ public class CardsTests : TestGame
     static void TypeName(UIScreen_Customize screen, string text)
     {
         screen.OpenKeyBoard();
-        TouchScreenKeyboard keyboard = Field<TouchScreenKeyboard>(screen, "keyboard");
+        TouchScreenKeyboard keyboard = GetField<TouchScreenKeyboard>(screen, "keyboard");
         keyboard.text = text;
         Application.RunFrame();
         keyboard.active = false;

@@ -261,7 +261,7 @@ public class MatchTests : TestGame
             UIScreen_SelectOpponentQuickMatch select = BlankScreen<UIScreen_SelectOpponentQuickMatch>(Scenes.SelectOpponentQuickMatch);
             GameObject button = new GameObject("Opponent");
             button.transform.SetParent(select.transform);
-            typeof(SelectTeamButton).GetField("difficulty", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(button.AddComponent<SelectTeamButton>(), Difficulty);
+            SetField(button.AddComponent<SelectTeamButton>(), "difficulty", Difficulty);
             select.gameObject.SetActive(true);
             CoroutineManager.StartCoroutine(ScreenManager.Instance.BindLoadedScreens(null));
             ScreenManager.Instance.ShowScreen<UIScreen_SelectOpponentQuickMatch>(UIScreen.DEFAULT_TRANSITION_IN, UIScreen.DEFAULT_TRANSITION_OUT, screen => screen.Setup(new UIScreen_SelectOpponentQuickMatch.SetupParams()));
@@ -270,7 +270,7 @@ public class MatchTests : TestGame
             // Without energy the tap shows the energy dialog, whose refill button refills for gold.
             select.BTN_MatchFlow_OnClick(0);
             Assert.True(RunFramesUntil(() => ModalDialogManager.Instance.IsDialogActive()));
-            ModalDialogManager.Instance.GetDialog().transform.Find("ModalDialogBox/ButtonListVertical/Energy_Refill_Button(Clone)").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+            PressEnergyRefill();
             Assert.True(RunFramesUntil(() => Energy(game) > 0 && !ModalDialogManager.Instance.GetDialog().GetSceneActiveState()));
 
             // The next tap starts the match.

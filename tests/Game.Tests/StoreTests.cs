@@ -100,11 +100,6 @@ public class StoreTests : TestGame
         RunFrames(8);
     }
 
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     static List<VideoRequest> OptimisticVideos(GameStateManager gsm)
     {
         return gsm.GetGameStateProxy(TeamType.User).GetDocument<OptimisticRewardState>().optimisticVideoRequests;
@@ -168,8 +163,7 @@ public class StoreTests : TestGame
     {
         ModalDialogManager.Instance.ShowEnergyDialog();
         RunFrames(1);
-        UI_Modal_Dialog dialog = ModalDialogManager.Instance.GetDialog();
-        dialog.transform.Find("ModalDialogBox/ButtonListVertical/Energy_Refill_Button(Clone)").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+        UI_Modal_Dialog dialog = PressEnergyRefill();
         RunFrames(2);
         return dialog;
     }

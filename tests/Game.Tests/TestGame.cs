@@ -234,4 +234,24 @@ public abstract class TestGame : IDisposable
         screen.SceneType = scene;
         return screen;
     }
+
+    public static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    public static T GetField<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+
+    /// <summary>
+    /// Presses the refill button of the energy dialog that is up; returns the dialog.
+    /// </summary>
+    public static UI_Modal_Dialog PressEnergyRefill()
+    {
+        UI_Modal_Dialog dialog = ModalDialogManager.Instance.GetDialog();
+        dialog.transform.Find("ModalDialogBox/ButtonListVertical/Energy_Refill_Button(Clone)").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+        return dialog;
+    }
 }

@@ -76,15 +76,6 @@ public class ToolsTests : TestGame
         return part.AddComponent<T>();
     }
 
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
-
-    static T GetField<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
 
     /// <summary>
     /// The options screen: the music, sound and alert switches (on, as the scene has them), the
