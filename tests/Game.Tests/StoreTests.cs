@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using ClientInterfaces;
 using dalnevex.soccer;
@@ -19,17 +20,22 @@ public class StoreTests : TestGame
     const string StarterOffer = "com.mirorex.google.bbsoccer.starter_offer";
 
     readonly int port = FreePort();
-    readonly SkyServer server;
+    readonly Process server;
 
+    /// <summary>
+    /// The server in a process of its own, as the README starts it: in this process its replay of
+    /// a purchase would run the game's analytics hooks on its own thread, beside the game's next one.
+    /// </summary>
     public StoreTests()
     {
-        server = SkyServer.Start(port);
+        server = StartServerProcess(port);
     }
 
     public override void Dispose()
     {
         base.Dispose();
-        server.Dispose();
+        server.Kill();
+        server.WaitForExit();
     }
 
     static UserData User(GameStateManager gsm)
@@ -60,13 +66,14 @@ public class StoreTests : TestGame
         PurchaseManager.Instance.onPurchased += onPurchased;
         PurchaseManager.Instance.onFailed += onFailed;
         var tile = new GameObject("Tile").AddComponent<IAPUICurrencyItem>();
+        Assert.True(RunFramesUntil(() => Unibiller.GetPurchasableItemByLocalId(storeId) != null));   // listed after the boot
         tile.item = Unibiller.GetPurchasableItemByLocalId(storeId);
         tile.PerformTransaction();
         Assert.True(PurchaseManager.Instance.TranscationPending);
-        RunFrames(2);
+        bool answered = RunFramesUntil(() => !PurchaseManager.Instance.TranscationPending);
         PurchaseManager.Instance.onPurchased -= onPurchased;
         PurchaseManager.Instance.onFailed -= onFailed;
-        Assert.False(PurchaseManager.Instance.TranscationPending);
+        Assert.True(answered);
         failed = fail;
         return bought;
     }
@@ -228,7 +235,7 @@ public class StoreTests : TestGame
     public void AnOfferSoldForMoneyIsClaimedFromItsDialogOnlyOnceItsPurchaseIsPaid()
     {
         GameStateManager gsm = Boot(port);
-        RunFrames(2);                           // the billing items are listed after the boot
+        Assert.True(RunFramesUntil(() => Unibiller.GetPurchasableItemByLocalId(StarterOffer) != null));   // listed after the boot
         int gold = Balance(gsm, CurrencyType.Premium);
         IStoreOffer starter = InterfaceInjector.GetInterface<IStoreOfferModel>().GetActiveOffers().Single(o => !o.IsOfferRepeating());
         var dialog = new GameObject("OfferPack").AddComponent<StoreOfferViewModel>();

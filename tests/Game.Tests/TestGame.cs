@@ -69,7 +69,7 @@ public abstract class TestGame : IDisposable
     /// <summary>
     /// Ends the last start as the process' end would: no scene object, no coroutine, no listener of
     /// the game (a test's own stay until it removes them), no manager or singleton that a start
-    /// made, no saved tutorial state in memory and no queued callback is left.
+    /// made, no saved tutorial state in memory, no queued callback and no listed billing item is left.
     /// </summary>
     public static void Unload()
     {
@@ -109,6 +109,8 @@ public abstract class TestGame : IDisposable
         ((IList)Static(typeof(dortelor.tech.Loom), "_queued")).Clear();
         ((ConcurrentQueue<Action>)Static(typeof(BestHTTP.HTTPUpdateDelegator), "finished")).Clear();
         SkyApiSports.OnError = null;
+        dalnevex.soccer.Analytics.Terminate();
+        SetStatic(typeof(Unibiller), "items", null);
         Application.streamingAssetsPath = null;
     }
 
