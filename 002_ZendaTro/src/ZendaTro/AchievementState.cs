@@ -32,7 +32,8 @@ namespace ZendaTro
         internal AchievementReward MarkRewardClaimed(string id)
         {
             var val = Achievements.@get(id, (AchievementReward)null);
-            Achievements[id] = null;
+            if (HasAchieved(id))
+                Achievements[id] = null;
             if (val != null && val.Reward != null)
                 val.Reward.Id = id;
             return val;
