@@ -155,6 +155,10 @@ namespace ZendaTro
 		public static CardGenData ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var cardGenData = new CardGenData();
+			if (reader.TokenType == JsonToken.PropertyName)
+				reader.Read();
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			while (reader.Read())
 			{
 				if (reader.TokenType == JsonToken.PropertyName)
@@ -210,6 +214,8 @@ namespace ZendaTro
 		/// <returns></returns>
 		public static CardPacksData ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			// The local is named cardGenData but holds the whole CardPacksData.
 			var cardGenData = new CardPacksData();
 			while (reader.Read())

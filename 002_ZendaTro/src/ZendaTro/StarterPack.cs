@@ -23,6 +23,10 @@ namespace ZendaTro
 		public static StarterPack ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var starterPack = new StarterPack();
+			if (reader.TokenType == JsonToken.PropertyName)
+				reader.Read();
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			// The reader is expected to sit on the StartObject token, so the first Read moves onto
 			// the first property name. Unknown keys are skipped whole, so new server fields don't
 			// break older clients.
