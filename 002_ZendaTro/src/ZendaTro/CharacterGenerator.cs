@@ -643,6 +643,10 @@ namespace ZendaTro
         {
             scriptManaged = false;
             associated = null;
+            if(observeChange != null)
+            {
+                observeChange.Dispose();
+            }
             observeChange = null;
         }
 
