@@ -64,6 +64,10 @@ namespace ZendaTro
 		{
 			// Keys can arrive in any order. Each known key overwrites its default, and unknown
 			// keys are skipped.
+			if (reader.TokenType == JsonToken.Null)
+			{
+				return null;
+			}
 			var clientDisplayData = new ClientDisplayData();
 			while (reader.Read())
 			{

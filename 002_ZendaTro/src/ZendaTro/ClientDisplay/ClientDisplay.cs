@@ -105,6 +105,10 @@ namespace ZendaTro.ClientDisplay
 		public static Cards ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var cardsData = new Cards();
+			if (reader.TokenType == JsonToken.PropertyName)
+				reader.Read();
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			while (reader.Read())
 			{
 				if (reader.TokenType == JsonToken.PropertyName)
@@ -209,6 +213,10 @@ namespace ZendaTro.ClientDisplay
 		public static PlayerInfo ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var playerInfo = new PlayerInfo();
+			if (reader.TokenType == JsonToken.PropertyName)
+				reader.Read();
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			while (reader.Read())
 			{
 				if (reader.TokenType == JsonToken.PropertyName)
@@ -255,6 +263,10 @@ namespace ZendaTro.ClientDisplay
 		public static PlayModePrefabData ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var playModePrefabData = new PlayModePrefabData();
+			if (reader.TokenType == JsonToken.PropertyName)
+				reader.Read();
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			while (reader.Read())
 			{
 				if (reader.TokenType == JsonToken.PropertyName)
