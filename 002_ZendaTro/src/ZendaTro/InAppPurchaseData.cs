@@ -20,6 +20,9 @@ namespace ZendaTro
         /// </summary>
         public static AssetBundleData ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+
             AssetBundleData data = new AssetBundleData();
     		while (reader.Read())
     		{
