@@ -274,8 +274,8 @@ namespace ZendaTro
 
             writer.WriteStartObject();
 
-            // TeachTargetTap, OverrideKickDistance, OverrideKickWind and TargetAppearTime have no
-            // branch in this method, so they are never written.
+            // Each field with a _DEFAULT constant has a branch below and is written only when it
+            // differs from that default.
             if (objectValue.TeachSwipe != TeachSwipe_DEFAULT)
             {
                 writer.WritePropertyName("TeachSwipe");
@@ -286,6 +286,11 @@ namespace ZendaTro
             {
                 writer.WritePropertyName("TeachTimer");
                 writer.WriteValue(objectValue.TeachTimer);
+            }
+            if (objectValue.TeachTargetTap != TeachTargetTap_DEFAULT)
+            {
+                writer.WritePropertyName("TeachTargetTap");
+                writer.WriteValue(objectValue.TeachTargetTap);
             }
             if (objectValue.PauseForText != PauseForText_DEFAULT)
             {
@@ -371,6 +376,16 @@ namespace ZendaTro
                 // This enum is written as an object value, not by name like the enums above.
                 writer.WriteValue((object)objectValue.OverrideSaveShotDistanceDifficulty);
             }
+            if (objectValue.OverrideKickDistance != OverrideKickDistance_DEFAULT)
+            {
+                writer.WritePropertyName("OverrideKickDistance");
+                writer.WriteValue(objectValue.OverrideKickDistance);
+            }
+            if (objectValue.OverrideKickWind != OverrideKickWind_DEFAULT)
+            {
+                writer.WritePropertyName("OverrideKickWind");
+                writer.WriteValue(objectValue.OverrideKickWind);
+            }
             if (objectValue.PauseDistance != PauseDistance_DEFAULT)
             {
                 writer.WritePropertyName("PauseDistance");
@@ -390,6 +405,11 @@ namespace ZendaTro
             {
                 writer.WritePropertyName("PauseText2");
                 writer.WriteValue(objectValue.PauseText2);
+            }
+            if (objectValue.TargetAppearTime != TargetAppearTime_DEFAULT)
+            {
+                writer.WritePropertyName("TargetAppearTime");
+                writer.WriteValue(objectValue.TargetAppearTime);
             }
 
             writer.WriteEndObject();
