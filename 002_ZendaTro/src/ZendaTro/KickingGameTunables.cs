@@ -124,6 +124,9 @@ namespace ZendaTro
 					case "BallPastTargetCutOff":
 						KickingGameTunables.BallPastTargetCutOff = JsonDeserializer.DeserializeValue<float>(reader);
 						break;
+					case "MinSwipeSpeedCrossThreshold":
+						KickingGameTunables.MinSwipeSpeedCrossThreshold = JsonDeserializer.DeserializeValue<float>(reader);
+						break;
 					case "DefenderSpacing":
 						KickingGameTunables.DefenderSpacing = JsonDeserializer.DeserializeValue<float>(reader);
 						break;
