@@ -84,12 +84,12 @@ namespace ZendaTro
         }
 
         /// <summary>
-        /// Sets Ids on first use, found by checking only the first rule. Throws if
-        /// ByNumOfPlayedGames is empty.
+        /// Sets Ids on first use, whenever any rule still lacks one.
+        /// Returns an empty sequence if ByNumOfPlayedGames is empty.
         /// </summary>
         public IEnumerable<LadderRewardRule> GetRewards()
         {
-			if (ByNumOfPlayedGames.Values.First().Rewards.Id == null)
+			if (ByNumOfPlayedGames.Values.Any(r => r.Rewards.Id == null))
 			{
 				
 	            foreach(var key in ByNumOfPlayedGames.Keys)
