@@ -219,8 +219,15 @@ using Debug = ZendaTro.Util.Debug;
 				Action<string, CurrencyDict, CurrencyDict> updateCurrencyDelegate = CreateOnCurrencyBalanceChangedFunc(logData, previousGameState._id, tx);
 				CurrencyData.onCurrencyBalaceChanged += updateCurrencyDelegate;
 
-				var gameState = tx.Execute(logData);
-				CurrencyData.onCurrencyBalaceChanged -= updateCurrencyDelegate;
+				GameStateData gameState;
+				try
+				{
+					gameState = tx.Execute(logData);
+				}
+				finally
+				{
+					CurrencyData.onCurrencyBalaceChanged -= updateCurrencyDelegate;
+				}
 				
 				if (gameState == null)
 				{
