@@ -171,7 +171,7 @@ namespace ZendaTro
 		public static int GetSportsWeek()
 		{
 			var timeSinceEpoch = (ServerTime.UtcNow - SportsEpoch);
-			return timeSinceEpoch.Days % 7;
+			return timeSinceEpoch.Days / 7;
 		}
 		public static int GetSportsDay()
 		{
