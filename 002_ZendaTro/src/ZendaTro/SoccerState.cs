@@ -24,6 +24,10 @@ namespace ZendaTro
         /// </summary>
         public static MatchInteractiveMomentData ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             var obj = new MatchInteractiveMomentData();
 
 
