@@ -116,6 +116,10 @@ namespace ZendaTro
 			float gaussSigma = gaussCoefficient * 0.5f;
 
 			int numVictories = (int)RandomExtensions.RandomExtensions.Gaussian( apiParams.r, new RandomExtensions.GaussianParams { team.record.GamesPlayed, gaussCoefficient, gaussSigma });
+			if( numVictories <= 0)
+			{
+				return;
+			}
 
 			// Randomize Loss Ratio
 			int[] machRest = apiParams.r.Permutation( 0, 2, 3);
