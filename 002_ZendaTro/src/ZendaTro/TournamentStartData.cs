@@ -42,9 +42,9 @@ namespace ZendaTro
         public DateTime EndTime { get { return StartTime + Duration; } }
         public bool Current { get { return TimeRemaining > TimeSpan.FromTicks(0); } }
         /// <summary>
-        /// True only when UID is null or empty.
+        /// True only when UID is neither null nor empty.
         /// </summary>
-        public bool IsValid { get { return String.IsNullOrEmpty(UID); } }
+        public bool IsValid { get { return !String.IsNullOrEmpty(UID); } }
 
         /// <summary>
         /// Returns copies of the schedules whose instance passes activeFilterFn and starts no later
