@@ -158,6 +158,7 @@ namespace ZendaTro {
 
                     TransactionData sendData = GenerateSendData();
 
+                    try {
                     sendRequestFunc(sendData, ( JObject responseData ) => {
                         // A missing Error counts as 0, but a missing Valid counts as invalid, so
                         // the private code is stored only on an explicit success.
@@ -165,7 +166,7 @@ namespace ZendaTro {
                         bool valid = responseData.get( "Valid", false );
                         string transactionId = responseData.get("TransactionID", "-1");
 
-                        // The flag is cleared only inside this callback. If the callback never
+                        // Unless the send throws, the flag is cleared only inside this callback. If the callback never
                         // runs, every later call returns Error_InProgress.
                         isValidating = false;
                     
@@ -176,6 +177,13 @@ namespace ZendaTro {
                             }
                         }
 					});
+                    }
+                    catch {
+                        currentTransaction = sendData;
+                        sendData.ApiParams.tuning = initParams.tuning;
+                        isValidating = false;
+                        throw;
+                    }
                 }
                 else {
                     result = SendResult.Error_NoTransforms;
