@@ -324,7 +324,7 @@ namespace ZendaTro
             TWrapper en = (TWrapper)value;
             writer.WriteStartObject();
             writer.WritePropertyName(BaseTuningKey);
-            writer.WriteValue(en.Tunables);
+            serializer.Serialize(writer, en.Tunables);
             writer.WriteEndObject();
             return;
         }
