@@ -31,6 +31,7 @@ namespace ZendaTro
         public static TutorialDialogData ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
         {
             TutorialDialogData tutorialData = new TutorialDialogData();
+            int stringIndex = 0;
             while (reader.Read())
             {
                 switch (reader.TokenType)
@@ -69,15 +70,19 @@ namespace ZendaTro
                             }
                             break;
                         }
-                    // The first string token triggers five reads in a row, filling Title,
-                    // TopMessage, BottomMessage, ButtonText and Image in that order.
+                    // The first five string tokens fill Title, TopMessage, BottomMessage,
+                    // ButtonText and Image in that order; later ones carry no names.
                     case JsonToken.String:
                         {
-                            tutorialData.Title = JsonDeserializer.DeserializeValue<string>(reader);
-                            tutorialData.TopMessage = JsonDeserializer.DeserializeValue<string>(reader);
-                            tutorialData.BottomMessage = JsonDeserializer.DeserializeValue<string>(reader);
-                            tutorialData.ButtonText = JsonDeserializer.DeserializeValue<string>(reader);
-                            tutorialData.Image = JsonDeserializer.DeserializeValue<string>(reader);
+                            string text = JsonDeserializer.DeserializeValue<string>(reader);
+                            switch (stringIndex++)
+                            {
+                                case 0: tutorialData.Title = text; break;
+                                case 1: tutorialData.TopMessage = text; break;
+                                case 2: tutorialData.BottomMessage = text; break;
+                                case 3: tutorialData.ButtonText = text; break;
+                                case 4: tutorialData.Image = text; break;
+                            }
                             break;
                         }
                     // The end of the array ends the dialog, so reading never runs past its own
