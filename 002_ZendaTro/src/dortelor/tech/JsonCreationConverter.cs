@@ -35,6 +35,9 @@ namespace dortelor.tech
 		/// </summary>
 		public override object ReadJson( JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer )
 		{
+			if ( reader.TokenType == JsonToken.Null )
+				return null;
+
 			// Load JObject from stream
 			JObject jObject = JObject.Load( reader );
 
