@@ -59,7 +59,7 @@ namespace dortelor.tech
         /// maxValue is 2.
         /// </summary>
         public virtual int Next(int maxValue) { return (int)(NextDouble() * maxValue); }
-        public virtual int Next(int minValue, int maxValue) { return (int)(minValue + (maxValue - minValue) * NextDouble()); }
+        public virtual int Next(int minValue, int maxValue) { return (int)Math.Floor(minValue + (maxValue - minValue) * NextDouble()); }
 
 
 
@@ -214,8 +214,14 @@ namespace dortelor.tech
     public class sysRandom : IRandom
     {
         System.Random rng;
-        public sysRandom() { rng = new System.Random(); }
-        public sysRandom(int seed) { rng = new System.Random(seed); }
+        private class SysState : State
+        {
+            public override State Clone() { return new SysState() { seed = seed, nextGauss = this.nextGauss }; }
+            public override void SetSeed(int _seed) { seed = new int[] { _seed }; }
+        }
+
+        public sysRandom() { rng = new System.Random(); state = new SysState(); }
+        public sysRandom(int seed) { rng = new System.Random(seed); state = new SysState(); state.SetSeed(seed); }
         public override double NextDouble() {
             return rng.NextDouble();
         }
