@@ -51,7 +51,7 @@ public class BurtsToTarget : MonoBehaviour
                 {
                     particles[i].position =
                     Vector3.MoveTowards(particles[i].position,
-                                        transform.InverseTransformPoint(target.TransformPoint(target.position)),
+                                        transform.InverseTransformPoint(target.position),
                                         step*step);
                 }
             }
