@@ -179,6 +179,7 @@ public class CardProxyCatalogPresentation : CardProxy, IPointerClickHandler
         // Ignores clicks until centring is complete, so a return cannot start during the move in.
         if (isCentered)
         {
+            backButtonListener.Unregister();
             StartCoroutine(ReturnCardPresentation());
         }
     }
