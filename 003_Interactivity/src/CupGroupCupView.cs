@@ -32,7 +32,7 @@ public class CupGroupCupView : MonoBehaviour {
 			Title.text = cupData.Data.Title;
 		}
 
-		// Clears label and lock first so a reused view does not keep the previous cup's state.
+		// Clears label, lock and trophy first so a reused view does not keep the previous cup's state.
 		SetToDefault();
 
 		switch(_CupData.WonState) {
@@ -96,6 +96,11 @@ public class CupGroupCupView : MonoBehaviour {
 
 		if(Lock != null) {
 			Lock.SetActive(false);
+		}
+
+		if(_Trophy != null) {
+			Destroy(_Trophy);
+			_Trophy = null;
 		}
 	}
 
