@@ -111,6 +111,11 @@ public class DailyRewardCard : MonoBehaviour
 	private int day = 0;
 
 	/// <summary>
+	/// Has this reward been claimed.
+	/// </summary>
+	private bool completed;
+
+	/// <summary>
 	/// The rewardTransform.
 	/// </summary>
 	private Transform rewardTransform;
@@ -140,6 +145,7 @@ public class DailyRewardCard : MonoBehaviour
 		this.day = day;
 		this.buttonPressed = buttonPressed;
 		this.targetTime = targetTime;
+		this.completed = completed;
 		// Only positive days get a label; the info pop-up passes -1, so its card keeps whatever
 		// day text the prefab already holds.
 		if (day > 0)
@@ -323,13 +329,12 @@ public class DailyRewardCard : MonoBehaviour
 		}
 		if (completedObject != null)
 		{
-			// Showing the details turns the claimed marker on even for an unclaimed reward,
-			// because it is not tied to the completed flag.
-			completedObject.SetActive(show);
+			// The claimed marker only shows with the details when the reward has been claimed.
+			completedObject.SetActive(show && completed);
 		}
 		if (timeRemainingGO != null)
 		{
-			timeRemainingGO.SetActive(show);
+			timeRemainingGO.SetActive(show && targetTime != DateTime.MaxValue);
 		}
 		if(descBGGO != null)
 		{
