@@ -46,6 +46,12 @@ public class EnableOnScene : MonoBehaviour
 		EventManager.AddListener<ScreenEvent.TransitionInStart>(OnScreenTransitionInStart);
 	}
 	
+	void OnDestroy ()
+	{
+		EventManager.RemoveListener<ScreenEvent.TransitionOutComplete>(OnScreenTransitionOutComplete);
+		EventManager.RemoveListener<ScreenEvent.TransitionInStart>(OnScreenTransitionInStart);
+	}
+	
 	private void OnScreenTransitionInStart(ScreenEvent.TransitionInStart evt, object target)
 	{
 		// Any other scene transitioning in hides this object.
