@@ -55,8 +55,9 @@ public class EnergyBar : MonoBehaviour
 
     private void OnScreenLoadComplete(ScreenLoadComplete evt, object target)
     {
-        // Polls once a second from the first screen load. Each later ScreenLoadComplete adds
-        // another repeating invoke.
+        // Polls once a second from the first screen load. Each later ScreenLoadComplete restarts
+        // the repeating invoke.
+        CancelInvoke("UpdateEnergyPips");
         InvokeRepeating("UpdateEnergyPips", 0.0f, 1.0f); // Might not need so often...
         CoroutineManager.StartCoroutine(TryResetCachedEnergyLevels());
     }
