@@ -26,6 +26,7 @@ public class EnergyBarPercentage : MonoBehaviour
     /// </summary>
     private int displayDepletion;
     private int previousEnergy;
+    private int previousDisplayEnergy;
     private int maxEnergy;
     private Coroutine UpdateEnergyCoroutine;
     private Coroutine TryResetCachedEnergyLevelsCoroutine;
@@ -50,12 +51,16 @@ public class EnergyBarPercentage : MonoBehaviour
     
     public void BeginUpdate()
     {
+        if (UpdateEnergyCoroutine != null)
+        {
+            dalnevex.soccer.CoroutineManager.StopCoroutine(UpdateEnergyCoroutine);
+        }
         UpdateEnergyCoroutine = dalnevex.soccer.CoroutineManager.StartCoroutine(UpdateEnergy());
     }
     
     /// <summary>
-    /// Both coroutines start on every screen load. A coroutine started earlier is not stopped here,
-    /// and the handle is overwritten, so OnDestroy can only stop the most recent one.
+    /// Both coroutines start on every screen load. A coroutine started earlier is stopped first,
+    /// so only one of each runs and OnDestroy can stop it.
     /// </summary>
     void OnScreenLoadComplete(ScreenLoadComplete evt, object target)
     {
@@ -63,6 +68,14 @@ public class EnergyBarPercentage : MonoBehaviour
         fullRecharge.Stop();
         energyFlash.Stop();
 
+        if (UpdateEnergyCoroutine != null)
+        {
+            dalnevex.soccer.CoroutineManager.StopCoroutine(UpdateEnergyCoroutine);
+        }
+        if (TryResetCachedEnergyLevelsCoroutine != null)
+        {
+            dalnevex.soccer.CoroutineManager.StopCoroutine(TryResetCachedEnergyLevelsCoroutine);
+        }
         UpdateEnergyCoroutine = dalnevex.soccer.CoroutineManager.StartCoroutine(UpdateEnergy());
         TryResetCachedEnergyLevelsCoroutine = dalnevex.soccer.CoroutineManager.StartCoroutine(TryResetCachedEnergyLevels());
     }
@@ -117,9 +130,9 @@ public class EnergyBarPercentage : MonoBehaviour
                 displayEnergy = newEnergy;
             }
 
-            // This compares against the last real level, not the last shown one. While a depletion
-            // is pending, the slider animation therefore repeats on every pass.
-            if (previousEnergy != displayEnergy)
+            // This compares against the last shown level, so the slider animation runs only when
+            // the shown value changes.
+            if (previousDisplayEnergy != displayEnergy)
             {
                 // Waits for the 0.5 s slider animation, so the loop never starts a second one over
                 // it. A maxEnergy of 0 gives infinity or NaN here.
@@ -136,6 +149,7 @@ public class EnergyBarPercentage : MonoBehaviour
             // The real level is stored, not the displayed one, so the offset check above sees only
             // server-side changes.
             previousEnergy = newEnergy;
+            previousDisplayEnergy = displayEnergy;
             SetTimeRemainingText(curEnergyData);
             yield return new WaitForEndOfFrame();
         }
@@ -257,6 +271,7 @@ public class EnergyBarPercentage : MonoBehaviour
     {
         ZendaTro.CurrentEnergyData curEnergyData = GetCurrentEnergyData(ActiveEnergy);
         previousEnergy = curEnergyData.energyLevel;
+        previousDisplayEnergy = previousEnergy;
         maxEnergy = curEnergyData.maxEnergyLevel;
         // Sets the slider directly without animation. A maxEnergy of 0 divides by zero.
         slider.value = ((float)previousEnergy) / maxEnergy;
