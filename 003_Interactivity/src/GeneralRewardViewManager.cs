@@ -436,9 +436,11 @@ public class GeneralRewardViewManager : MonoBehaviour
 				_Views[3].DuckToTarget(Cards[3]);
 				_Views[4].DuckToTarget(Cards[4]);
 				break;
+			case 0:
+				break;
 			default:
 				// With more than five views, only the first five are docked and the rest stay
-				// undocked. With zero views, this indexes an empty list and throws.
+				// undocked.
 				Debug.Assert(false, string.Format("'{0}' rewards in a GeneralReward object unsupported (Max '{1}').\nReward:{2}", _Views.Count, MAX_SUPPORTED_REWARDS, reward.ToString()));
 				_Views[0].DuckToTarget(Cards[0]);
 				_Views[1].DuckToTarget(Cards[1]);
