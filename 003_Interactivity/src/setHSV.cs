@@ -19,7 +19,7 @@ public class setHSV : MonoBehaviour {
 		YIQout.SetRow(1, new Vector4(1.0f, -0.272f, -0.647f, 0));
 		YIQout.SetRow(2, new Vector4(1.0f, -1.107f, 1.705f, 0));
 	
-		YIQin.SetRow(0, new Vector4(0.299f, 0.596f, 0.114f, 0));
+		YIQin.SetRow(0, new Vector4(0.299f, 0.587f, 0.114f, 0));
 		YIQin.SetRow(1, new Vector4(0.596f, -0.274f, -0.321f, 0));
 		YIQin.SetRow(2, new Vector4(0.211f, -0.523f, 0.311f, 0));
 	}
