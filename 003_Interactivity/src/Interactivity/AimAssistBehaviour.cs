@@ -132,9 +132,9 @@ namespace Interactivity
 			feedback.transform.position = worldTargetPos;
 			feedback.gameObject.SetActive(true);
 			screenTargetPoint = camera.WorldToScreenPoint(worldTargetPos);
-			// This adds a world offset to a screen point, so screenRadius mixes world and screen
-			// units and will change if the camera projection changes.
-			Vector3 sPointOnEdge = worldTargetPos + feedback.transform.right * world_radius;
+			// Projects a point world_radius along the ring's right axis, so screenRadius is the
+			// ring's radius in screen pixels.
+			Vector3 sPointOnEdge = camera.WorldToScreenPoint(worldTargetPos + feedback.transform.right * world_radius);
 			screenRadius = (sPointOnEdge - screenTargetPoint).magnitude;
 		}
 
