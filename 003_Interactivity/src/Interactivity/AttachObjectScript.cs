@@ -101,7 +101,7 @@ namespace Interactivity
 			}
 
 			Debug.Log("Detach Object (" + mChild.ToString() + "), from (" + mParent.ToString() + ")", "Interactivity");
-			Debug.Log("Detaching, Child Pos = " + mChild.transform.position.ToString() + ", Child Vel = " + mChild.rigidbody.velocity.ToString() + "Parent Pos = " + mParent.transform.position.ToString(), "Interactivity");
+			Debug.Log("Detaching, Child Pos = " + mChild.transform.position.ToString() + ", Child Vel = " + (mChild.rigidbody != null ? mChild.rigidbody.velocity.ToString() : "none") + "Parent Pos = " + mParent.transform.position.ToString(), "Interactivity");
 
 			mChild = null;
             mParent = null;
