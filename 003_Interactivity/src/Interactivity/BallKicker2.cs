@@ -303,8 +303,8 @@ namespace Interactivity
 			{		
 				AudioController.Play("BallKick");
 			}
-			// Caps only the upper end; negative curve forces pass through uncapped.
-			float curveForce = Mathf.Min(fCurveForce, Util.Tuning.KickingGames.MaxCurveForce);
+			// Caps the curve force magnitude on both sides.
+			float curveForce = Mathf.Clamp(fCurveForce, -Util.Tuning.KickingGames.MaxCurveForce, Util.Tuning.KickingGames.MaxCurveForce);
 			
 			BallKickerDebug.Log("BallKicker: FlubKick? " + bFlubKick);
 			ballScript.Kick(v3KickDirection, fKickSpeed, v3CurveForceDirection, curveForce);
