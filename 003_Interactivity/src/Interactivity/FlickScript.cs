@@ -138,6 +138,10 @@ public class FlickScript: MonoBehaviour
 			{
 				EndFlick (FlickEndReason.PlayerCompleted);
 			}
+			else if (!bFlickStarted)
+			{
+				bHaveStartPos = false;
+			}
 		}
 	}
 
