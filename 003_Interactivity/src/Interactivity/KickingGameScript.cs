@@ -1187,8 +1187,8 @@ namespace Interactivity
 			Vector3 v3BallToTarget = v3TargetGroundPos - v3MomentOrigin;
 			Vector3 v3BallToTargetCross = Vector3.Cross(v3BallToTarget, Vector3.up);
 
-			// A target that vanishes before the kick never gets wind. mWindStrength then keeps its
-			// previous value.
+			// A target that vanishes before the kick never gets wind.
+			mWindStrength = 0;
 			if (!bTargetVanishesBeforeKick)
 			{
 				bool bShouldIHaveWind = UnityEngine.Random.value < Util.Tuning.KickingGames.WindChance[Util.TranslateDifficultyLevelToArrayIndex(GetDifficultyLevel())];
