@@ -57,6 +57,7 @@ namespace Interactivity
 		protected static List<NISObject> NISObjects = new List<NISObject>();
 		protected static hhDictionary<string, AnimationClip> NISAnimations = new hhDictionary<string, AnimationClip>();
 		protected static int PendingNISLoadCount = 0;
+		private static int NISLoadGeneration = 0;
 
 		public Dictionary<string, NISPlaybackData> finalNISScenes = new Dictionary<string, NISPlaybackData>();
 
@@ -401,7 +402,12 @@ namespace Interactivity
 					if (nisActor != null)
 					{
 						//get the animation name
-						string animName = playbackData.actorAnims[i + actorScriptInfo.Role + actorScriptInfo.Team].AnimationName;
+						NISWeightedAnimation chosenAnim;
+						if (!playbackData.actorAnims.TryGetValue(i + actorScriptInfo.Role + actorScriptInfo.Team, out chosenAnim))
+						{
+							continue;
+						}
+						string animName = chosenAnim.AnimationName;
 
 						//keep track of the animations being used for each actor
 						NISObject newActor = new NISObject();
@@ -946,7 +952,7 @@ namespace Interactivity
 			for (int i = 0; i < actors.Count; i++) {
 				NISActorsScriptDefinition actorScriptInfo = actors[i];
 				// With a camera override the weighted pick is skipped. If the name is not in the
-				// list, no entry is made and later lookups by this key throw.
+				// list, no entry is made and later lookups skip this actor.
 				if (actorScriptInfo.Role == CameraRoleName && overrideCamera != null)
 				{
 					//look for animation override
@@ -999,7 +1005,11 @@ namespace Interactivity
 				for (int i = 0; i < actors.Count; i++)
 				{
 					NISActorsScriptDefinition actorScriptInfo = actors[i];
-					NISWeightedAnimation chosenAnim = playbackData.actorAnims[i + actorScriptInfo.Role + actorScriptInfo.Team];
+					NISWeightedAnimation chosenAnim;
+					if (!playbackData.actorAnims.TryGetValue(i + actorScriptInfo.Role + actorScriptInfo.Team, out chosenAnim))
+					{
+						continue;
+					}
 					// This check happens before the load, so two scenes in one batch that share a
 					// clip both start loading it; the later one overwrites the cache entry.
 					if (!NISAnimations.ContainsKey(chosenAnim.AnimationName))
@@ -1022,7 +1032,12 @@ namespace Interactivity
 				for (int actorIndex = 0; actorIndex < sceneActors.Count; actorIndex++)
 				{
 					NISActorsScriptDefinition actorInfo = sceneActors[actorIndex];
-					string animationName = playbackData.actorAnims[actorIndex + actorInfo.Role + actorInfo.Team].AnimationName;
+					NISWeightedAnimation chosenAnim;
+					if (!playbackData.actorAnims.TryGetValue(actorIndex + actorInfo.Role + actorInfo.Team, out chosenAnim))
+					{
+						continue;
+					}
+					string animationName = chosenAnim.AnimationName;
 					if (!NISAnimations.ContainsKey(animationName))
 					{
 						NISSyncronousAnimationLoad(animationName, actorInfo.Role);
@@ -1109,6 +1124,7 @@ namespace Interactivity
 
 		private IEnumerator NISAnimationLoad(string animationName, string actorRole)
         {
+			int loadGeneration = NISLoadGeneration;
 			ResourceRequest request = Resources.LoadAsync(NISDirectory + animationName, typeof(AnimationClip));
             // The count is raised only after LoadAsync returns, and the coroutine only runs once
             // started, so right after PreloadNISAnimationsForScene returns, IsLoadingAnimations
@@ -1129,7 +1145,10 @@ namespace Interactivity
 					// The camera extra load nests inside the main one, so the count stays above
 					// zero until both finish. The inner and outer decrements pair with their own
 					// increments.
-					PendingNISLoadCount++;
+					if (loadGeneration == NISLoadGeneration)
+					{
+						PendingNISLoadCount++;
+					}
 					yield return request_extra;
 					AnimationClip clip_extra = request_extra.asset as AnimationClip;
 					if (clip_extra != null)
@@ -1141,14 +1160,20 @@ namespace Interactivity
 					{
                         Debug.LogWarning("Unable to find animation resource: " + animationExtraDir, "animation");
 					}
-					PendingNISLoadCount--;
+					if (loadGeneration == NISLoadGeneration)
+					{
+						PendingNISLoadCount--;
+					}
 				}
 			}
 			else
 			{
 				Debug.LogError("Unable to find animation resource: " + NISDirectory + animationName, "animation");
 			}
-			PendingNISLoadCount--;
+			if (loadGeneration == NISLoadGeneration)
+			{
+				PendingNISLoadCount--;
+			}
 		}
 
 		public void NISSyncronousAnimationLoad(string animationName, string actorRole)
@@ -1189,8 +1214,9 @@ namespace Interactivity
 			//thing to make sure no wierd leftover state exists
 			NISAnimations.Clear ();
 			// Forcing the count to 0 lets CanPlayCutscene and PlayCutscene proceed. A coroutine
-			// still running afterwards will decrement it later and can push it below zero.
+			// still running afterwards belongs to an older generation and leaves the count alone.
 			PendingNISLoadCount = 0;
+			NISLoadGeneration++;
 
 			// Runs after the clip cache is cleared so the cached clips are no longer referenced
 			// and can be freed.
