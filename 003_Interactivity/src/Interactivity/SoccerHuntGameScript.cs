@@ -391,14 +391,13 @@ namespace Interactivity
             {
                 Ray ray = InteractivityCamera.ScreenPointToRay(flickStart);
                 RaycastHit hit;
-                // The raycast result is not checked; a flick point over empty space leaves hit at
-                // its default, so the direction depends on geometry under both points.
-                Physics.Raycast(ray, out hit);
-                Vector3 source = hit.point;
+                // A flick point over empty space falls back to the ball for the start, and to the
+                // same distance along the ray for the end; else the direction depends on geometry
+                // under both points.
+                Vector3 source = Physics.Raycast(ray, out hit) ? hit.point : Ball.GetInstance().transform.position;
 
                 ray = InteractivityCamera.ScreenPointToRay(flickEnd);
-                Physics.Raycast(ray, out hit);
-                Vector3 target = hit.point;
+                Vector3 target = Physics.Raycast(ray, out hit) ? hit.point : ray.GetPoint(Vector3.Distance(ray.origin, source));
 
                 Vector3 dir = (target - source).normalized;
                 // Fixed kick speed. A zero random vector gives no deviation, and its normalized
