@@ -18,6 +18,8 @@ public abstract class JsonCreationConverter<T> : JsonConverter
 	//Create the converter and apply all the tags off of the json as well as the parent object tags to the cocnerete class
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 	{
+		if (reader.TokenType == JsonToken.Null)
+			return null;
 		JObject jObject = JObject.Load(reader);
 		T target = Create(objectType, jObject);
 		// Populate uses a fresh reader over the buffered object, because the original reader has
@@ -25,6 +27,11 @@ public abstract class JsonCreationConverter<T> : JsonConverter
 		serializer.Populate(jObject.CreateReader(), target);
 		return target;
 	}
+	public override bool CanWrite
+	{
+		get { return false; }
+	}
+
 	public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 	{
 		throw new NotSupportedException();
