@@ -52,7 +52,7 @@ public class LogoShield : MonoBehaviour
         UpdateCurrentColorSet();
 
         // The flag gates only the first subscription. The line after it always adds Reboot, while
-        // OnDisable removes it only when the flag is off.
+        // OnDisable removes both in the same way.
         if (!NoEventListeners)
         {
             EventManager.AddListener <RebootEvent>(Reboot);
@@ -70,6 +70,8 @@ public class LogoShield : MonoBehaviour
         {
             EventManager.RemoveListener <RebootEvent>(Reboot);
         }
+
+        EventManager.RemoveListener<RebootEvent>(Reboot);
     }
 
     [SerializeField] bool NoEventListeners;
