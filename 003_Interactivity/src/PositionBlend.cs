@@ -61,16 +61,16 @@ public class PositionBlend : MonoBehaviour
 			// ends the blend on the first frame.
 			float blendAmount = (m_fCurrentBlendTime / m_fBlendTime);
 
-			// The callback runs before the final position is set, so it still sees the previous
-			// frame's position.
+			// The callback runs after the final position is set and the blend has ended.
 			if (blendAmount > 1.0f)
 			{
+				transform.position = mBlendToPosition;
+				m_bActive = false;
 				if (m_Callback != null)
 				{
 					m_Callback();
 				}
-				m_bActive = false;
-				blendAmount = 1.0f;
+				return;
 			}
 
 			transform.position = Vector3.Lerp(mBlendFromPosition, mBlendToPosition, blendAmount);
