@@ -45,6 +45,7 @@ class PrefabDataSource : DataSourceBehaviour
 				breadcrumbPrefabInstances[i] = BreadcrumbUtil.CreateBreadcrumb(breadcrumbPrefab, breadcrumbParent, "_"+(i+1).ToString(), prefabInstances[i].GetComponent<BreadcrumbCardBase>());
 			}
 		}
+		initialized = true;
 	}
 
 	public override bool Initialized {
