@@ -237,6 +237,7 @@ public class QualityManager : MonoBehaviour
 	
 	public static void Set(string quality)
 	{
+		Init();
 		if(Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 		}
