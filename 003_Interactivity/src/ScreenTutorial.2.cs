@@ -38,6 +38,10 @@ public class ScreenTutorials
 	/// </summary>
 	public static ScreenTutorials ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 	{
+		if(reader.TokenType == JsonToken.Null)
+		{
+			return null;
+		}
 		ScreenTutorials instance = new ScreenTutorials();
 		while(reader.Read())
 		{
