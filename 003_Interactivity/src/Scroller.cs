@@ -575,7 +575,7 @@ public class Scroller : ScrollRect
         float dragWindow = currentTouchPos.y - startTouchPos.y;
         if (Mathf.Abs(velocity.y) > flickVelocity && Mathf.Abs(dragWindow) < itemSize.y / 2 && dragWindow != 0f)
         {
-          int newItemIndex = dragWindow < 0 ? highlightedIndex + 1 : highlightedIndex - 1;
+          int newItemIndex = dragWindow > 0 ? highlightedIndex + 1 : highlightedIndex - 1;
           ScrollToIndex(Mathf.Clamp(newItemIndex, 0, dataSource.GetItemCount() - 1));
         }
         else
