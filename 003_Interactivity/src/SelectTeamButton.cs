@@ -49,6 +49,8 @@ public class SelectTeamButton : MonoBehaviour {
 
 	private Button button;
 
+	private string teamName = null;
+
 	void Awake() {
 		if (lockState != null) {
 			lockState.OnUnlock += UpdateLockState;
@@ -82,6 +84,9 @@ public class SelectTeamButton : MonoBehaviour {
 	void UpdateLockState() {
 		// lock state might have been resut; consider us unlocked if so
 		if (lockState == null || lockState.IsUnlocked()) {
+			if (teamName != null) {
+				Name.text = teamName;
+			}
 			Shield.gameObject.SetActive(true);
             RewardLabel.text = LocalizationHelper.Localize("FE_QM_REWARD_DESCRIPTION_DIFFICULTY_" + Difficulty, "Menus");
             button.interactable = true;
@@ -109,7 +114,8 @@ public class SelectTeamButton : MonoBehaviour {
 		var myTeam = gamestate.GetGameStateProxy(TeamType.User);
 		
 		var team = teamGameState.GetDocument<TeamData>(null);
-		Name.text = team.name;
+		teamName = team.name;
+		Name.text = teamName;
 		int teamRating = (int)team.CalculateTeamRating(teamGameState);
 		// Positive when the player's lineup is stronger; e.g. 80 against 75 shows "75 (+5)".
 		int playRating = (int)myTeam.userTeam.CalculateTeamRating(myTeam.players[myTeam.userTeam.lineup.players]) - teamRating;
