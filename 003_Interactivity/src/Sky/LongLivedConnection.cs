@@ -24,6 +24,8 @@ namespace Sky
 
         static SkyRequestTracker tracker;
         static bool keepAlive = true;
+        static int loopGeneration = 0;
+        static List<LongLivedEventDeleteData> pendingDeletes = null;
         /// <summary>
         /// Doubles after each failed poll and drops back to the minimum on success: 10, 20, 40, 80
         /// seconds and so on, with no upper cap.
@@ -62,10 +64,11 @@ namespace Sky
 
             // Returns false when a tracker is already in place, so a second Initialize call for a
             // live connection exits here instead of running a second poll loop.
-            bool established = EstablishNewConnection();
+            bool established = EstablishNewConnection(pendingDeletes);
             if (!established) {
                 yield break;
             }
+            int generation = ++loopGeneration;
 
             // keepAlive is only checked after the current request finishes, so Stop ends the loop
             // once the outstanding poll completes.
@@ -78,15 +81,20 @@ namespace Sky
                     // expected to stay open for a while.
                     yield return new WaitForSeconds(0.5f);
                 }
+                // A later Start opened a loop of its own on the same tracker, and that loop handles
+                // the reply.
+                if (generation != loopGeneration) {
+                    yield break;
+                }
                 
-                // Stays null on failure, so a failed poll acknowledges nothing and the server may
-                // resend those events.
+                // On failure the deletions sent with the failed request are sent again.
                 List<LongLivedEventDeleteData> handledEvents = null;
 
                 // If not success, request may have timed out. Back off and retry
                 if (!tracker.mIsSuccess) {
                     yield return new WaitForSeconds(backOffSeconds);
                     backOffSeconds *= 2;
+                    handledEvents = pendingDeletes;
                 } else {
                     backOffSeconds = backOffSecondsMin;
                     handledEvents = HandleLongLivedResponse();
@@ -95,6 +103,7 @@ namespace Sky
                 // Must be cleared before the call below, or EstablishNewConnection would see the
                 // old tracker and send nothing.
                 tracker = null;
+                pendingDeletes = handledEvents;
                 EstablishNewConnection(handledEvents);
             }
         }
