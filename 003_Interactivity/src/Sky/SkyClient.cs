@@ -75,8 +75,8 @@ namespace Sky
 
                 if (tracker.mIsSuccess)
                 {
-                    installationID = (string)tracker.mResponseNode["InstallDocID"];
-                    skySecret = (string)tracker.mResponseNode["SecretKey"];
+                    installationID = (string)tracker.mResponseNode["InstallDocID"] ?? string.Empty;
+                    skySecret = (string)tracker.mResponseNode["SecretKey"] ?? string.Empty;
 
                     // A 2xx reply without both fields counts as failure and nothing is saved.
                     if (installationID.Length > 0 && skySecret.Length > 0)
