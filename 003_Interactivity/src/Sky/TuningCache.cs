@@ -44,6 +44,7 @@ namespace Sky
 
         public void Init() {
             tuningCacheBasePath = Application.persistentDataPath + "/" + cacheFilename + "/";
+            LoadSavedTuningSignature();
         }
 
         public TuningSignature tuningSignature {get; private set;}
