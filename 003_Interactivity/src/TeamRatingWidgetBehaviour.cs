@@ -38,9 +38,9 @@ public class TeamRatingWidgetBehaviour : MonoBehaviour
         if (animate)
         {
             PresentationTime = 0.5f;
-            // The value is multiplied by 100 before animating, while the non-animated branch
-            // stores toValue unscaled. PresentationTime also stays 0.5 for later calls.
-            StartCoroutine(ShowTeamRatingAnimation(OldTeamRating, toValue * 100, label, userTeam, true));
+            // The value is animated and stored unscaled, as in the non-animated branch.
+            // PresentationTime also stays 0.5 for later calls.
+            StartCoroutine(ShowTeamRatingAnimation(OldTeamRating, toValue, label, userTeam, true));
         }
         else
         {
