@@ -46,6 +46,7 @@ public class TimeKeeperScript : MonoBehaviour
 			// takes realBlendTime wall-clock seconds.
 			fRealTimeElapsed += realDeltaTime;
 			float fBlendInterpolator = fRealTimeElapsed/fRealTimeBlendTime;
+			Action onComplete = null;
 			if(fRealTimeBlendTime == 0 || fBlendInterpolator > 1)
 			{
 				fBlendInterpolator = 1;
@@ -53,7 +54,7 @@ public class TimeKeeperScript : MonoBehaviour
 
 				if (onSetTimeBlendComplete != null)
 				{
-					onSetTimeBlendComplete();
+					onComplete = onSetTimeBlendComplete;
 					// Cleared so the callbacks run once per blend and don't fire again on a later
 					// one.
 					onSetTimeBlendComplete = null;
@@ -64,6 +65,11 @@ public class TimeKeeperScript : MonoBehaviour
 			// Physics steps scale with time so the number of fixed updates per real second stays
 			// the same.
 			Time.fixedDeltaTime = Time.timeScale * TargetFrameRate.FIXED_DELTA;
+
+			if (onComplete != null)
+			{
+				onComplete();
+			}
 		}
 	}
 	
