@@ -20,15 +20,18 @@ public class TutorialEventData {
   /// </summary>
   public static TutorialEventData ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
     TutorialEventData val = new TutorialEventData();
+    int stringIndex = 0;
 
     while(reader.Read()) {
       if(reader.TokenType == JsonToken.Null) {
         return null;
       } else if(reader.TokenType == JsonToken.String) {
-        // Both values are read starting from the same first string token, and the next string
-        // token overwrites them.
-        val.EventType = JsonDeserializer.ConvertValue<TutorialEventType>(reader);
-        val.EventData = JsonDeserializer.DeserializeValue<string>(reader);
+        // The first string token is the event type, and later string tokens set the event data.
+        if(stringIndex++ == 0) {
+          val.EventType = JsonDeserializer.ConvertValue<TutorialEventType>(reader);
+        } else {
+          val.EventData = JsonDeserializer.DeserializeValue<string>(reader);
+        }
       } else if(reader.TokenType == JsonToken.EndArray) {
         break;
       }
