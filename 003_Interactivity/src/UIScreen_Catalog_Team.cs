@@ -331,13 +331,13 @@ public class UIScreen_Catalog_Team : UIScreen
         GeneralReward gr = new GeneralReward();
         // Only the first template card of the reward is shown. If there is neither a card nor
         // currency, gr is shown with no title.
-        if(completionReward.TemplateCardIDs != null)
+        if(completionReward != null && completionReward.TemplateCardIDs != null)
         {
             gr.TemplateCardIDs = new List<string>();
             gr.TemplateCardIDs.Add(completionReward.TemplateCardIDs[0]);
             gr.Title = LocalizationManager.GetTermTranslation("Rewards/REWARDS_CATALOG_CARD_UNLOCK");
         }
-        else if (completionReward.Currency != null)
+        else if (completionReward != null && completionReward.Currency != null)
         {
             gr.Currency = completionReward.Currency;
             gr.Title = LocalizationManager.GetTermTranslation("Rewards/REWARDS_CATALOG_CURRENCY_ACQUIRED");
@@ -398,10 +398,10 @@ public class UIScreen_Catalog_Team : UIScreen
 
     public override void OnTransitionInComplete()
     {
-		// Reward check runs before input is re-enabled; _PerformRewardCardUnlock turns input off
+		// Input is re-enabled before the reward check; _PerformRewardCardUnlock turns input off
 		// again if it starts.
-		TryRewardCardUnlock();
         ScreenManager.Instance.ToggleGlobalInput(true);
+		TryRewardCardUnlock();
     }
 
     private void DockPlayerCards()
