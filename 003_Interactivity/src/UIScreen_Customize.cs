@@ -96,8 +96,8 @@ public class UIScreen_Customize : UIScreen
         bool inputExited = inKeyboard && (keyboard == null || (keyboard != null && !keyboard.active));
         if (keyboardDone || inputExited)
         {
-            // An empty name is never kept; the name from before editing is restored.
-            if (teamName.text == string.Empty)
+            // An empty or cancelled name is never kept; the name from before editing is restored.
+            if (teamName.text == string.Empty || (keyboard != null && keyboard.wasCanceled))
             {
                 teamName.text = originalNameBeforeInput;
             }
