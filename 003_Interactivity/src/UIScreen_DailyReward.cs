@@ -370,9 +370,9 @@ public class UIScreen_DailyReward : UIScreen
         // Null check in case we want to open in debug
         if(rewardInfo != null)
         {
-            // A day counts as claimed only when day < claimedDays.Count. This differs from the
-            // cards, which treat index i as claimed when i < Count.
-            rewardInfo.Init(rew, reward, day < claimedDays.Count, card.GetRewardPosition(), card.GetRewardScale());
+            // A day counts as claimed when day <= claimedDays.Count. This matches the cards,
+            // which treat index i as claimed when i < Count.
+            rewardInfo.Init(rew, reward, day <= claimedDays.Count, card.GetRewardPosition(), card.GetRewardScale());
             nextButton.SetActive(false);
         }
     }
