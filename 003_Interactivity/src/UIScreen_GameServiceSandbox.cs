@@ -84,7 +84,7 @@ public class UIScreen_GameServiceSandbox : MonoBehaviour
 			Debug.Log(e.ToString());
 		}
 
-		_GameService.PostScore(score, "LEADERBOARD_ID_PLACEHOLDER");
+		_GameService.PostScore(score, _LeaderboardId);
 	}
 
 	public void BTN_PostTotalWins()
