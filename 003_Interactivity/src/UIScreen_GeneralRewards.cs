@@ -359,8 +359,8 @@ public class UIScreen_GeneralRewards : UIScreen
         // list.
         _Rewards = GeneralRewardManager.Instance.Rewards;
 
-        // Resetting this lets the first pack of this setup be opened. It is never reset between
-        // bundles inside PresentRewards, so only one swipe per setup triggers the opening.
+        // Resetting this lets the first pack of this setup be opened. PresentRewards also resets
+        // it before each bundle, so every bundle can be swiped open.
         _IsCardSwiped = false;
     }
 
@@ -443,6 +443,7 @@ public class UIScreen_GeneralRewards : UIScreen
                 // Reset before the bundle intro. OnFinishCardPackOpened sets it once the opening
                 // animation completes, which ends the wait loop below.
                 _IsCurrentBundleClaimed = false;
+                _IsCardSwiped = false;
 
                 // create views
                 RewardViewManager.CreateBundleView(reward.BundleType);
