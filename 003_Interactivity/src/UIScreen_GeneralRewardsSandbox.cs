@@ -455,11 +455,11 @@ public partial class UIScreen_GeneralRewardsSandbox : UIScreen
         ZendaTro.PlayerData player2 = ZendaTro.PlayerInfo.GetPlayerFromDB(p, role, rank);
 
         reward.PlayerCards = new List<ZendaTro.PlayerData>();
-        // BonusPlayerCards is set to an empty list, while both drawn cards go into PlayerCards.
+        // BonusPlayerCards holds the second drawn card, while the first goes into PlayerCards.
         reward.BonusPlayerCards = new List<ZendaTro.PlayerData>();
 
         reward.PlayerCards.Add(player);
-        reward.PlayerCards.Add(player2);
+        reward.BonusPlayerCards.Add(player2);
 
         ShowReward(reward);
     }
