@@ -195,14 +195,25 @@ public class UIScreen_Leaderboard : UIScreen
 
 	public void OnClickHomeButton()
 	{
+		if (_LBModel == null)
+		{
+			return;
+		}
 		PopulateLeaderboard(_LBModel.NearMeRows, _LBModel.MyIndexInNearMe);
 		ScrollToRow(_LBModel.NearMeRows.Length,_LBModel.MyIndexInNearMe);
 	}
 
 	public void OnClickTopButton()
 	{
+		if (_LBModel == null)
+		{
+			return;
+		}
 		PopulateLeaderboard(_LBModel.TopRows, _LBModel.MyIndexInTop);
-		ScrollToRow(_LBModel.TopRows.Length, 0);
+		if (_LBModel.TopRows != null && _LBModel.TopRows.Length > 0)
+		{
+			ScrollToRow(_LBModel.TopRows.Length, 0);
+		}
 	}
 
 	public override void OnTransitionOutComplete()
