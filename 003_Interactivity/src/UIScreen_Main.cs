@@ -220,7 +220,7 @@ public class UIScreen_Main : UIScreen
         if (_swapPlayerCard != null)
         {
             // Find which card proxy that was supposed to have a card docked (based on the player Id)
-            CardProxy cardProxy = CardProxyList.Where(x => x.Card.GetDockedPlayerCardView().GetId() == _swapPlayerCard.GetId()).FirstOrDefault<CardSlotView>().Card;
+            CardProxy cardProxy = CardProxyList.Where(x => x.Card.GetDockedPlayerCardView().GetId() == _swapPlayerCard.GetId()).FirstOrDefault<CardSlotView>()?.Card;
 
             if (cardProxy != null)
             {
@@ -458,8 +458,7 @@ public class UIScreen_Main : UIScreen
         var cupKey = cupVM.GetCurrentCupKey();
         var initParams = cupVM.GetCurrentCupMatchInitParams(cupKey);
 
-        // With invalid init params no screen is shown, and nothing on this path turns global input
-        // back on.
+        // With invalid init params no screen is shown, so global input is turned back on instead.
         if (initParams.GetIsValid())
         {
             // show pre match flow
@@ -475,6 +474,10 @@ public class UIScreen_Main : UIScreen
 
                 preMatchflowScreen.Setup(preMatchSetup);
             });
+        }
+        else
+        {
+            ScreenManager.Instance.ToggleGlobalInput(true);
         }
     }
 
