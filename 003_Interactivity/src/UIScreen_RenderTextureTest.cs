@@ -280,6 +280,7 @@ public class UIScreen_RenderTextureTest : UIScreen
 
         if (originalModel == null)
         {
+            SetMainTexture(null);
             yield break;
         }
 
