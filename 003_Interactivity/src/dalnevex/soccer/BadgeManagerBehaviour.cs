@@ -109,9 +109,10 @@ namespace dalnevex.soccer
                 new List<string>(),
                 (List<string> viewedIds) =>
                 {
+                    List<string> userPlayerIds = RefreshUserPlayers();
                     viewedIds.RemoveAll((string id) =>
                     {
-                        return !Manager<GameStateManager>.Instance.tuning.playerdb.ByID.ContainsKey(id);
+                        return !userPlayerIds.Contains(id);
                     });
                 }
             ));
@@ -121,9 +122,10 @@ namespace dalnevex.soccer
                 new List<string>(),
                 (List<string> viewedIds) =>
                 {
+                    List<string> userPlayerIds = RefreshUserPlayers();
                     viewedIds.RemoveAll((string id) =>
                     {
-                        return !Manager<GameStateManager>.Instance.tuning.playerdb.ByID.ContainsKey(id);
+                        return !userPlayerIds.Contains(id);
                     });
                 }
             ));
