@@ -110,9 +110,13 @@ namespace dalnevex.soccer
             if(PlayerPrefs.HasKey(_key))
             {
                 String savedData = PlayerPrefs.GetString(_key);
-                // Stored "null" or an empty string deserializes to null, which GetData callers do
-                // not guard against.
+                // Stored "null" or an empty string deserializes to null, so a fresh T is built
+                // in that case.
                 _data = JsonConvert.DeserializeObject<T>(savedData);
+                if(_data == null)
+                {
+                    _data = new T();
+                }
             }
             else
             {
