@@ -15,6 +15,10 @@ namespace dalnevex.soccer
 		{
 			// Converts the sprite's pixel rect to 0..1 UVs; e.g. x 128 on a 512-wide texture gives
 			// 0.25.
+			if (loadingSprite == null)
+			{
+				return;
+			}
 			loadingSpriteUVRect.Set
 			(
 				loadingSprite.textureRect.x / loadingSprite.texture.width,
