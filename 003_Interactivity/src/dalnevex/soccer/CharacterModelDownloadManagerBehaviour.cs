@@ -38,6 +38,8 @@ namespace dalnevex.soccer
 
         bool _processDownloads;
 
+        int _downloadGeneration;
+
         /// <summary>
         /// Callbacks waiting on each template ID. An entry is removed once that template loads
         /// successfully.
@@ -132,6 +134,7 @@ namespace dalnevex.soccer
         {
             _activeCoroutines.Clear();
             _processDownloads = false;
+            _downloadGeneration++;
             _pauseRequestCount = 0;
         }
         
@@ -277,10 +280,11 @@ namespace dalnevex.soccer
         {
             // Several coroutines share the queue. Each takes the front item, so they never load
             // the same template at the same moment.
-            while (true == _processDownloads)
+            int generation = _downloadGeneration;
+            while (true == _processDownloads && generation == _downloadGeneration)
             {
                 // Process queued downloads until done, then yield
-                while (_queuedDownloads.Count > 0)
+                while (_queuedDownloads.Count > 0 && generation == _downloadGeneration)
                 {
                     string templateId = _queuedDownloads.First.Value;
                     _queuedDownloads.RemoveFirst();
