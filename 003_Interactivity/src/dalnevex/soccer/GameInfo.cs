@@ -157,7 +157,7 @@ namespace dalnevex.soccer
     public class GameInfoTextureManager : GameInfoEntry
     {
         private readonly string[] TYPE_NAMES = new string[] { "RT", "2D" };
-        private readonly string[] SIZE_NAMES = new string[] { "S", "L" };
+        private readonly string[] SIZE_NAMES = new string[] { "M", "S", "L" };
 
         public override void OnUpdate()
         {
