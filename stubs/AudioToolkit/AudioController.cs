@@ -135,6 +135,17 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
         PauseMusic(fadeOut);
     }
 
+    public static void UnpauseMusic(float fadeIn)
+    {
+        _musicPaused = false;
+    }
+
+    public static void UnpauseAll(float fadeIn)
+    {
+        _allPaused = false;
+        UnpauseMusic(fadeIn);
+    }
+
     /// <summary>
     /// Disabling stops the current music.
     /// </summary>

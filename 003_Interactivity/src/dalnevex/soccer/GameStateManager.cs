@@ -77,6 +77,7 @@ namespace dalnevex.soccer
     public override void OnDestroy()
     {
       base.OnDestroy();
+      EventManager.RemoveListener<ScreenLoadComplete>(OnScreenLoadComplete);
       SkyApiSports.OnError -= this.OnSkyError;
     }
 
@@ -84,6 +85,7 @@ namespace dalnevex.soccer
 		{
 			// The server error handler is subscribed here, once a screen has loaded, and is
 			// removed in OnDestroy.
+			SkyApiSports.OnError -= this.OnSkyError;
 			SkyApiSports.OnError += this.OnSkyError;
 		}
 
@@ -268,8 +270,8 @@ namespace dalnevex.soccer
       }
       if (AudioController.IsMusicPaused())
       {
-        AudioController.PauseAll(0.0f);
-        AudioController.PauseMusic(0.0f);
+        AudioController.UnpauseAll(0.0f);
+        AudioController.UnpauseMusic(0.0f);
       }
       // A timeScale of 0 means gameplay is paused, so music is stopped instead of resumed.
       if (UnityEngine.Time.timeScale == 0)
