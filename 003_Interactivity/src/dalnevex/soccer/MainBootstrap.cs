@@ -683,7 +683,10 @@ namespace dalnevex.soccer
             StartEvent("GetAllTuningData");
             yield return StartCoroutine(SkyApiSports.GetAllTuningData(true, delegate(int _iError, JObject _sections, ForceUpgradeData _forceUpgrade)
             {
-                EndEvent("GetAllTuningData");
+                if (eventTicks.ContainsKey("GetAllTuningData"))
+                {
+                    EndEvent("GetAllTuningData");
+                }
 
                 iError = _iError;
                 sections = _sections;
@@ -728,8 +731,9 @@ namespace dalnevex.soccer
             // iError is determined by the above call to GetAllTuningData
             if (iError != 0)
             {
-                // On a fetch error this returns without calling the callback. InitializeSkyCommand
-                // then waits until the server state call reports an error of its own.
+                // On a fetch error the callback reports the error, so InitializeSkyCommand stops
+                // waiting.
+                onLoadTuningComplete.Invoke(true);
                 yield break;
             }
 
@@ -749,11 +753,15 @@ namespace dalnevex.soccer
                 yield return StartCoroutine(SkyApiSports.GetTuningData(true, updateSections, delegate(int _iError)
                 {
                     iError = _iError;
-                    EndEvent("GetTuningData");
+                    if (eventTicks.ContainsKey("GetTuningData"))
+                    {
+                        EndEvent("GetTuningData");
+                    }
                 }));
 
                 if (iError != 0)
                 {
+                    onLoadTuningComplete.Invoke(true);
                     yield break;
                 }
             }
