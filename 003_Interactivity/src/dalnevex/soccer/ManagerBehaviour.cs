@@ -67,8 +67,11 @@ namespace dalnevex.soccer
             }
         }
 
+        private bool _started = false;
+
         void Start()
         {
+            _started = true;
             foreach (var manager in _managers)
                 manager.OnStart();
         }
@@ -107,6 +110,9 @@ namespace dalnevex.soccer
         /// </summary>
         private void OnRebootEvent(RebootEvent evt, System.Object target)
         {
+            if (_instance != this)
+                return;
+
             foreach (var manager in _managers)
             {
                 manager.OnDestroy();
@@ -116,6 +122,12 @@ namespace dalnevex.soccer
             _instance = null;
 
             Boot();
+
+            if (_started)
+            {
+                foreach (var manager in _managers)
+                    manager.OnStart();
+            }
         }
 
         void OnApplicationQuit()
