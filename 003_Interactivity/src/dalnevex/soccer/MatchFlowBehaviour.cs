@@ -550,11 +550,11 @@ namespace dalnevex.soccer
 					rule));
 			}
 
-			// Fills the selection up to rule.PlayerCount by adding the moment's first chosen
-			// player, so SelectedPlayers must not be empty when the count is not yet reached.
+			// Fills the selection up to rule.PlayerCount by adding the moment's chosen players in
+			// order, so SelectedPlayers must hold an entry for each count not yet reached.
 			while (inputData.SelectedPlayers.Count < rule.PlayerCount)
 			{
-				AddSelectedPlayer(momentState.SelectedPlayers[0]);
+				AddSelectedPlayer(momentState.SelectedPlayers[inputData.SelectedPlayers.Count]);
 
 				yield return null;
 			}
