@@ -69,6 +69,7 @@ namespace dortelor.tech.ObjectPool
                 }
                 pool.Clear();
                 instance.objectLookup.Remove(prefab);
+                instance.prefabLifetimeRules.Remove(prefab);
 
                 // ToArray takes a snapshot of the matches first, because the loop removes entries
                 // from prefabLookup.
