@@ -479,7 +479,7 @@ namespace dortelor.tech.ObjectTracker
             {
                 if(!b.ContainsKey(v.Key))
                 {
-                    b.Add(v.Key, v.Value);
+                    b.Add(v.Key, new Sample.InstanceCountInfo());
                 }
             }
 
