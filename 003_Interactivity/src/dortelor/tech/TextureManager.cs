@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using dortelor.tech;
 using tech;
@@ -475,7 +476,7 @@ namespace dortelor.tech
 					free = instanceLookup[type][size].Count;
 					break;
 				case TextureType.TwoDimensional:
-					free = capacity - keyLookup[type].Count;
+					free = capacity - keyLookup[type].Values.Count(v => v == size);
 					break;
 				default:
 					break;
