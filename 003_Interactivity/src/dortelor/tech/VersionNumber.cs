@@ -60,11 +60,14 @@ namespace dortelor.tech
 		}
 		
 		public static bool operator == ( VersionNumber num1, VersionNumber num2 ) {
+			if ( ReferenceEquals ( num1, null ) || ReferenceEquals ( num2, null ) ) {
+				return ReferenceEquals ( num1, num2 );
+			}
 			return ( VersionNumber.Compare ( num1, num2 ) == 0 );
 		}
 		
 		public static bool operator != ( VersionNumber num1, VersionNumber num2 ) {
-			return ( VersionNumber.Compare ( num1, num2 ) != 0 );
+			return !( num1 == num2 );
 		}
 		
 		public static bool operator < ( VersionNumber num1, VersionNumber num2 ) {
