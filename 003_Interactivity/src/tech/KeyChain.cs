@@ -56,7 +56,7 @@ namespace tech {
 		public void RemoveItem(string key) {
 			JObject jobj = ReadKeyChain ();
 
-			jobj.Property(key).Remove();
+			jobj.Remove(key);
 
 			WriteKeyChain(jobj);
 		}
