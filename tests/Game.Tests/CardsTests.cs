@@ -424,6 +424,8 @@ public class CardsTests : TestGame
         tracker.SetStat(1, AchievementStat.GP, "Record", "CUP_MODE", "Pro");
         tracker.SetStat(9, AchievementStat.GP, "DailyTrophy", "Intro");
         Assert.Empty(gsm.DoTransformWithResult(TransformApi.UpdateAchievementState));
+        // A claim before the achievement is earned claims nothing, so it is still granted later.
+        gsm.DoTransform(TransformApi.ClaimPendingReward, new TransformApi.ClaimPendingRewardInput { rewardIds = new List<string> { "Play5Matches" } });
 
         tracker.SetStat(1, AchievementStat.GP, "Record", "DAILY_TROPHY", "Pro");
         Assert.Equal(new[] { "Play5Matches" }, gsm.DoTransformWithResult(TransformApi.UpdateAchievementState));

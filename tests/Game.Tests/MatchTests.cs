@@ -371,5 +371,7 @@ public class MatchTests : TestGame
         Assert.Equal(DifficultyLevel.VERY_HARD, MatchFlowUtil.GetDifficultyLevel(-30));
         // A tutorial's override is kept.
         Assert.Equal(DifficultyLevel.EASY, MatchFlowUtil.GetDifficultyLevel(-30, DifficultyLevel.EASY));
+        // The kicking games' swipe threshold is read from the same tuning.
+        Assert.Equal(1f, Interactivity.Util.Tuning.KickingGames.MinSwipeSpeedCrossThreshold);
     }
 }

@@ -206,7 +206,7 @@ public class ToolsTests : TestGame
         ScreenTutorials tutorials = Newtonsoft.Json.JsonConvert.DeserializeObject<ScreenTutorials>(
             "{\"SequenceKey\":\"A\",\"Sequences\":{\"A\":[\"One\",\"Two\"],\"B\":[\"Two\"]},\"Tutorials\":{" +
             "\"One\":{\"Note\":{\"Nested\":[1,{\"ShowScreen\":\"Store\"}]},\"ShowScreen\":\"Main\",\"ScreenTrigger\":{\"Trigger_OnScreenTransitionInComplete\":\"Main\"},\"Script\":[{\"Call\":[{\"Log\":{}}]}]}," +
-            "\"Two\":{\"AutoMarkComplete\":false,\"LoopCount\":3}}}");
+            "\"Two\":{\"AutoMarkComplete\":false,\"LoopCount\":3,\"Trigger_OnTutorialEvent\":[\"OnCode\",\"Play\"]}}}");
         Assert.Equal(new[] { "One", "Two" }, tutorials.Sequence);
         ScreenTutorial one = tutorials.Tutorials["One"];
         Assert.Equal("Main", one.ShowScreen);
@@ -217,6 +217,8 @@ public class ToolsTests : TestGame
         Assert.False(tutorials.Tutorials["Two"].AutoMarkComplete);
         Assert.Equal(3, tutorials.Tutorials["Two"].LoopCount);
         Assert.Equal(-1, tutorials.Tutorials["Two"].InventoryModifer);
+        Assert.Equal(TutorialEventType.OnCode, tutorials.Tutorials["Two"].Trigger_OnTutorialEvent.EventType);
+        Assert.Equal("Play", tutorials.Tutorials["Two"].Trigger_OnTutorialEvent.EventData);
         tutorials.SequenceKey = "B";
         Assert.Equal(new[] { "Two" }, tutorials.Sequence);
     }
@@ -250,6 +252,13 @@ public class ToolsTests : TestGame
         Assert.Equal(1f, AudioController.GetCategory("Music").Volume);
         Assert.True(AudioController.IsPlaying("Boot"));
         Assert.Equal(1, PlayerPrefs.GetInt("SFXState"));
+
+        // Music paused while the game was in the background plays again when it comes back.
+        new GameObject("Audio_Global");
+        AudioController.PauseMusic(0f);
+        ManagerBehaviour.Instance.gameObject.SendMessage("OnApplicationPause", true);
+        ManagerBehaviour.Instance.gameObject.SendMessage("OnApplicationPause", false);
+        Assert.True(AudioController.IsPlaying("Boot"));
     }
 
     /// <summary>
