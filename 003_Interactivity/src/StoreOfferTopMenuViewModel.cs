@@ -1,196 +1,96 @@
 using UnityEngine;
 using TMPro;
 using ZendaTro;
-using ClientInterfaces;
 
-public class StoreOfferScrollerViewModel : ScrollerViewModel<ClientInterfaces.IStoreOffer>
-{
-
-}
-public class StoreOfferSpotViewModel : ViewModelBase<GeneralReward>
+public class StoreOfferTopMenuViewModel : ViewModelBase<ClientInterfaces.IStoreOffer>
 {
 
     [SerializeField]
-    private GameObject[] Spots;
-
-    private System.Collections.Generic.List<CardProxy> _CardProxies;
-    System.Collections.Generic.List<GameObject> _RecycleActives = new System.Collections.Generic.List<GameObject>();
+    private TextMeshProUGUI RemainingTime;
 
     /// <summary>
-    /// Each Setup adds entries to the recycle list, so Clear should run before setting up again.
+    /// Seconds built up since the last refresh; reset to 0 after each refresh.
     /// </summary>
-    public override void Setup(GeneralReward model)
+    float refreshDelay;
+    readonly float refreshDelayLength = 1; //1 second
+
+    /// <summary>
+    /// Activation triggers OnEnable, but Model is already set, so the first countdown text waits
+    /// for the next Update refresh.
+    /// </summary>
+    public override void Setup(ClientInterfaces.IStoreOffer model)
     {
         base.Setup(model);
-        GenerateRewards();
+        this.gameObject.SetActive(true);
     }
 
-    public override void Clear()
+    /// <summary>
+    /// Refresh runs only while there is no model, and that hides the object straight away.
+    /// </summary>
+    void OnEnable()
     {
-        base.Clear();
-        if (_CardProxies != null)
+        if (Model == null)
         {
-            foreach (CardProxy CardProxy in _CardProxies)
-            {
-                CardProxy.ReturnDockedCardToManager();
-            }
-            _CardProxies.Clear();
-        }
-        // Entries are only deactivated and the list is never emptied, so it grows with every
-        // Setup.
-        foreach (GameObject go in _RecycleActives)
-        {
-            go.SetActive(false);
+            Refresh();
         }
     }
 
-    private void GenerateRewards()
+    void Refresh()
     {
-        //Generate the current number of rewards
-        var spotCount = GetNumOfRewards(Model);
-
-        //We only care if we have added the spots!
-        //Make sure you have added all your spots
-        if (Spots != null)
+        //make sure it is valid!
+        if (Model == null)
         {
-            //If you have less spots than required then print an error!
-            Debug.Assert(Spots.Length >= spotCount, "Not enough spots to show all the rewards in this offer");
+            gameObject.SetActive(false);
+            return;
+        }
 
-            var spotIndex = 0;
+        //make sure we still have offers to refer!
+        StoreOfferClaimResult claimResult = Model.CanClaimOffer();
+        // The offer hides once all offers are claimed; any other claim result keeps it shown.
+        if (claimResult == StoreOfferClaimResult.AllOffersClaimed)
+        {
+            gameObject.SetActive(false);
+            return;
+        }
 
-            // A bundle is shown alone in the first spot, and every other reward type is skipped.
-            if (Model.BundleType != null)
+        //make sure we are not repeating any offers
+        if (Model.IsOfferRepeating())
+        {
+            //no need to show these buttons
+            gameObject.SetActive(false);
+        }
+        else
+        {
+            if (RemainingTime != null)
+                RemainingTime.text = TimeSpanFormatHelper.Format(Model.GetOfferExpireTime() - ServerTime.UtcNow);
+        }
+    }
+
+    void Update()
+    {
+        refreshDelay += Time.deltaTime;
+        // Refreshes about once a second instead of every frame; leftover time beyond the second is
+        // dropped.
+        if (refreshDelay >= refreshDelayLength)
+        {
+            refreshDelay = 0;
+            Refresh();
+        }
+    }
+
+    public void OnClick()
+    {
+        if (Model != null)
+        {
+            // Clicks are ignored while a tutorial sequence is active.
+            if (TutorialManagerBehaviour.IsTutorialSequenceFlowActive())
             {
-                GameObject reward = Spots[spotIndex].transform.FindChild("GO_CardPack").gameObject;
-                CardPackRewardView reward_view = reward.GetComponent<CardPackRewardView>();
-                reward_view.SetPackType(Model.BundleType);
-                // GetComponent is called before this null check, so a missing CardPackRewardView
-                // throws first.
-                if (reward_view != null)
-                {
-                    reward.SetActive(true);
-                    _RecycleActives.Add(reward);
-                }
+                //to lock the click for the next step because it may initiate the tutorial arrow shows up here for a different click which we don't handle yet.
                 return;
             }
 
-            TournamentRewardSpot spot;
-            // All card rewards use the mini prefab at small size.
-            CardTypes.CardInitParams card_params = new CardTypes.CardInitParams(CardTypes.CardPrefabType.Mini, CardTypes.CardSize.Small);
-
-            //Add money awards
-            if (Model.Currency != null)
-            {
-                // Only positive amounts take a spot, matching the count rule in GetNumOfRewards.
-                if (Model.Currency.ContainsKey(CurrencyType.Premium))
-                    if (Model.Currency[CurrencyType.Premium] > 0)
-                    {
-                        spot = Spots[spotIndex++].GetComponent<TournamentRewardSpot>();
-                        CurrencyRewardView reward_view = spot.PremiumCurrencyReward.GetComponent<CurrencyRewardView>();
-                        if (reward_view != null)
-                        {
-                            reward_view.gameObject.SetActive(true);
-                            _RecycleActives.Add(reward_view.gameObject);
-                            reward_view.SetAmount(Model.Currency[CurrencyType.Premium]);
-                        }
-                    }
-
-                if (Model.Currency.ContainsKey(CurrencyType.Standard))
-                    if (Model.Currency[CurrencyType.Standard] > 0)
-                    {
-                        spot = Spots[spotIndex++].GetComponent<TournamentRewardSpot>();
-                        CurrencyRewardView reward_view = spot.StandardCurrencyReward.GetComponent<CurrencyRewardView>();
-                        if (reward_view != null)
-                        {
-                            reward_view.gameObject.SetActive(true);
-                            _RecycleActives.Add(reward_view.gameObject);
-                            reward_view.SetAmount(Model.Currency[CurrencyType.Standard]);
-                        }
-                    }
-            }
-
-            //Add Card Templates
-            if (Model.TemplateCardIDs != null)
-            {
-                foreach (var reward in Model.TemplateCardIDs)
-                {
-                    if (_CardProxies == null)
-                        _CardProxies = new System.Collections.Generic.List<CardProxy>();
-                    // The index keeps rising with no bounds check, so too few spots throws once
-                    // the assert is passed.
-                    spot = Spots[spotIndex++].GetComponent<TournamentRewardSpot>();
-                    CardProxy cardProxy = spot.Card;
-                    if (cardProxy != null)
-                    {
-                        cardProxy.DockTemplateCard(reward, card_params);
-                        cardProxy.gameObject.SetActive(true);
-                        _RecycleActives.Add(cardProxy.gameObject);
-                        _CardProxies.Add(cardProxy);
-                    }
-                }
-            }
-
-            //Add Player Cards
-            if (Model.PlayerCards != null)
-            {
-                if (_CardProxies == null)
-                    _CardProxies = new System.Collections.Generic.List<CardProxy>();
-
-                for (int i = 0, len = Model.PlayerCards.Count; i < len; i++)
-                {
-                    spot = Spots[spotIndex++].GetComponent<TournamentRewardSpot>();
-                    spot.Card.DockCard(Model.PlayerCards[i], card_params);
-                    spot.Card.gameObject.SetActive(true);
-                    _RecycleActives.Add(spot.Card.gameObject);
-                    _CardProxies.Add(spot.Card);
-                }
-            }
+            Debug.Assert(Model != null, "No offer exists to be shown!!!");
+            ModalDialogManager.Instance.ShowOfferPackDialog(Model);
         }
-    }
-
-    /// <summary>
-    /// Example: 10 BrazilCoin, 0 Dollars, one energy entry of 5 and two template cards gives 1 + 1
-    /// + 2 = 4. A bundle always counts as exactly 1.
-    /// </summary>
-    private int GetNumOfRewards(GeneralReward reward)
-    {
-        int total = 0;
-        if (reward.BundleType != null)
-        {
-            return 1;
-        }
-
-        if (reward.Currency != null)
-        {
-            foreach (var type in reward.Currency.Keys)
-            {
-                if (reward.Currency[type] > 0)
-                {
-                    total++;
-                }
-            }
-        }
-
-        if (reward.Energy != null)
-        {
-            foreach (var type in reward.Energy.Keys)
-            {
-                if (reward.Energy[type] > 0)
-                {
-                    total++;
-                }
-            }
-        }
-
-        if (reward.TemplateCardIDs != null)
-        {
-            total += reward.TemplateCardIDs.Count;
-        }
-
-        if (reward.PlayerCards != null)
-        {
-            total += reward.PlayerCards.Count;
-        }
-        return total;
     }
 }
