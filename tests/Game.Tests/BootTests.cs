@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// The start (issue 6): MainBootstrap boots as stubs/Player joins it (Player.LoadBootScene and
+// The start: MainBootstrap boots as stubs/Player joins it (Player.LoadBootScene and
 // Player.RunUntilBoot), against the server stand-in on a free loopback port, and the branches the
 // boot rests on when the server is not there.
 public class BootTests : TestGame

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using ZendaTro;
 
-// Team and cards (issue 10): fusion, evolution, the roster, customizing the team, the card
+// Team and cards: fusion, evolution, the roster, customizing the team, the card
 // catalog and achievements, each through the calls its screen makes (UIScreen_Upgrade,
 // UIScreen_PlayerInfo, UIScreen_Customize, UIScreen_Catalog_Team, the unlock controllers), on a new
 // team made as the game makes it on boot.

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using ZendaTro;
 
-// The match (issue 7): quick match opponents from the local and the server matchmaker, the match
+// The match: quick match opponents from the local and the server matchmaker, the match
 // input with its energy cost, the match's moments as the card select screen's simulation plays
 // them, the result with its stats and rewards, and its transaction checked by the server stand-in;
 // each through the classes the screens call, on a game booted against the server stand-in.

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using ZendaTro;
 
-// A mini-game (issue 7): InteractivityManager starts the shooting game's script on a booted game,
+// A mini-game: InteractivityManager starts the shooting game's script on a booted game,
 // and the script's own rules turn the input the engine stand-in gives (no touch) into the moment's
 // result.
 public class MiniGameTests : TestGame

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using ZendaTro;
 
-// The game modes (issue 9) through the view models and managers the screens call, on a game booted
+// The game modes through the view models and managers the screens call, on a game booted
 // as stubs/Player starts it against the server stand-in: the daily reward, the daily trophy, cup
 // mode and a tournament, then the rules they rest on.
 public class ModesTests : TestGame

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using ZendaTro;
 
-// The store (issue 8): card packs for game currency, currency for money through the billing
+// The store: card packs for game currency, currency for money through the billing
 // stand-in, energy, store offers and rewarded videos, each through the classes the store screen
 // and its items call, on a new team made as the game makes it on boot (a new install booted
 // against the server stand-in).

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using ZendaTro;
 
-// Issue 11: the tutorials, the options (sound and music switches, account recovery) and the debug
+// The tutorials, the options (sound and music switches, account recovery) and the debug
 // tools, on a game booted as stubs/Player starts it against the server stand-in (its boot scene
 // carries the TutorialManagerBehaviour). The screens these jobs need are given here as blank
 // screens: the screens the tutorial steps wait on and the options screen with its switches and
