@@ -155,8 +155,7 @@ namespace ZendaTro
 		public static CardGenData ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var cardGenData = new CardGenData();
-			if (reader.TokenType == JsonToken.PropertyName)
-				reader.Read();
+			JsonDeserializer.MoveToValue(reader);
 			if (reader.TokenType == JsonToken.Null)
 				return null;
 			while (reader.Read())

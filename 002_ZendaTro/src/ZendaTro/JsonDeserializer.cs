@@ -18,7 +18,7 @@ namespace ZendaTro
         /// </summary>
         public delegate object InstantiateMethod(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer);
 
-        static void MoveToValue(JsonReader reader)
+        public static void MoveToValue(JsonReader reader)
         {
             if (reader.TokenType == JsonToken.None || reader.TokenType == JsonToken.PropertyName)
             {

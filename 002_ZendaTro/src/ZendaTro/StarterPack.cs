@@ -23,8 +23,7 @@ namespace ZendaTro
 		public static StarterPack ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var starterPack = new StarterPack();
-			if (reader.TokenType == JsonToken.PropertyName)
-				reader.Read();
+			JsonDeserializer.MoveToValue(reader);
 			if (reader.TokenType == JsonToken.Null)
 				return null;
 			// The reader is expected to sit on the StartObject token, so the first Read moves onto

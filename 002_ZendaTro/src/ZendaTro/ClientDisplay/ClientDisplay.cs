@@ -105,8 +105,7 @@ namespace ZendaTro.ClientDisplay
 		public static Cards ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var cardsData = new Cards();
-			if (reader.TokenType == JsonToken.PropertyName)
-				reader.Read();
+			JsonDeserializer.MoveToValue(reader);
 			if (reader.TokenType == JsonToken.Null)
 				return null;
 			while (reader.Read())
@@ -213,8 +212,7 @@ namespace ZendaTro.ClientDisplay
 		public static PlayerInfo ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var playerInfo = new PlayerInfo();
-			if (reader.TokenType == JsonToken.PropertyName)
-				reader.Read();
+			JsonDeserializer.MoveToValue(reader);
 			if (reader.TokenType == JsonToken.Null)
 				return null;
 			while (reader.Read())
@@ -263,8 +261,7 @@ namespace ZendaTro.ClientDisplay
 		public static PlayModePrefabData ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			var playModePrefabData = new PlayModePrefabData();
-			if (reader.TokenType == JsonToken.PropertyName)
-				reader.Read();
+			JsonDeserializer.MoveToValue(reader);
 			if (reader.TokenType == JsonToken.Null)
 				return null;
 			while (reader.Read())
