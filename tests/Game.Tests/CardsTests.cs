@@ -362,6 +362,17 @@ public class CardsTests : TestGame
         // Each set claims on its own.
         ClaimCatalogReward(gsm, 1);
         Assert.Equal(1000 + 100 + 500 + 500, Balance(gsm, CurrencyType.Standard));
+
+        // A legend reward card is left out of its set's count, not out of the catalog.
+        gsm.tuning.cardcatalog.GetCompletionReward(Country.Brazil).TemplateCardIDs = new List<string> { "legend_fwd_01" };
+        gsm.tuning.playerdb.GetCardCollectedDisplayText(proxy, Country.Brazil, 3, out collected, out total);
+        List<CardCatalogPlayerData> catalog = gsm.tuning.playerdb.GetAllPlayersForCountry(Country.Brazil, 3);
+        Assert.Equal(catalog.Count - 1, total);
+        Assert.Contains(catalog, p => p.templateId == "legend_fwd_01");
+        int before = collected;
+        Cards(gsm, "legend_fwd_01");
+        gsm.tuning.playerdb.GetCardCollectedDisplayText(proxy, Country.Brazil, 3, out collected, out total);
+        Assert.Equal(before, collected);
     }
 
     // ------------------------------------------------------------------ achievements

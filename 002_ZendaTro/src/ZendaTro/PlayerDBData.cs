@@ -90,9 +90,8 @@ namespace ZendaTro
 	
 		public List<CardCatalogPlayerData> GetAllPlayersForCountryExcludingLegendReward(GameStateProxy gsProxy, Country country, int cardSet)
 		{
-			// The list is the cached catalog list itself, so the Remove below removes the legend
-			// reward from the catalog for every later call too.
-			List<CardCatalogPlayerData> players = GetAllPlayersForCountry(country, cardSet);
+			// A copy, so the Remove below leaves the cached catalog list whole.
+			List<CardCatalogPlayerData> players = new List<CardCatalogPlayerData>(GetAllPlayersForCountry(country, cardSet));
 	
 			string cardTemplateID = gsProxy.tuning.cardcatalog.GetTemplateCardRewardID(country);
 			// An empty template ID means the country has no card reward.
@@ -110,12 +109,13 @@ namespace ZendaTro
 	
 		public string GetCardCollectedDisplayText(GameStateProxy gsProxy, Country country, int countrySet, out int collectedPlayersCount, out int totalPlayersCount)
 		{
-			totalPlayersCount = GetAllPlayersForCountryExcludingLegendReward(gsProxy, country, countrySet).Count;
+			List<CardCatalogPlayerData> players = GetAllPlayersForCountryExcludingLegendReward(gsProxy, country, countrySet);
+			totalPlayersCount = players.Count;
 			// Indexing throws if the country or set is missing from the grouping;
-			// GetAllPlayersForCountry above has just created both keys, so they exist.
-			collectedPlayersCount = GroupPlayerTemplateIdsByCountry(gsProxy.collection.GetItems())[country][countrySet].Count;
-			// Clamped so the text never shows more collected than total, e.g. 12 collected against
-			// 11 remaining after the legend is removed shows "11 / 11".
+			// GetAllPlayersForCountry above has just created both keys, so they exist. Only the
+			// cards of the list without the legend reward count, as for the total.
+			collectedPlayersCount = GroupPlayerTemplateIdsByCountry(gsProxy.collection.GetItems())[country][countrySet].Count(players.Contains);
+			// Clamped so the text never shows more collected than total.
 			collectedPlayersCount = Math.Min(totalPlayersCount, collectedPlayersCount);
 	
 			return string.Format("{0} / {1}", collectedPlayersCount, totalPlayersCount);
@@ -156,10 +156,10 @@ namespace ZendaTro
 			List<CardCatalogPlayerData> collectedPlayersForCountry = GetCollectedPlayersForCountry(country, set, gsProxy);
 	
 			int totalCards = potentialPlayersForCountry.Count;
-			int playerCollectedCount = collectedPlayersForCountry.Count;
+			int playerCollectedCount = collectedPlayersForCountry.FindAll(potentialPlayersForCountry.Contains).Count;
 	
-			// The legend reward is already removed from the catalog list, so the collected count
-			// uses the same reduced list.
+			// Only the collected cards of the list without the legend reward count, the same list as
+			// the total.
 			return (playerCollectedCount >= totalCards);
 		}
 
