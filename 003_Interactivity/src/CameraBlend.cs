@@ -43,17 +43,18 @@ public class CameraBlend : MonoBehaviour
 			// first frame.
 			float per = m_CurrentBlendTime / m_BlendTime;
 			
-			// The callback runs before the final pose is set in this same frame.
 			if(per > 1.0f)
 			{
-				if(m_Callback != null){
-					m_Callback();	
-				}
 				m_Active = false;
 				per = 1.0f;
 			}
 						
 			BlendCamera(this.gameObject, BlendFromCamera.transform, BlendToCamera.transform, per);
+			camera.fieldOfView = Mathf.Lerp(startFOV, targetFOV, per);
+			// The callback runs after the final pose is set, so a blend it starts begins there.
+			if(!m_Active && m_Callback != null){
+				m_Callback();	
+			}
 		}
 	}
 
@@ -91,8 +92,8 @@ public class CameraBlend : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Same set-up as StartBlend but leaves the blend off until StartBlend() is called, and does
-	/// not touch the field-of-view values.
+	/// Same set-up as StartBlend with no new field of view, but leaves the blend off until
+	/// StartBlend() is called.
 	/// </summary>
 	public void SetupBlend(Transform targetTransform, System.Action callbackFunction, float blendTime = 0)
 	{
@@ -107,6 +108,7 @@ public class CameraBlend : MonoBehaviour
 		m_CurrentBlendTime = 0;
 		m_BlendTime = blendTime;
 		m_Callback = callbackFunction;
+		startFOV = targetFOV = camera.fieldOfView;
 	}
 	
 	public void StartBlend()

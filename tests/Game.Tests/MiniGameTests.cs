@@ -37,6 +37,20 @@ public class MiniGameTests : TestGame
                 Application.RunFrame();
             }
             Assert.False(result);
+
+            // The moment's camera: a blend started as another ends runs to its end too, and takes
+            // the camera to its new field of view.
+            Camera camera = GetField<Camera>(game, "InteractivityCamera");
+            camera.gameObject.SetActive(true);
+            CameraBlend blend = camera.GetComponent<CameraBlend>();
+            Transform first = new GameObject("First").transform, second = new GameObject("Second").transform;
+            first.position = Vector3.up;
+            second.position = Vector3.right;
+            bool ended = false;
+            blend.StartBlend(first, () => blend.StartBlend(second, () => ended = true, 0.1f, 40f), 0.1f);
+            Assert.True(RunFramesUntil(() => ended));
+            Assert.Equal(second.position, camera.transform.position);
+            Assert.Equal(40f, camera.fieldOfView);
         }
     }
 }
