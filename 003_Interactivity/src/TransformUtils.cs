@@ -13,14 +13,13 @@ public static class TransformUtils
 	}
 
 	/// <summary>
-	/// World position and rotation are set before SetParent with false, which keeps local values.
-	/// The world pose holds only if the parent is unchanged.
+	/// The saved parent is set first, so the world position and rotation set after it hold.
 	/// </summary>
 	public static void Apply(this Transform transform, TransformData data)
 	{
+		transform.SetParent(data.parent, false);
 		transform.position = data.position;
 		transform.rotation = data.rotation;
 		transform.localScale = data.localScale;
-		transform.SetParent(data.parent, false);
 	}
 }
