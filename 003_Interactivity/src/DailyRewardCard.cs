@@ -286,8 +286,9 @@ public class DailyRewardCard : MonoBehaviour
 	/// <returns>The reward scale.</returns>
 	public Vector3 GetRewardScale()
 	{
-		// Throws if Init never set rewardTransform, for example when the reward was empty.
-		return rewardTransform.localScale;
+		// The card's own transform stands in when Init set no reward transform, for example when
+		// the reward was empty.
+		return (rewardTransform != null ? rewardTransform : transform).localScale;
 	}
 
 	/// <summary>
@@ -296,7 +297,7 @@ public class DailyRewardCard : MonoBehaviour
 	/// <returns>The reward position.</returns>
 	public Vector3 GetRewardPosition()
 	{
-		return rewardTransform.position;
+		return (rewardTransform != null ? rewardTransform : transform).position;
 	}
 
 	/// <summary>

@@ -71,6 +71,47 @@ public class ModesTests : TestGame
             Assert.Throws<InvalidTransformationException>(() => { GeneralReward again; daily.ClaimRewardForCurrentDay(out again); });
             Assert.Equal(1, daily.GetRewardedDays());
         }
+
+        // The screen opens the info pop-up from a day's card; day 3 gives energy, which has no
+        // currency, pack or player card to show.
+        List<DailyRewardTuningData.Reward> list;
+        daily.GetRewardList(out list);
+        GeneralReward energy = list[2].Rewards;
+        DailyRewardCard day = RewardCard();
+        day.Init(3, energy, false, null, DateTime.MaxValue);
+        DailyRewardInfo info = new GameObject("RewardInfo").AddComponent<DailyRewardInfo>();
+        SetField(info, "rewardTitle", new GameObject("Title").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(info, "rewardDesc", new GameObject("Desc").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(info, "dailyRewardCard", RewardCard());
+        SetField(info, "animLength", 0.1f);
+        SetField(info, "animCurve", new AnimationCurve());
+        UnityEngine.UI.VerticalLayoutGroup layout = info.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+        SetField(info, "layoutGroup", layout);
+        info.Init("Day 3", energy, false, day.GetRewardPosition(), day.GetRewardScale());
+        Assert.True(RunFramesUntil(() => layout.enabled));
+    }
+
+    /// <summary>
+    /// The prefab's currency view; the engine stand-in creates a component with its constructor
+    /// without arguments, which the view lacks.
+    /// </summary>
+    class RewardView : CurrencyRewardView
+    {
+        public RewardView() : base(0) { }
+    }
+
+    /// <summary>
+    /// A daily reward card as the screen's prefab gives it, without art.
+    /// </summary>
+    static DailyRewardCard RewardCard()
+    {
+        DailyRewardCard card = new GameObject("DailyRewardCard").AddComponent<DailyRewardCard>();
+        SetField(card, "dayText", new GameObject("Day").AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(card, "PremiumReward", new GameObject("Premium").AddComponent<RewardView>());
+        SetField(card, "StandardReward", new GameObject("Standard").AddComponent<RewardView>());
+        SetField(card, "cardPack", new GameObject("CardPack"));
+        SetField(card, "cardProxy", new GameObject("CardProxy").AddComponent<CardProxyCatalogCountry>());
+        return card;
     }
 
     [Fact]
