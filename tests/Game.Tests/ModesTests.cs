@@ -372,6 +372,13 @@ public class ModesTests : TestGame
         Assert.Equal(premium, Balance(game, CurrencyType.Premium));
         Assert.Equal("SilverCup", cups.GetCurrentCupKey());
         Assert.True(ServerAccepts(game));
+
+        // A restart refused for its price costs no energy either.
+        game.GetGameStateProxy(TeamType.User).GetDocument<CupModeState>().Snapshot.RestartCost.energyCost = 1;
+        int energy = Energy(game);
+        Assert.True(energy >= 1);
+        Assert.False(cups.RestartCup("SilverCup"));
+        Assert.Equal(energy, Energy(game));
     }
 
     [Fact]

@@ -738,8 +738,6 @@ namespace ZendaTro
       throw new InvalidTransformationException(string.Format("Failed CreatePreSimData - Not enough energy - needed: {0} have: {1}", matchInfo.energyCost.ToString(), energyInfo.energyLevel.ToString()));
     }
       
-    energyDataForType.DecrementEnergyLevel(apiParams, matchInfo.energyCost, false);
-      
     if (matchInfo.currencyCost != null)
     {
       if (!gameState.GetDocument<UserData>(apiParams).currency.balance.SufficientFunds(matchInfo.currencyCost))
@@ -756,6 +754,8 @@ namespace ZendaTro
       currency.SubtractFromBalance(gameState._id, matchInfo.currencyCost, true, CurrencyData.AnalyticsEventSink("PlayMatch", null));    
     }
     
+    energyDataForType.DecrementEnergyLevel(apiParams, matchInfo.energyCost, false);
+      
     return true;            
   }
   /***********************************************************************/
